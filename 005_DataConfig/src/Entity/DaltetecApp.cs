@@ -1,0 +1,13 @@
+namespace DataConfig.Entity
+{
+    /// <summary>
+    /// Application pool, web application, physical path and virtual directory names.
+    /// </summary>
+    class DaltetecApp
+    {
+        public string AppPoolName { get; set; }
+        public string WebAppName { get; set; }
+        public string DirectoryPath { get; set; }
+        public string VirDirName { get; set; }
+    }
+}

@@ -1,0 +1,98 @@
+using EvdaTra.Common;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Threading;
+
+namespace EvdaTra.DB
+{
+    /// <summary>
+    /// Keeps one connection pool for each secret or connection string; entries are never removed.
+    /// </summary>
+    class DBConntecionPool
+    {
+        private static Dictionary<string, SingleDBPool> m_dicDBConnectionPool = new Dictionary<string, SingleDBPool>();
+        private static object m_lockObject = new object();
+        public static SingleDBPool LoadDBPool(string in_strSecret)
+        {
+            // This check runs outside the lock, so two threads can both build a pool for the same
+            // key; the later one replaces the earlier in the dictionary.
+            if (!m_dicDBConnectionPool.ContainsKey(in_strSecret))
+            {
+                lock (m_lockObject)
+                {
+                    CommunicationLib.Entitys.DBInstanceEntity dbConfig =
+                        ConfigFun.FindConfig(in_strSecret);
+                    m_dicDBConnectionPool[in_strSecret] = new SingleDBPool(dbConfig);
+                }
+            }
+            // Throws KeyNotFoundException if the key was never added.
+            return m_dicDBConnectionPool[in_strSecret];
+        }
+
+        public static SingleDBPool LoadDBPoolByConnectionStr(string connectionStr)
+        {
+            if (!m_dicDBConnectionPool.ContainsKey(connectionStr))
+            {
+                lock (m_lockObject)
+                {
+                    CommunicationLib.Entitys.DBInstanceEntity dbConfig =
+                        ConfigFun.FindConfigByConnnectionStr(connectionStr);
+                    m_dicDBConnectionPool[connectionStr] = new SingleDBPool(dbConfig);
+                }
+            }
+            return m_dicDBConnectionPool[connectionStr];
+        }
+    }
+
+    /// <summary>
+    /// A fixed set of MaxDBCon helpers; the semaphore blocks Pop when all of them are in use.
+    /// </summary>
+    class SingleDBPool
+    {
+        /// <summary>
+        /// This lock is static, so every pool in the process shares one lock around its stack.
+        /// </summary>
+        private static object m_lockObject = new object();
+        private Semaphore m_iMaxAcceptConnection;
+        private Stack<IDBHelper> m_freeIndexPool;
+        private string m_strSecret;
+        private int m_iMaxCon;
+        public SingleDBPool(CommunicationLib.Entitys.DBInstanceEntity in_dbConfig)
+        {
+            m_strSecret = in_dbConfig.Secret;
+            m_iMaxCon = in_dbConfig.MaxDBCon;
+            // Starts full: MaxDBCon permits, one for each helper pushed below.
+            m_iMaxAcceptConnection = new Semaphore(m_iMaxCon, m_iMaxCon);
+            m_freeIndexPool = new Stack<IDBHelper>();
+            for (int i = 0; i < m_iMaxCon; i++)
+            {
+                m_freeIndexPool.Push(new MSDBHelper(in_dbConfig));
+            }
+        }
+
+        public IDBHelper Pop()
+        {
+            // Waits with no timeout until a helper is free.
+            m_iMaxAcceptConnection.WaitOne();
+            lock (m_lockObject)
+            {
+                return m_freeIndexPool.Pop();
+            }
+        }
+
+        /// <summary>
+        /// Every Pop must be matched by exactly one Push; releasing more than the maximum count
+        /// makes the semaphore throw.
+        /// </summary>
+        public void Push(IDBHelper in_dbHelper)
+        {
+            lock (m_lockObject)
+            {
+                m_freeIndexPool.Push(in_dbHelper);
+                m_iMaxAcceptConnection.Release();
+            }
+        }
+    }
+}
