@@ -1,0 +1,27 @@
+// Stand-in for Microsoft SQL Server: entry point. Usage: --port N (0 = any free port) --data <folder> [--data <folder>...]
+using System.Net;
+using System.Net.Sockets;
+
+namespace SqlServerStandIn;
+
+static class Program
+{
+    static void Main(string[] args)
+    {
+        int port = 1433;
+        var data = new List<string>();
+        for (int i = 0; i + 1 < args.Length; i += 2)
+            if (args[i] == "--port") port = int.Parse(args[i + 1]);
+            else if (args[i] == "--data") data.Add(Path.GetFullPath(args[i + 1]));
+        var server = new Server(data);
+        var listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        Console.WriteLine("listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+        Console.Out.Flush();
+        while (true)
+        {
+            var client = listener.AcceptTcpClient();
+            new Thread(() => new TdsSession(server, client).Run()) { IsBackground = true }.Start();
+        }
+    }
+}
