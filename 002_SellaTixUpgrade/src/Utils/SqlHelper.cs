@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;
-using CallaRa.PlugInUpgrade.Utils;
+using CallaRa.SelfUpgrade;
 
 namespace SellaTix.Upgrade.Utils
 {
