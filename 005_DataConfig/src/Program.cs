@@ -1,10 +1,10 @@
-using DataConfig.Util;
+using ConfigGuide.Util;
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-namespace DataConfig
+namespace ConfigGuide
 {
     static class Program
     {

@@ -1,6 +1,6 @@
 using StructureMap;
 
-namespace DataConfig
+namespace ConfigGuide
 {
     class StructureMapBootrstrapper
     {

@@ -1,11 +1,11 @@
-using DataConfig.Util;
+using ConfigGuide.Util;
 using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-namespace DataConfig
+namespace ConfigGuide
 {
     internal class Constants
     {

@@ -1,11 +1,11 @@
-using DataConfig.Entity;
-using DataConfig.Util;
+using ConfigGuide.Entity;
+using ConfigGuide.Util;
 using StructureMap;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-namespace DataConfig.Handlers
+namespace ConfigGuide.Handlers
 {
     /// <summary>
     /// ERP管理软件型号处理器句柄抽象类

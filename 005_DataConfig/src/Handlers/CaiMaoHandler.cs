@@ -1,10 +1,10 @@
-using DataConfig.Entity;
-using DataConfig.Util;
+using ConfigGuide.Entity;
+using ConfigGuide.Util;
 using System;
 using System.Collections.Generic;
 using System.Data;
 
-namespace DataConfig.Handlers
+namespace ConfigGuide.Handlers
 {
     /// <summary>
     /// The plugin key is the same text as AppInfo.ERPName.

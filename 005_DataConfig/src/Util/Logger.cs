@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace DataConfig.Util
+namespace ConfigGuide.Util
 {
     public static class Logger
     {

@@ -1,6 +1,6 @@
-using DataConfig.Properties;
+using ConfigGuide.Properties;
 
-namespace DataConfig.Util
+namespace ConfigGuide.Util
 {
     class ResourcesExtension : Resources
     {

@@ -4,7 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Collections;
 
-namespace DataConfig.Util
+namespace ConfigGuide.Util
 {
     /// <summary>
     /// Holds one lazily created connection and command, so each call opens and closes that same
