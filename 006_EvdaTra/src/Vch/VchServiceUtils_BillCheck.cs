@@ -13,7 +13,7 @@ namespace EvdaTra.Vch
         /// </summary>
         /// <param name="Value">要判断的日期</param>
         /// <returns>bool 成功 | 失败</returns>
-        public static bool CheckIsDate(object Value)
+        public static bool CheckIsDate(this object Value)
         {
             // Null is never a date. A DateTime passes without parsing, and other values use the
             // current culture's parsing rules.
