@@ -1,0 +1,753 @@
+// Stand-in for Microsoft SQL Server: one login's session. Runs T-SQL batches, sp_executesql and stored
+// procedures statement by statement on SQLite (variables, IF/WHILE, procedures with OUTPUT parameters and
+// RETURN, table-valued parameters, transactions), writing results as TDS tokens.
+using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
+
+namespace SqlServerStandIn;
+
+class Var
+{
+    public SqlType Type;
+    public object Value;
+    public string Table; // a table variable's temp table
+}
+
+class Frame
+{
+    public readonly Dictionary<string, Var> Vars = new(StringComparer.OrdinalIgnoreCase);
+}
+
+class Arg
+{
+    public string Name;
+    public object Value;
+    public bool Output;
+}
+
+enum Flow { Next, Return, Break, Continue }
+
+partial class Session : IDisposable
+{
+    readonly Server server;
+    public string Database;
+    readonly string initialDb;
+    SqliteConnection conn;
+    readonly HashSet<string> attached = new(StringComparer.OrdinalIgnoreCase);
+    readonly Dictionary<string, List<Column>> colCache = new(StringComparer.OrdinalIgnoreCase);
+    Frame frame = new();
+    TdsWriter w;
+    bool inProc, noCount;
+    int tranCount, returnStatus, lastError, errorNumber;
+    long tranId, rowCount;
+    string errorMessage;
+    static int tableVars;
+    static readonly Dictionary<string, TSqlScript> parsed = new();
+
+    public Session(Server server, string db)
+    {
+        this.server = server;
+        var info = server.Find(db) ?? throw new SqlError(4060, "Cannot open database \"" + db + "\" requested by the login. The login failed.", 11);
+        if (info.Offline) throw new SqlError(942, "Database '" + info.Name + "' cannot be opened because it is offline.", 14);
+        Database = initialDb = info.Name;
+        conn = Server.Open(info.File);
+    }
+
+    public void Dispose() => conn.Dispose();
+
+    // ---------------------------------------------------------------- entry points
+
+    public static TSqlScript Parse(string sql)
+    {
+        lock (parsed)
+            if (parsed.TryGetValue(sql, out var s)) return s;
+        var tree = new TSql160Parser(true).Parse(new StringReader(sql), out var errors);
+        if (errors.Count > 0) throw new SqlError(102, "Incorrect syntax near line " + errors[0].Line + ": " + errors[0].Message, 15);
+        lock (parsed)
+        {
+            if (parsed.Count > 500) parsed.Clear();
+            parsed[sql] = (TSqlScript)tree;
+        }
+        return (TSqlScript)tree;
+    }
+
+    public void RunBatch(string sql, TdsWriter writer)
+    {
+        RunScript(sql, writer);
+        writer.Done(0xFD, 0, null);
+    }
+
+    public void RunScript(string sql, TdsWriter writer)
+    {
+        w = writer; inProc = false; frame = new Frame();
+        try
+        {
+            foreach (var b in Parse(sql).Batches)
+            {
+                frame = new Frame();
+                ExecList(b.Statements);
+            }
+        }
+        finally { DropTableVars(frame); }
+    }
+
+    public void RunRpc(string name, List<RpcParam> ps, TdsWriter writer)
+    {
+        w = writer;
+        var outs = new object[ps.Count];
+        int status;
+        if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
+        {
+            var f = new Frame();
+            var decl = ps.Count > 1 ? ps[1].Value as string : null;
+            if (!string.IsNullOrWhiteSpace(decl))
+                foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\bOUT(PUT)?\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
+                    f.Vars[d.VariableName.Value] = new Var { Type = TypeOf(d.DataType) };
+            var (saved, savedNoCount) = (frame, noCount);
+            frame = f; inProc = true; returnStatus = 0;
+            try
+            {
+                for (int i = 2; i < ps.Count; i++)
+                {
+                    if (!f.Vars.TryGetValue(ps[i].Name, out var v)) throw new SqlError(8145, ps[i].Name + " is not a parameter for procedure sp_executesql.");
+                    if (v.Type.Name == "TABLE") v.Table = TableVar(v.Type.TypeName, ps[i].Value as List<object[]>);
+                    else v.Value = Values.Coerce(ps[i].Value, v.Type);
+                }
+                foreach (var b in Parse((string)ps[0].Value).Batches)
+                    if (ExecList(b.Statements) == Flow.Return) break;
+                for (int i = 2; i < ps.Count; i++) if (ps[i].Output) outs[i] = f.Vars[ps[i].Name].Value;
+            }
+            finally { DropTableVars(f); frame = saved; inProc = false; noCount = savedNoCount; }
+            status = 0;
+        }
+        else
+        {
+            var args = ps.Select(p => new Arg { Name = string.IsNullOrEmpty(p.Name) ? null : p.Name, Value = p.Value, Output = p.Output }).ToList();
+            (status, var o) = CallProc(name, args);
+            o.CopyTo(outs, 0);
+        }
+        w.U8(0x79); w.I32(status);
+        for (int i = 0; i < ps.Count; i++)
+            if (ps[i].Output) w.ReturnValue(i, ps[i].Name, ps[i].Type, outs[i]);
+        w.Done(0xFE, 0, null);
+    }
+
+    /// <summary>A pooled connection is reused: roll back, drop temp tables, back to the initial database.</summary>
+    public void Reset(TdsWriter writer)
+    {
+        w = writer;
+        if (tranCount > 0) { try { Raw("ROLLBACK"); } catch (SqliteException) { } tranCount = 0; }
+        if (!Database.Equals(initialDb, StringComparison.OrdinalIgnoreCase)) UseDatabase(initialDb);
+        foreach (var t in RawList("SELECT name FROM temp.sqlite_master WHERE type = 'table'")) Raw("DROP TABLE temp." + Q(t));
+        noCount = false; frame = new Frame();
+    }
+
+    // ---------------------------------------------------------------- SQLite access
+
+    SqliteCommand Cmd(string sql)
+    {
+        var c = conn.CreateCommand();
+        c.CommandText = sql;
+        for (int i = 0; i < prms.Count; i++) c.Parameters.AddWithValue("@_" + i, prms[i] ?? DBNull.Value);
+        prms = new List<object>();
+        return c;
+    }
+
+    int NonQuery(string sql)
+    {
+        try { using var c = Cmd(sql); return c.ExecuteNonQuery(); }
+        catch (SqliteException e) { throw Map(e); }
+    }
+
+    object Scalar(string sql)
+    {
+        try { using var c = Cmd(sql); var v = c.ExecuteScalar(); return v is DBNull ? null : v; }
+        catch (SqliteException e) { throw Map(e); }
+    }
+
+    /// <summary>Runs SQL without touching the parameters being collected for the statement in translation.</summary>
+    object RawScalar(string sql)
+    {
+        var saved = prms; prms = new List<object>();
+        try { return Scalar(sql); } finally { prms = saved; }
+    }
+
+    void Raw(string sql) { using var c = conn.CreateCommand(); c.CommandText = sql; c.ExecuteNonQuery(); }
+
+    List<string> RawList(string sql)
+    {
+        using var c = conn.CreateCommand(); c.CommandText = sql;
+        using var r = c.ExecuteReader();
+        var list = new List<string>();
+        while (r.Read()) list.Add(r.GetString(0));
+        return list;
+    }
+
+    ResultSet Rows(string sql, List<SqlType> hints)
+    {
+        var rs = new ResultSet();
+        try
+        {
+            using var c = Cmd(sql);
+            using var r = c.ExecuteReader();
+            var decl = new SqlType[r.FieldCount];
+            for (int i = 0; i < r.FieldCount; i++)
+            {
+                string d = null;
+                try { d = r.GetDataTypeName(i); } catch (InvalidOperationException) { }
+                decl[i] = d is null or "INTEGER" or "REAL" or "TEXT" or "BLOB" ? null : SqlType.Parse(d);
+                rs.Columns.Add(new Column { Name = r.GetName(i) });
+            }
+            while (r.Read())
+            {
+                var row = new object[r.FieldCount];
+                for (int i = 0; i < row.Length; i++) row[i] = r.IsDBNull(i) ? null : r.GetValue(i);
+                rs.Rows.Add(row);
+            }
+            for (int i = 0; i < rs.Columns.Count; i++)
+            {
+                var t = decl[i] ?? (hints != null && i < hints.Count ? hints[i] : null);
+                rs.Columns[i].Type = Fit(rs, i, t) ?? Fit(rs, i, FromValues(rs, i)) ?? Fit(rs, i, new SqlType("NVARCHAR", -1));
+            }
+        }
+        catch (SqliteException e) { throw Map(e); }
+        return rs;
+    }
+
+    /// <summary>Coerces column i to the type; null (and the column unchanged) when a value doesn't fit.</summary>
+    static SqlType Fit(ResultSet rs, int i, SqlType t)
+    {
+        if (t == null || t.Name == "TABLE") return null;
+        var vals = new object[rs.Rows.Count];
+        try { for (int r = 0; r < vals.Length; r++) vals[r] = Values.Coerce(rs.Rows[r][i], t); }
+        catch (SqlError) { return null; }
+        for (int r = 0; r < vals.Length; r++) rs.Rows[r][i] = vals[r];
+        if (t.IsText && !t.IsMax && vals.Any(v => v is string s && s.Length > 4000)) return new SqlType("NVARCHAR", -1);
+        return t;
+    }
+
+    static SqlType FromValues(ResultSet rs, int i)
+    {
+        var vals = rs.Rows.Select(r => r[i]).Where(v => v != null).ToList();
+        if (vals.Count == 0) return new SqlType("INT");
+        if (vals.All(v => v is long)) return vals.All(v => (long)v is >= int.MinValue and <= int.MaxValue) ? new SqlType("INT") : new SqlType("BIGINT");
+        if (vals.All(v => v is long or double)) return new SqlType("FLOAT");
+        if (vals.All(v => v is byte[])) return new SqlType("VARBINARY", -1);
+        return new SqlType("NVARCHAR", vals.Any(v => Values.Text(v).Length > 4000) ? -1 : 4000);
+    }
+
+    static SqlError Map(SqliteException e)
+    {
+        var m = Regex.Match(e.Message, @"'(.*)'\.?$", RegexOptions.Singleline) is { Success: true } x ? x.Groups[1].Value : e.Message;
+        string After(string p) => m.Substring(m.IndexOf(p) + p.Length).Trim();
+        if (m.Contains("no such table:")) return new SqlError(208, "Invalid object name '" + After("no such table:").Replace("main.", "") + "'.");
+        if (m.Contains("no such column:")) return new SqlError(207, "Invalid column name '" + After("no such column:").Split(' ')[0].Trim('"') + "'.");
+        if (m.Contains("ambiguous column name:")) return new SqlError(209, "Ambiguous column name '" + After("ambiguous column name:") + "'.");
+        if (m.Contains("UNIQUE constraint failed:"))
+        {
+            var t = After("UNIQUE constraint failed:").Split('.')[0];
+            return new SqlError(2627, "Violation of PRIMARY KEY constraint 'PK_" + t + "'. Cannot insert duplicate key in object 'dbo." + t + "'.", 14);
+        }
+        if (m.Contains("NOT NULL constraint failed:"))
+        {
+            var p = After("NOT NULL constraint failed:").Split('.');
+            return new SqlError(515, "Cannot insert the value NULL into column '" + p[^1] + "', table '" + p[0] + "'; column does not allow nulls. INSERT fails.");
+        }
+        if (m.Contains("already exists")) return new SqlError(2714, "There is already an object named '" + Regex.Match(m, @"\b(\S+) already exists").Groups[1].Value.Trim('"') + "' in the database.");
+        if (m.StartsWith("Conversion failed")) return new SqlError(m.Contains("date") ? 241 : 245, m);
+        return new SqlError(50000, m);
+    }
+
+    /// <summary>The columns of a table (schema null: the current database), as declared; null if there is no such table.</summary>
+    List<Column> Columns(string schema, string table)
+    {
+        var key = (schema ?? "") + "." + table;
+        if (colCache.TryGetValue(key, out var cols)) return cols;
+        using var c = conn.CreateCommand();
+        c.CommandText = "PRAGMA " + (schema == null ? "" : Q(schema) + ".") + "table_info(" + Q(table) + ")";
+        using var r = c.ExecuteReader();
+        cols = new List<Column>();
+        while (r.Read()) cols.Add(new Column { Name = r.GetString(1), Type = SqlType.Parse(r.GetString(2)) });
+        return colCache[key] = cols.Count == 0 ? null : cols;
+    }
+
+    public string Attach(string name)
+    {
+        var info = server.Find(name) ?? throw new SqlError(208, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
+        if (info.Name.Equals(Database, StringComparison.OrdinalIgnoreCase)) return "main";
+        if (info.Offline) throw new SqlError(942, "Database '" + info.Name + "' cannot be opened because it is offline.", 14);
+        if (!attached.Contains(info.Name))
+        {
+            if (tranCount > 0) throw new SqlError(50000, "The SQL Server stand-in cannot reach database '" + info.Name + "' for the first time inside a transaction.");
+            Raw("ATTACH DATABASE " + Lit(info.File) + " AS " + Q(info.Name));
+            attached.Add(info.Name);
+        }
+        return info.Name;
+    }
+
+    void UseDatabase(string name)
+    {
+        var info = server.Find(name) ?? throw new SqlError(911, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
+        if (info.Name.Equals(Database, StringComparison.OrdinalIgnoreCase)) return;
+        if (info.Offline) throw new SqlError(942, "Database '" + info.Name + "' cannot be opened because it is offline.", 14);
+        if (tranCount > 0) throw new SqlError(50000, "The SQL Server stand-in cannot change database inside a transaction.");
+        conn.Dispose();
+        attached.Clear(); colCache.Clear();
+        conn = Server.Open(info.File);
+        var old = Database;
+        Database = info.Name;
+        w.EnvChange(1, Database, old);
+    }
+
+    // ---------------------------------------------------------------- transactions
+
+    byte[] Descriptor => BitConverter.GetBytes(tranId);
+
+    public void BeginTran(TdsWriter writer)
+    {
+        if (tranCount > 0) { tranCount++; return; }
+        foreach (var d in server.All.Take(9)) if (!d.Offline && !d.Name.Equals(Database, StringComparison.OrdinalIgnoreCase)) Attach(d.Name);
+        tranCount = 1;
+        Raw("BEGIN IMMEDIATE");
+        tranId++;
+        writer.EnvChangeBytes(8, Descriptor, Array.Empty<byte>());
+    }
+
+    public void CommitTran(TdsWriter writer, bool fromClient)
+    {
+        if (tranCount == 0) throw new SqlError(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+        if (--tranCount > 0 && !fromClient) return;
+        tranCount = 0;
+        try { Raw("COMMIT"); } catch (SqliteException e) { throw Map(e); }
+        writer.EnvChangeBytes(9, Array.Empty<byte>(), Descriptor);
+    }
+
+    public void RollbackTran(TdsWriter writer)
+    {
+        if (tranCount == 0) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+        tranCount = 0;
+        try { Raw("ROLLBACK"); } catch (SqliteException) { }
+        colCache.Clear();
+        writer.EnvChangeBytes(10, Array.Empty<byte>(), Descriptor);
+    }
+
+    // ---------------------------------------------------------------- statements
+
+    void Done(long? count) => w.Done(inProc ? 0xFF : 0xFD, 0x01, noCount ? null : count);
+
+    object Eval(ScalarExpression e) => Scalar("SELECT " + Expr(e));
+
+    bool Test(BooleanExpression b) => Convert.ToInt64(Scalar("SELECT CASE WHEN " + Bool(b) + " THEN 1 ELSE 0 END")) == 1;
+
+    void Assign(string name, object value) { var v = Variable(name); v.Value = Values.Coerce(value, v.Type); }
+
+    Flow ExecList(IList<TSqlStatement> list)
+    {
+        foreach (var s in list)
+        {
+            var f = Exec(s);
+            if (f != Flow.Next) return f;
+        }
+        return Flow.Next;
+    }
+
+    Flow Exec(TSqlStatement s)
+    {
+        prms = new List<object>();
+        switch (s)
+        {
+            case SelectStatement sel: Select(sel); break;
+            case InsertStatement ins: Insert(ins.InsertSpecification, ins.WithCtesAndXmlNamespaces); break;
+            case UpdateStatement upd: Update(upd.UpdateSpecification, upd.WithCtesAndXmlNamespaces); break;
+            case DeleteStatement del: Delete(del.DeleteSpecification, del.WithCtesAndXmlNamespaces); break;
+            case TruncateTableStatement tr: NonQuery("DELETE FROM " + Table(tr.TableName)); break;
+            case DeclareVariableStatement d:
+                foreach (var e in d.Declarations)
+                {
+                    var t = TypeOf(e.DataType);
+                    var v = frame.Vars[e.VariableName.Value] = new Var { Type = t };
+                    if (t.Name == "TABLE") v.Table = TableVar(t.TypeName, null);
+                    else if (e.Value != null) v.Value = Values.Coerce(Eval(e.Value), t);
+                }
+                break;
+            case DeclareTableVariableStatement dt:
+                {
+                    var name = "__tv" + Interlocked.Increment(ref tableVars);
+                    Create("temp." + Q(name), name, dt.Body.Definition, true);
+                    frame.Vars[dt.Body.VariableName.Value] = new Var { Type = new SqlType("TABLE"), Table = name };
+                    break;
+                }
+            case SetVariableStatement sv:
+                {
+                    var val = Eval(sv.Expression);
+                    if (sv.AssignmentKind == AssignmentKind.AddEquals) val = Values.Add(Values.ToSqlite(Variable(sv.Variable.Name).Value), val);
+                    else if (sv.AssignmentKind != AssignmentKind.Equals) throw Unsupported(sv);
+                    Assign(sv.Variable.Name, val);
+                    break;
+                }
+            case IfStatement i:
+                return Test(i.Predicate) ? Exec(i.ThenStatement) : i.ElseStatement != null ? Exec(i.ElseStatement) : Flow.Next;
+            case WhileStatement wh:
+                while (Test(wh.Predicate))
+                {
+                    var f = Exec(wh.Statement);
+                    if (f == Flow.Break) break;
+                    if (f == Flow.Return) return f;
+                }
+                break;
+            case BeginEndBlockStatement be: return ExecList(be.StatementList.Statements);
+            case ReturnStatement r:
+                returnStatus = r.Expression == null ? 0 : Convert.ToInt32(Values.Coerce(Eval(r.Expression), new SqlType("INT")));
+                return Flow.Return;
+            case BreakStatement: return Flow.Break;
+            case ContinueStatement: return Flow.Continue;
+            case BeginTransactionStatement: BeginTran(w); break;
+            case CommitTransactionStatement: CommitTran(w, false); break;
+            case RollbackTransactionStatement rb:
+                if (rb.Name != null && tranCount > 0 && savepoints.Contains(rb.Name.Value)) Raw("ROLLBACK TO " + Q(rb.Name.Value));
+                else RollbackTran(w);
+                break;
+            case SaveTransactionStatement sp:
+                if (tranCount == 0) throw new SqlError(628, "Cannot issue SAVE TRANSACTION when there is no active transaction.");
+                savepoints.Add(sp.Name.Value); Raw("SAVEPOINT " + Q(sp.Name.Value));
+                break;
+            case ExecuteStatement ex: Execute(ex.ExecuteSpecification); break;
+            case PrintStatement pr: w.Message(false, 0, 0, Values.Text(Eval(pr.Expression)) ?? ""); break;
+            case RaiseErrorStatement re:
+                {
+                    var msg = Values.Text(Eval(re.FirstParameter)) ?? "";
+                    foreach (var p in re.OptionalParameters)
+                        msg = new Regex("%[-+ 0#]*\\d*[sdiuxX]").Replace(msg, Values.Text(Eval(p)) ?? "(null)", 1);
+                    var sev = Convert.ToInt32(Eval(re.SecondParameter));
+                    if (sev <= 10) w.Message(false, 50000, sev, msg);
+                    else throw new SqlError(50000, msg, sev);
+                    break;
+                }
+            case ThrowStatement th:
+                if (th.ErrorNumber == null) throw new SqlError(errorNumber, errorMessage);
+                throw new SqlError(Convert.ToInt32(Eval(th.ErrorNumber)), Values.Text(Eval(th.Message)));
+            case TryCatchStatement tc:
+                try { return ExecList(tc.TryStatements.Statements); }
+                catch (SqlError e)
+                {
+                    errorNumber = e.Number; errorMessage = e.Message; lastError = e.Number;
+                    return ExecList(tc.CatchStatements.Statements);
+                }
+            case PredicateSetStatement ps:
+                if (ps.Options.HasFlag(SetOptions.NoCount)) noCount = ps.IsOn;
+                break;
+            case UseStatement u: UseDatabase(u.DatabaseName.Value); break;
+            case CreateDatabaseStatement cd: server.CreateDatabase(cd.DatabaseName.Value); break;
+            case DropDatabaseStatement dd:
+                foreach (var d in dd.Databases)
+                {
+                    if (dd.IsIfExists && server.Find(d.Value) == null) continue;
+                    if (attached.Remove(d.Value)) Raw("DETACH DATABASE " + Q(d.Value));
+                    server.DropDatabase(d.Value);
+                }
+                break;
+            case AlterDatabaseSetStatement ad:
+                {
+                    var info = server.Find(ad.DatabaseName.Value) ?? throw new SqlError(5011, "User does not have permission to alter database '" + ad.DatabaseName.Value + "', the database does not exist, or the database is not in a state that allows access checks.", 14);
+                    var words = Enumerable.Range(ad.FirstTokenIndex, ad.LastTokenIndex - ad.FirstTokenIndex + 1).Select(i => ad.ScriptTokenStream[i].Text.ToUpperInvariant()).ToList();
+                    if (words.Contains("OFFLINE")) info.Offline = true;
+                    if (words.Contains("ONLINE")) info.Offline = false;
+                    break;
+                }
+            default:
+                if (Ddl(s)) { colCache.Clear(); break; }
+                if (s.GetType().Name.StartsWith("Set")) break; // SET options (IDENTITY_INSERT, isolation level, …) change nothing here
+                throw Unsupported(s);
+        }
+        lastError = 0;
+        return Flow.Next;
+    }
+
+    readonly HashSet<string> savepoints = new(StringComparer.OrdinalIgnoreCase);
+
+    void Select(SelectStatement sel)
+    {
+        var q = sel.QueryExpression;
+        var with = With(sel.WithCtesAndXmlNamespaces);
+        if (sel.Into != null)
+        {
+            var target = Table(sel.Into);
+            NonQuery("CREATE " + (target.StartsWith("temp.") ? "TEMP " : "") + "TABLE " + target + " AS " + with + Query(q));
+            colCache.Clear();
+            rowCount = Convert.ToInt64(Scalar("SELECT count(*) FROM " + target));
+            Done(rowCount);
+            return;
+        }
+        if (q is QuerySpecification qs && qs.SelectElements.Any(e => e is SelectSetVariable))
+        {
+            var hints = Hints(q);
+            var rs = Rows(with + Query(q), hints);
+            rowCount = rs.Rows.Count;
+            if (rs.Rows.Count > 0)
+            {
+                var last = rs.Rows[^1];
+                for (int i = 0; i < qs.SelectElements.Count; i++)
+                {
+                    var v = (SelectSetVariable)qs.SelectElements[i];
+                    var val = Values.ToSqlite(last[i]);
+                    if (v.AssignmentKind == AssignmentKind.AddEquals) val = Values.Add(Values.ToSqlite(Variable(v.Variable.Name).Value), val);
+                    Assign(v.Variable.Name, val);
+                }
+            }
+            return;
+        }
+        var result = Rows(with + Query(q), Hints(q));
+        rowCount = result.Rows.Count;
+        if (capture != null) { capture.Add(result); return; }
+        w.Rows(result);
+        w.Done(inProc ? 0xFF : 0xFD, 0x01, null);
+    }
+
+    (string sql, string schema, string table) Target(TableReference t) => t switch
+    {
+        NamedTableReference n => (Table(n.SchemaObject), n.SchemaObject.BaseIdentifier.Value.StartsWith('#') ? "temp" : Schema(n.SchemaObject.DatabaseIdentifier), n.SchemaObject.BaseIdentifier.Value),
+        VariableTableReference v => ("temp." + Q(TableVar(v.Variable.Name)), "temp", TableVar(v.Variable.Name)),
+        _ => throw Unsupported(t),
+    };
+
+    static string DateWrap(Column c, string x) => c?.Type != null && c.Type.IsDate ? "_dt(" + x + ", " + (c.Type.Name == "DATE" ? 1 : 0) + ")" : x;
+
+    void Insert(InsertSpecification spec, WithCtesAndXmlNamespaces with)
+    {
+        var (target, schema, table) = Target(spec.Target);
+        var cols = Columns(schema, table) ?? throw new SqlError(208, "Invalid object name '" + table + "'.");
+        var names = spec.Columns.Count > 0 ? spec.Columns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList()
+            : cols.Where(c => c.Type == null || !c.Type.Identity).Select(c => c.Name).ToList();
+        var byName = names.Select(n => cols.FirstOrDefault(c => c.Name.Equals(n, StringComparison.OrdinalIgnoreCase))).ToList();
+        string Wrap(int i, string x) => i < byName.Count ? DateWrap(byName[i], x) : x;
+        string src;
+        switch (spec.InsertSource)
+        {
+            case ValuesInsertSource v when v.IsDefaultValues: src = "DEFAULT VALUES"; names.Clear(); break;
+            case ValuesInsertSource v: src = "VALUES " + string.Join(", ", v.RowValues.Select(r => "(" + string.Join(", ", r.ColumnValues.Select((e, i) => Wrap(i, Expr(e)))) + ")")); break;
+            case SelectInsertSource s: src = Query(s.Select, Wrap); break;
+            case ExecuteInsertSource e:
+                {
+                    var outer = w;
+                    w = new TdsWriter();
+                    var sets = new List<ResultSet>();
+                    capture = sets;
+                    try { Execute(e.Execute); } finally { w = outer; capture = null; }
+                    long n = 0;
+                    foreach (var r in sets.SelectMany(x => x.Rows))
+                    {
+                        n += NonQuery("INSERT INTO " + target + " (" + string.Join(", ", names.Select(Q)) + ") VALUES (" + string.Join(", ", r.Select((x, i) => Wrap(i, P(x)))) + ")");
+                    }
+                    rowCount = n; Done(n);
+                    return;
+                }
+            default: throw Unsupported(spec.InsertSource);
+        }
+        var sql = With(with) + "INSERT INTO " + target + (names.Count > 0 ? " (" + string.Join(", ", names.Select(Q)) + ") " : " ") + src;
+        rowCount = NonQuery(sql);
+        Done(rowCount);
+    }
+
+    List<ResultSet> capture;
+
+    /// <summary>The FROM-clause table that an UPDATE/DELETE … FROM names as its target.</summary>
+    static NamedTableReference FindRef(IEnumerable<TableReference> refs, string name)
+    {
+        foreach (var t in refs)
+            switch (t)
+            {
+                case NamedTableReference n when (n.Alias?.Value ?? n.SchemaObject.BaseIdentifier.Value).Equals(name, StringComparison.OrdinalIgnoreCase): return n;
+                case JoinTableReference j: var r = FindRef(new[] { j.FirstTableReference, j.SecondTableReference }, name); if (r != null) return r; break;
+                case JoinParenthesisTableReference p: var q = FindRef(new[] { p.Join }, name); if (q != null) return q; break;
+            }
+        return null;
+    }
+
+    void Update(UpdateSpecification u, WithCtesAndXmlNamespaces with)
+    {
+        var (target, schema, table) = Target(u.Target);
+        NamedTableReference found = null;
+        if (u.FromClause != null && u.Target is NamedTableReference tn && tn.SchemaObject.SchemaIdentifier == null && tn.SchemaObject.DatabaseIdentifier == null)
+        {
+            found = FindRef(u.FromClause.TableReferences, table);
+            if (found != null) (target, schema, table) = Target(new NamedTableReference { SchemaObject = found.SchemaObject });
+        }
+        var cols = Columns(schema, table);
+        var setCols = new List<string>();
+        var setVals = new List<string>();
+        foreach (var c in u.SetClauses)
+        {
+            if (c is not AssignmentSetClause a || a.Column == null) throw Unsupported(c);
+            var name = a.Column.MultiPartIdentifier.Identifiers[^1].Value;
+            var val = Expr(a.NewValue);
+            if (a.AssignmentKind == AssignmentKind.AddEquals) val = "_add(" + Q(name) + ", " + val + ")";
+            else if (a.AssignmentKind == AssignmentKind.SubtractEquals) val = Q(name) + " - " + val;
+            else if (a.AssignmentKind != AssignmentKind.Equals) throw Unsupported(c);
+            setCols.Add(Q(name));
+            setVals.Add(DateWrap(cols?.FirstOrDefault(x => x.Name.Equals(name, StringComparison.OrdinalIgnoreCase)), val));
+        }
+        string sql;
+        if (u.FromClause == null)
+            sql = With(with) + "UPDATE " + target + " SET " + string.Join(", ", setCols.Select((c, i) => c + " = " + setVals[i])) + (u.WhereClause != null ? " WHERE " + Bool(u.WhereClause.SearchCondition) : "");
+        else
+        {
+            var alias = Q(found?.Alias?.Value ?? table);
+            var from = string.Join(", ", u.FromClause.TableReferences.Select(From));
+            var where = u.WhereClause != null ? "(" + Bool(u.WhereClause.SearchCondition) + ")" : "1";
+            var sub = "(SELECT " + string.Join(", ", setVals) + " FROM " + from + " WHERE " + alias + ".rowid = __t.rowid AND " + where + " LIMIT 1)";
+            sql = With(with) + "UPDATE " + target + " AS __t SET " + (setCols.Count == 1 ? setCols[0] : "(" + string.Join(", ", setCols) + ")") + " = " + sub
+                + " WHERE __t.rowid IN (SELECT " + alias + ".rowid FROM " + from + " WHERE " + where + ")";
+        }
+        rowCount = NonQuery(sql);
+        Done(rowCount);
+    }
+
+    void Delete(DeleteSpecification d, WithCtesAndXmlNamespaces with)
+    {
+        var (target, schema, table) = Target(d.Target);
+        string sql;
+        if (d.FromClause == null)
+            sql = With(with) + "DELETE FROM " + target + (d.WhereClause != null ? " WHERE " + Bool(d.WhereClause.SearchCondition) : "");
+        else
+        {
+            var found = FindRef(d.FromClause.TableReferences, table);
+            if (found != null) target = Table(found.SchemaObject);
+            var alias = Q(found?.Alias?.Value ?? table);
+            sql = With(with) + "DELETE FROM " + target + " WHERE rowid IN (SELECT " + alias + ".rowid FROM " + string.Join(", ", d.FromClause.TableReferences.Select(From))
+                + (d.WhereClause != null ? " WHERE " + Bool(d.WhereClause.SearchCondition) : "") + ")";
+        }
+        rowCount = NonQuery(sql);
+        Done(rowCount);
+    }
+
+    void Execute(ExecuteSpecification spec)
+    {
+        if (spec.ExecutableEntity is ExecutableStringList sl)
+        {
+            var text = string.Concat(sl.Strings.Select(v => Values.Text(Eval(v))));
+            var saved = frame;
+            frame = new Frame();
+            try { foreach (var b in Parse(text).Batches) ExecList(b.Statements); }
+            finally { DropTableVars(frame); frame = saved; }
+            return;
+        }
+        var pr = (ExecutableProcedureReference)spec.ExecutableEntity;
+        var name = pr.ProcedureReference.ProcedureReference?.Name ?? throw Unsupported(pr);
+        var args = new List<Arg>();
+        foreach (var p in pr.Parameters)
+        {
+            var a = new Arg { Name = p.Variable?.Name, Output = p.IsOutput };
+            a.Value = p.ParameterValue is DefaultLiteral ? DBNull.Value : p.ParameterValue is VariableReference vr && Variable(vr.Name).Table != null ? Variable(vr.Name) : Eval(p.ParameterValue);
+            args.Add(a);
+        }
+        var fullName = string.Join(".", new[] { name.DatabaseIdentifier, name.SchemaIdentifier, name.BaseIdentifier }.Where(i => i != null).Select(i => i.Value));
+        if (SystemProc(name.BaseIdentifier.Value, args)) return;
+        var (status, outs) = CallProc(fullName, args);
+        for (int i = 0; i < args.Count; i++)
+            if (args[i].Output && pr.Parameters[i].ParameterValue is VariableReference ov) Assign(ov.Name, Values.ToSqlite(outs[i]));
+        if (spec.Variable != null) Assign(spec.Variable.Name, (long)status);
+    }
+
+    bool SystemProc(string name, List<Arg> args)
+    {
+        switch (name.ToLowerInvariant())
+        {
+            case "sp_addextendedproperty": case "sp_dropextendedproperty": case "sp_updateextendedproperty": case "sp_refreshview": case "sp_recompile": return true;
+            case "sp_rename":
+                {
+                    var (schema, obj) = SplitName(Values.Text(args[0].Value));
+                    var pre = schema == null ? "" : Q(schema) + ".";
+                    var newName = Values.Text(args[1].Value);
+                    if (args.Count > 2 && Values.Text(args[2].Value).Equals("COLUMN", StringComparison.OrdinalIgnoreCase))
+                    {
+                        var dot = Values.Text(args[0].Value).LastIndexOf('.');
+                        var (s2, t2) = SplitName(Values.Text(args[0].Value).Substring(0, dot));
+                        Raw("ALTER TABLE " + (s2 == null ? "" : Q(s2) + ".") + Q(t2) + " RENAME COLUMN " + Q(obj) + " TO " + Q(newName));
+                    }
+                    else Raw("ALTER TABLE " + pre + Q(obj) + " RENAME TO " + Q(newName));
+                    colCache.Clear();
+                    return true;
+                }
+        }
+        return false;
+    }
+
+    /// <summary>Runs a stored procedure kept in the database's procedure table.</summary>
+    (int, object[]) CallProc(string name, List<Arg> args)
+    {
+        var (schema, proc) = SplitName(name);
+        var body = RawScalar("SELECT body FROM " + (schema == null ? "" : Q(schema) + ".") + "__procs WHERE name = " + Lit(proc)) as string
+            ?? throw new SqlError(2812, "Could not find stored procedure '" + proc + "'.");
+        var def = (ProcedureStatementBody)Parse(body).Batches[0].Statements[0];
+        var f = new Frame();
+        var outs = new object[args.Count];
+        var map = new int[args.Count];
+        for (int i = 0; i < args.Count; i++)
+        {
+            map[i] = args[i].Name == null ? i : def.Parameters.ToList().FindIndex(p => p.VariableName.Value.Equals(args[i].Name.StartsWith('@') ? args[i].Name : "@" + args[i].Name, StringComparison.OrdinalIgnoreCase));
+            if (map[i] < 0 || map[i] >= def.Parameters.Count) throw new SqlError(8145, args[i].Name + " is not a parameter for procedure " + proc + ".");
+        }
+        prms = new List<object>();
+        for (int p = 0; p < def.Parameters.Count; p++)
+        {
+            var pd = def.Parameters[p];
+            var t = TypeOf(pd.DataType);
+            int ai = Array.IndexOf(map, p);
+            var given = ai >= 0 && args[ai].Value is not DBNull;
+            var v = f.Vars[pd.VariableName.Value] = new Var { Type = t };
+            if (t.Name == "TABLE")
+            {
+                var rows = given ? args[ai].Value as List<object[]> : null;
+                if (given && args[ai].Value is Var tv) rows = Rows("SELECT * FROM temp." + Q(tv.Table), null).Rows.Select(r => r.Select(Values.ToSqlite).ToArray()).ToList();
+                v.Table = TableVar(t.TypeName, rows);
+            }
+            else if (given) v.Value = Values.Coerce(args[ai].Value, t);
+            else if (pd.Value != null) v.Value = Values.Coerce(Eval(pd.Value), t);
+            else if (pd.Modifier != ParameterModifier.Output)
+                throw new SqlError(201, "Procedure or function '" + proc + "' expects parameter '" + pd.VariableName.Value + "', which was not supplied.");
+        }
+        var saved = (frame, inProc, returnStatus, noCount);
+        frame = f; inProc = true; returnStatus = 0;
+        try
+        {
+            ExecList(def.StatementList?.Statements ?? new List<TSqlStatement>());
+            for (int i = 0; i < args.Count; i++) if (args[i].Output) outs[i] = f.Vars[def.Parameters[map[i]].VariableName.Value].Value;
+            return (returnStatus, outs);
+        }
+        finally
+        {
+            DropTableVars(f);
+            (frame, inProc, returnStatus, noCount) = saved;
+        }
+    }
+
+    /// <summary>A table variable of a user table type, filled with the given rows (by column position).</summary>
+    string TableVar(string typeName, List<object[]> rows)
+    {
+        var body = RawScalar("SELECT body FROM __types WHERE name = " + Lit(typeName)) as string
+            ?? throw new SqlError(2715, "Column, parameter, or variable: Cannot find data type " + typeName + ".");
+        var def = (CreateTypeTableStatement)Parse(body).Batches[0].Statements[0];
+        var name = "__tv" + Interlocked.Increment(ref tableVars);
+        Create("temp." + Q(name), name, def.Definition, true);
+        if (rows != null && rows.Count > 0)
+        {
+            var cols = Columns("temp", name);
+            foreach (var r in rows)
+            {
+                prms = new List<object>();
+                int n = Math.Min(r.Length, cols.Count);
+                NonQuery("INSERT INTO temp." + Q(name) + " (" + string.Join(", ", cols.Take(n).Select(c => Q(c.Name))) + ") VALUES ("
+                    + string.Join(", ", Enumerable.Range(0, n).Select(i => DateWrap(cols[i], P(r[i])))) + ")");
+            }
+        }
+        return name;
+    }
+
+    void DropTableVars(Frame f)
+    {
+        foreach (var v in f.Vars.Values)
+            if (v.Table != null) try { Raw("DROP TABLE IF EXISTS temp." + Q(v.Table)); } catch (SqliteException) { }
+        colCache.Clear();
+    }
+}

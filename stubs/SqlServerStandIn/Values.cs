@@ -1,0 +1,305 @@
+// Stand-in for Microsoft SQL Server: SQL Server types, value conversions and the T-SQL functions SQLite lacks.
+using System.Globalization;
+using System.Text;
+using Microsoft.Data.Sqlite;
+
+namespace SqlServerStandIn;
+
+/// <summary>A SQL Server type. In SQLite column declarations it is written NAME, NAME_LEN, NAME_P_S or NAME_MAX
+/// (SQLite's declared-type name loses anything in parentheses).</summary>
+class SqlType
+{
+    public readonly string Name;
+    public readonly int Length;
+    public readonly byte Precision, Scale;
+    public string TypeName;
+    public bool Identity;
+    public SqlType(string name, int length = 0, int precision = 0, int scale = 0)
+    {
+        Name = name.ToUpperInvariant();
+        if (Name == "NUMERIC") Name = "DECIMAL";
+        if (Name == "INTEGER") Name = "INT";
+        if (Name == "SYSNAME") { Name = "NVARCHAR"; length = 128; }
+        Length = length; Precision = (byte)precision; Scale = (byte)scale;
+        if (Name == "DECIMAL" && Precision == 0) Precision = 18;
+        if (IsText && length == 0) Length = Name.Contains("CHAR") ? 1 : -1;
+    }
+
+    public static readonly string[] TextNames = { "NVARCHAR", "VARCHAR", "NCHAR", "CHAR", "TEXT", "NTEXT", "XML", "SQL_VARIANT", "TIME" };
+    public bool IsText => TextNames.Contains(Name);
+    public bool IsMax => Length == -1 || Name is "TEXT" or "NTEXT" or "XML" or "IMAGE";
+    public bool IsDate => Name is "DATETIME" or "DATE" or "SMALLDATETIME" or "DATETIME2" or "DATETIMEOFFSET";
+
+    public static SqlType Parse(string decl)
+    {
+        if (string.IsNullOrEmpty(decl)) return null;
+        var parts = decl.Replace('(', '_').Replace(',', '_').Replace(")", "").Replace(" ", "").Split('_', StringSplitOptions.RemoveEmptyEntries);
+        bool identity = parts[^1].Equals("IDENTITY", StringComparison.OrdinalIgnoreCase);
+        if (identity) parts = parts[..^1];
+        var name = parts[0].ToUpperInvariant();
+        if (name == "SQL" && parts.Length > 1) { name = "SQL_VARIANT"; parts = parts.Skip(1).ToArray(); }
+        if (!Known.Contains(name)) return null;
+        int a = parts.Length > 1 ? (parts[1].Equals("MAX", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(parts[1])) : 0;
+        int b = parts.Length > 2 ? int.Parse(parts[2]) : 0;
+        return new SqlType(name, name is "DECIMAL" or "NUMERIC" ? 0 : a, name is "DECIMAL" or "NUMERIC" ? a : 0, b) { Identity = identity };
+    }
+
+    static readonly HashSet<string> Known = new(StringComparer.OrdinalIgnoreCase) {
+        "INT", "INTEGER", "BIGINT", "SMALLINT", "TINYINT", "BIT", "DECIMAL", "NUMERIC", "MONEY", "SMALLMONEY", "FLOAT", "REAL",
+        "DATETIME", "SMALLDATETIME", "DATE", "DATETIME2", "DATETIMEOFFSET", "TIME", "NVARCHAR", "VARCHAR", "NCHAR", "CHAR", "TEXT", "NTEXT",
+        "XML", "SQL_VARIANT", "UNIQUEIDENTIFIER", "VARBINARY", "BINARY", "IMAGE", "TIMESTAMP", "ROWVERSION", "SYSNAME" };
+
+    /// <summary>The form written into SQLite column declarations.</summary>
+    public string Decl => Name == "DECIMAL" ? $"DECIMAL_{Precision}_{Scale}"
+        : (IsText || Name.Contains("BINARY")) && !(Name is "TEXT" or "NTEXT" or "XML" or "SQL_VARIANT" or "TIME") ? Name + "_" + (Length == -1 ? "MAX" : Length.ToString()) : Name;
+
+    public int Wire => Name switch
+    {
+        "INT" or "BIGINT" or "SMALLINT" or "TINYINT" => 0x26,
+        "BIT" => 0x68,
+        "DECIMAL" or "MONEY" or "SMALLMONEY" => 0x6A,
+        "FLOAT" or "REAL" => 0x6D,
+        "DATETIME" or "SMALLDATETIME" or "DATETIME2" or "DATETIMEOFFSET" => 0x6F,
+        "DATE" => 0x28,
+        "UNIQUEIDENTIFIER" => 0x24,
+        "VARBINARY" or "BINARY" or "IMAGE" or "TIMESTAMP" or "ROWVERSION" => 0xA5,
+        _ => 0xE7,
+    };
+    public int IntSize => Name switch { "TINYINT" => 1, "SMALLINT" => 2, "INT" => 4, _ => 8 };
+    public bool IsNumeric => Wire is 0x26 or 0x68 or 0x6A or 0x6D;
+    public override string ToString() => Decl;
+}
+
+/// <summary>A result-set column.</summary>
+class Column
+{
+    public string Name;
+    public SqlType Type;
+}
+
+class ResultSet
+{
+    public List<Column> Columns = new();
+    public List<object[]> Rows = new();
+}
+
+static class Values
+{
+    static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    public const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
+
+    /// <summary>A .NET value (from TDS or C#) in the form SQLite stores.</summary>
+    public static object ToSqlite(object v) => v switch
+    {
+        null or DBNull => null,
+        bool b => b ? 1L : 0L,
+        byte or short or int or long or sbyte or ushort or uint => Convert.ToInt64(v),
+        decimal d => d == decimal.Truncate(d) && Math.Abs(d) < long.MaxValue ? (object)(long)d : (double)d,
+        float f => (double)f,
+        DateTime t => t.ToString(DateFormat, Inv),
+        Guid g => g.ToString().ToUpperInvariant(),
+        _ => v,
+    };
+
+    public static DateTime ParseDate(object v)
+    {
+        if (v is DateTime dt) return dt;
+        if (v is long or double) return new DateTime(1900, 1, 1).AddDays(Convert.ToDouble(v));
+        var s = Convert.ToString(v, Inv).Trim();
+        if (s.Length == 8 && s.All(char.IsDigit)) return DateTime.ParseExact(s, "yyyyMMdd", Inv);
+        if (DateTime.TryParse(s, Inv, DateTimeStyles.None, out dt)) return dt;
+        throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
+    }
+
+    /// <summary>Converts a value (SQLite's or .NET's) to the .NET type of the SQL type; null for NULL.</summary>
+    public static object Coerce(object v, SqlType t)
+    {
+        if (v == null || v is DBNull) return null;
+        try
+        {
+            switch (t.Name)
+            {
+                case "INT": return Convert.ToInt32(Num(v));
+                case "BIGINT": return Convert.ToInt64(Num(v));
+                case "SMALLINT": return Convert.ToInt16(Num(v));
+                case "TINYINT": return Convert.ToByte(Num(v));
+                case "BIT": return v is string s0 ? (s0.Equals("true", StringComparison.OrdinalIgnoreCase) || (double.TryParse(s0, NumberStyles.Float, Inv, out var x) && x != 0)) : Convert.ToDouble(v, Inv) != 0;
+                case "DECIMAL": case "MONEY": case "SMALLMONEY":
+                    return decimal.Round(v is double dd ? (decimal)dd : Convert.ToDecimal(v is string s1 ? decimal.Parse(s1.Trim(), NumberStyles.Float, Inv) : v, Inv), t.Name == "DECIMAL" ? t.Scale : 4, MidpointRounding.AwayFromZero);
+                case "FLOAT": case "REAL": return v is string s2 ? double.Parse(s2, NumberStyles.Float, Inv) : Convert.ToDouble(v, Inv);
+                case "DATETIME": case "SMALLDATETIME": case "DATETIME2": case "DATETIMEOFFSET": case "DATE":
+                    return t.Name == "DATE" ? ParseDate(v).Date : ParseDate(v);
+                case "UNIQUEIDENTIFIER": return v is byte[] gb ? new Guid(gb) : v is Guid g ? g : Guid.Parse(Convert.ToString(v, Inv));
+                case "VARBINARY": case "BINARY": case "IMAGE": case "TIMESTAMP": case "ROWVERSION":
+                    return v is byte[] b ? b : v is string s3 ? Encoding.Unicode.GetBytes(s3) : BitConverter.GetBytes(Convert.ToInt64(v));
+                default:
+                    var str = Text(v);
+                    return t.Length > 0 && str.Length > t.Length && t.Name != "SQL_VARIANT" ? str.Substring(0, t.Length) : str;
+            }
+        }
+        catch (Exception e) when (e is FormatException or InvalidCastException or OverflowException)
+        {
+            throw new SqlError(245, "Conversion failed when converting the value '" + Text(v) + "' to data type " + t.Name.ToLowerInvariant() + ".");
+        }
+    }
+
+    static object Num(object v)
+    {
+        if (v is string s)
+        {
+            s = s.Trim();
+            if (long.TryParse(s, NumberStyles.Integer, Inv, out var l)) return l;
+            throw new FormatException();
+        }
+        if (v is double d) return Math.Truncate(d);
+        if (v is decimal m) return decimal.Truncate(m);
+        return v;
+    }
+
+    public static string Text(object v) => v switch
+    {
+        null => null,
+        string s => s,
+        double d => d.ToString("0.###############", Inv),
+        DateTime t => t.ToString(DateFormat, Inv),
+        byte[] b => Encoding.Unicode.GetString(b),
+        bool b => b ? "1" : "0",
+        _ => Convert.ToString(v, Inv),
+    };
+
+    /// <summary>T-SQL CAST/CONVERT, giving a value SQLite can store.</summary>
+    public static object Cast(object v, string type, long style)
+    {
+        var t = SqlType.Parse(type);
+        if (v == null || v is DBNull || t == null) return v is DBNull ? null : v;
+        if (t.IsText && (style != 0 || v is string) && !(v is long or double))
+        {
+            if (style != 0 && v is string ds && ds.Length >= 8 && char.IsDigit(ds[0]) && DateTime.TryParse(ds, Inv, DateTimeStyles.None, out var dt))
+            {
+                var fmt = style switch { 20 or 120 => "yyyy-MM-dd HH:mm:ss", 21 or 121 => "yyyy-MM-dd HH:mm:ss.fff", 23 => "yyyy-MM-dd", 112 => "yyyyMMdd", 111 => "yyyy/MM/dd", 108 => "HH:mm:ss", 102 => "yyyy.MM.dd", 126 => "yyyy-MM-ddTHH:mm:ss.fff", _ => "MMM d yyyy h:mmtt" };
+                v = dt.ToString(fmt, Inv);
+            }
+            var s = (string)v;
+            return t.Length > 0 && s.Length > t.Length ? s.Substring(0, t.Length) : s;
+        }
+        var c = Coerce(v, t);
+        if (t.IsText && c is string cs && v is double) return cs;
+        return ToSqlite(c);
+    }
+
+    /// <summary>Normalises a value stored into a date column.</summary>
+    public static object Date(object v, bool dateOnly)
+    {
+        if (v == null || v is DBNull) return null;
+        if (v is string s && s.Length == 0) v = new DateTime(1900, 1, 1);
+        var d = ParseDate(v);
+        return dateOnly ? d.ToString("yyyy-MM-dd", Inv) : d.ToString(DateFormat, Inv);
+    }
+
+    static DateTime AddPart(string part, long n, DateTime d) => part switch
+    {
+        "year" or "yy" or "yyyy" => d.AddYears((int)n),
+        "quarter" or "qq" or "q" => d.AddMonths(3 * (int)n),
+        "month" or "mm" or "m" => d.AddMonths((int)n),
+        "day" or "dd" or "d" or "dayofyear" or "dy" or "y" or "weekday" or "dw" => d.AddDays(n),
+        "week" or "wk" or "ww" => d.AddDays(7 * n),
+        "hour" or "hh" => d.AddHours(n),
+        "minute" or "mi" or "n" => d.AddMinutes(n),
+        "second" or "ss" or "s" => d.AddSeconds(n),
+        "millisecond" or "ms" => d.AddMilliseconds(n),
+        _ => throw new SqlError(155, "'" + part + "' is not a recognized dateadd option."),
+    };
+
+    static long DiffPart(string part, DateTime a, DateTime b) => part switch
+    {
+        "year" or "yy" or "yyyy" => b.Year - a.Year,
+        "quarter" or "qq" or "q" => (b.Year - a.Year) * 4 + (b.Month - 1) / 3 - (a.Month - 1) / 3,
+        "month" or "mm" or "m" => (b.Year - a.Year) * 12 + b.Month - a.Month,
+        "day" or "dd" or "d" or "dayofyear" or "dy" or "y" => (long)(b.Date - a.Date).TotalDays,
+        "week" or "wk" or "ww" => (long)((b.Date.AddDays(-(int)b.DayOfWeek) - a.Date.AddDays(-(int)a.DayOfWeek)).TotalDays / 7),
+        "hour" or "hh" => (long)(Trunc(b, TimeSpan.TicksPerHour) - Trunc(a, TimeSpan.TicksPerHour)) / TimeSpan.TicksPerHour,
+        "minute" or "mi" or "n" => (long)(Trunc(b, TimeSpan.TicksPerMinute) - Trunc(a, TimeSpan.TicksPerMinute)) / TimeSpan.TicksPerMinute,
+        "second" or "ss" or "s" => (long)(Trunc(b, TimeSpan.TicksPerSecond) - Trunc(a, TimeSpan.TicksPerSecond)) / TimeSpan.TicksPerSecond,
+        _ => (long)(b - a).TotalMilliseconds,
+    };
+    static long Trunc(DateTime d, long unit) => d.Ticks / unit * unit;
+
+    static long DatePart(string part, DateTime d) => part switch
+    {
+        "year" or "yy" or "yyyy" => d.Year,
+        "quarter" or "qq" or "q" => (d.Month - 1) / 3 + 1,
+        "month" or "mm" or "m" => d.Month,
+        "day" or "dd" or "d" => d.Day,
+        "dayofyear" or "dy" or "y" => d.DayOfYear,
+        "weekday" or "dw" => (int)d.DayOfWeek + 1,
+        "week" or "wk" or "ww" => CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday),
+        "hour" or "hh" => d.Hour,
+        "minute" or "mi" or "n" => d.Minute,
+        "second" or "ss" or "s" => d.Second,
+        _ => d.Millisecond,
+    };
+
+    static string Str(object v) => v == null || v is DBNull ? null : Text(v);
+    static object N(object v) => v is DBNull ? null : v;
+
+    /// <summary>T-SQL '+': concatenation when both sides are text, else arithmetic.</summary>
+    public static object Add(object a, object b)
+    {
+        a = N(a); b = N(b);
+        if (a == null || b == null) return null;
+        if (a is string sa && b is string sb) return sa + sb;
+        if (a is byte[] ba && b is byte[] bb) return ba.Concat(bb).ToArray();
+        if (a is string s1 && !double.TryParse(s1, NumberStyles.Float, Inv, out _)) return s1 + Text(b);
+        if (b is string s2 && !double.TryParse(s2, NumberStyles.Float, Inv, out _)) return Text(a) + s2;
+        if (a is long la && b is long lb) return la + lb;
+        if (a is long || a is double || a is string) return Convert.ToDouble(a, Inv) + Convert.ToDouble(b, Inv);
+        return null;
+    }
+
+    public static void Register(SqliteConnection c)
+    {
+        c.CreateFunction("_add", (object a, object b) => Add(a, b), true);
+        c.CreateFunction("_cast", (object v, string t, long style) => Cast(N(v), t, style), true);
+        c.CreateFunction("_dt", (object v, long dateOnly) => Date(N(v), dateOnly != 0), true);
+        c.CreateFunction("_getdate", () => DateTime.Now.ToString(DateFormat, Inv), false);
+        c.CreateFunction("_newid", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
+        c.CreateFunction("_dateadd", (string p, object n, object d) => N(d) == null || N(n) == null ? null : AddPart(p.ToLowerInvariant(), Convert.ToInt64(Num(n)), ParseDate(d)).ToString(DateFormat, Inv), true);
+        c.CreateFunction("_datediff", (string p, object a, object b) => N(a) == null || N(b) == null ? null : (object)DiffPart(p.ToLowerInvariant(), ParseDate(a), ParseDate(b)), true);
+        c.CreateFunction("_datepart", (string p, object d) => N(d) == null ? null : (object)DatePart(p.ToLowerInvariant(), ParseDate(d)), true);
+        c.CreateFunction("_left", (object s, long n) => Str(s) is string x ? x.Substring(0, (int)Math.Clamp(n, 0, x.Length)) : null, true);
+        c.CreateFunction("_right", (object s, long n) => Str(s) is string x ? x.Substring(x.Length - (int)Math.Clamp(n, 0, x.Length)) : null, true);
+        c.CreateFunction("_len", (object s) => Str(s) is string x ? (object)(long)x.TrimEnd(' ').Length : null, true);
+        c.CreateFunction("_charindex", (object f, object s, long start) =>
+            Str(f) is string x && Str(s) is string y ? (object)(long)(y.IndexOf(x, (int)Math.Clamp(start - 1, 0, y.Length), StringComparison.OrdinalIgnoreCase) + 1) : null, true);
+        c.CreateFunction("_stuff", (object s, long start, long len, object ins) =>
+        {
+            if (Str(s) is not string x || start < 1 || start > x.Length) return null;
+            int st = (int)start - 1;
+            return x.Substring(0, st) + (Str(ins) ?? "") + x.Substring(Math.Min(x.Length, st + (int)Math.Max(0, len)));
+        }, true);
+        c.CreateFunction("_replicate", (object s, long n) => Str(s) is string x ? string.Concat(Enumerable.Repeat(x, (int)Math.Max(0, n))) : null, true);
+        c.CreateFunction("_space", (long n) => new string(' ', (int)Math.Max(0, n)), true);
+        c.CreateFunction("_isnumeric", (object v) => N(v) switch { null => 0L, long or double => 1L, var x => double.TryParse(Text(x), NumberStyles.Float, Inv, out _) ? 1L : 0L }, true);
+        c.CreateFunction("_isdate", (object v) => N(v) is string s && DateTime.TryParse(s, Inv, DateTimeStyles.None, out _) ? 1L : 0L, true);
+        c.CreateFunction("_ceiling", (object v) => N(v) == null ? null : (object)Math.Ceiling(Convert.ToDouble(v, Inv)), true);
+        c.CreateFunction("_floor", (object v) => N(v) == null ? null : (object)Math.Floor(Convert.ToDouble(v, Inv)), true);
+        c.CreateFunction<object, long, long, object>("_round", (v, n, trunc) =>
+        {
+            if (N(v) == null) return null;
+            if (v is long l) { var p = (long)Math.Pow(10, Math.Max(0, -n)); return trunc != 0 ? l / p * p : (object)((long)Math.Round((double)l / p, MidpointRounding.AwayFromZero) * p); }
+            var m = Convert.ToDecimal(v, Inv);
+            if (n < 0) { var p = (decimal)Math.Pow(10, -n); return (double)((trunc != 0 ? decimal.Truncate(m / p) : decimal.Round(m / p, MidpointRounding.AwayFromZero)) * p); }
+            if (trunc != 0) { var p = (decimal)Math.Pow(10, n); return (double)(decimal.Truncate(m * p) / p); }
+            return (double)decimal.Round(m, (int)n, MidpointRounding.AwayFromZero);
+        }, true);
+        c.CreateFunction("_concat", (object[] a) => string.Concat(a.Select(Str)), true);
+        c.CreateFunction("_objid", (string name) => (long)(Hash(name) & 0x3FFFFFFF) + 1000, true);
+    }
+
+    public static long Hash(string s)
+    {
+        uint h = 2166136261;
+        foreach (var ch in s.ToLowerInvariant()) { h ^= ch; h *= 16777619; }
+        return h;
+    }
+}
