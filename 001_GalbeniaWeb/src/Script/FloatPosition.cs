@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script
+{
+    public enum FloatPosition
+    {
+        None, Left, Right
+    }
+}

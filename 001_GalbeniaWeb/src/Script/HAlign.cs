@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script
+{
+    public enum HAlign
+    {
+        Default, Left, Center, Right
+    }
+}

@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script
+{
+    public partial interface IHelpManager
+    {
+        HelpInfo GetHelpInfo(string internalId);
+    }
+}

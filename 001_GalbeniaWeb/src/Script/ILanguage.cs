@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script
+{
+    public partial interface ILanguage
+    {
+        string GetScriptUrl(System.Web.SessionState.HttpSessionState session);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script
+{
+    public partial interface IMethodResultIntercept
+    {
+        void MethodResultIntercept(object target, System.Reflection.MethodInfo method, object[] parameters, object result);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Galbenia.Web.Script
+{
+    public partial interface ITag
+    {
+        ScriptContext Context { get; set; }
+
+        Tag Root { get; set; }
+    }
+}

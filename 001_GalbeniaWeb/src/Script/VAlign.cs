@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script
+{
+    public enum VAlign
+    {
+        Default, Top, Middle, Bottom
+    }
+}

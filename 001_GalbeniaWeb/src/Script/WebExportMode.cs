@@ -1,0 +1,9 @@
+namespace Galbenia.Web.Script
+{
+    public enum WebExportMode
+    {
+        Aspose,
+        NPOI,
+        NPOI2007
+    }
+}
