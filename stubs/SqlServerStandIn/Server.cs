@@ -8,12 +8,13 @@ class DbInfo
 {
     public string Name, File;
     public bool Offline;
-    public DateTime Created = DateTime.Now;
+    public DateTime Created;
 }
 
 class Server
 {
     public readonly string Temp;
+    int created;
     readonly Dictionary<string, DbInfo> dbs = new(StringComparer.OrdinalIgnoreCase);
 
     public Server(List<string> data)
@@ -61,7 +62,7 @@ class Server
         lock (dbs)
         {
             if (dbs.ContainsKey(name)) throw new SqlError(1801, "Database '" + name + "' already exists. Choose a different database name.");
-            var info = new DbInfo { Name = name, File = Path.Combine(Temp, dbs.Count + ".db") };
+            var info = new DbInfo { Name = name, File = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".db"), Created = new DateTime(2020, 1, 1).AddMinutes(++created) };
             using (var c = Open(info.File))
             using (var cmd = c.CreateCommand())
             {

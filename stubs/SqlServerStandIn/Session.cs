@@ -280,6 +280,13 @@ partial class Session : IDisposable
         if (!attached.Contains(info.Name))
         {
             if (tranCount > 0) throw new SqlError(50000, "The SQL Server stand-in cannot reach database '" + info.Name + "' for the first time inside a transaction.");
+            if (attached.Count >= 9)
+            {
+                var old = attached.First(a => !a.Equals(info.Name, StringComparison.OrdinalIgnoreCase));
+                Raw("DETACH DATABASE " + Q(old));
+                attached.Remove(old);
+                colCache.Clear();
+            }
             Raw("ATTACH DATABASE " + Lit(info.File) + " AS " + Q(info.Name));
             attached.Add(info.Name);
         }
