@@ -77,7 +77,7 @@ namespace Galbenia.Web.Ajax
 
 		internal bool RequiresSession
 		{
-			get { return (_webMethodAttribute.EnableSession); }
+			get { return (_webMethodAttribute.EnableSession || _owner.EnableSession); }
 		}
 
 		internal bool ReadOnlySession

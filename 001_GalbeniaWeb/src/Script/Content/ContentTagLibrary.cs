@@ -1,3 +1,5 @@
+using Galbenia.Web.Script.UI;
+
 namespace Galbenia.Web.Script.Content
 {
 	/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Galbenia.Web.Script.UI.Tabs;
 using Galbenia.Common;
 using Galbenia.Web.Common;
 using Galbenia.Web.Script;
@@ -39,14 +38,14 @@ namespace Galbenia.Web.Script.UI
             AddScriptEvent("beforeDataBind", _beforeDataBind); 
         }
 
-        protected override void BeginRender(Galbenia.Web.Script.UI.HtmlTextWriter writer)
+        protected override void BeginRender(HtmlTextWriter writer)
         {
             base.BeginRender(writer);
             // The div opened here is closed in EndRender.
             writer.WriteBeginDiv();
         }
 
-        protected override void EndRender(Galbenia.Web.Script.UI.HtmlTextWriter writer)
+        protected override void EndRender(HtmlTextWriter writer)
         {
             base.EndRender(writer);
             writer.WriteEndTag();

@@ -17,7 +17,7 @@ using Galbenia.Web.Script;
 using Galbenia.Web.Common;
 using Galbenia.Web.Ajax;
 using Galbenia.Common;
-using Galbenia.Web.Script.DbHelper;
+using static Galbenia.Web.Script.DbHelper;
 
 
 namespace Galbenia.Web.UI.Report

@@ -4,7 +4,7 @@ using System;
 namespace Galbenia.Web.Validation.Validators
 {
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter, AllowMultiple = true, Inherited = false)]
-    public sealed class LengthAttribute : Galbenia.Validation.Configuration.ValueValidatorAttribute
+    public sealed class LengthAttribute : ValueValidatorAttribute
     {
         int lowerBound;
         RangeBoundaryType lowerBoundType;
@@ -36,7 +36,7 @@ namespace Galbenia.Web.Validation.Validators
             this.upperBoundType = upperBoundType;
         }
 
-        protected override Galbenia.Validation.Validator DoCreateValidator(System.Type targetType)
+        protected override Validator DoCreateValidator(System.Type targetType)
         {
             return new LengthValidator(lowerBound, lowerBoundType, upperBound, upperBoundType, Negated);
         }

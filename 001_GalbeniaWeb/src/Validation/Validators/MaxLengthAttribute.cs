@@ -1,6 +1,5 @@
 using System;
 using Galbenia.Validation.Configuration;
-using Galbenia.Utility;
 
 namespace Galbenia.Web.Validation.Validators
 {

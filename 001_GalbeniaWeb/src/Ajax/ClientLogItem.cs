@@ -1,0 +1,14 @@
+using Galbenia.Web.Common;
+
+namespace Galbenia.Web.Ajax
+{
+    /// <summary>
+    /// 客户端上报的一次请求的速度记录
+    /// </summary>
+    public class ClientLogItem : LogItem
+    {
+        public long RequestGuid;
+        public string Url;
+        public long ClientElapsed;
+    }
+}

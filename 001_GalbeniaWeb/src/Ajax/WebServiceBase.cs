@@ -1,0 +1,15 @@
+using System.Web;
+
+namespace Galbenia.Web.Ajax
+{
+    /// <summary>
+    /// Web 服务的基类
+    /// </summary>
+    public class WebServiceBase
+    {
+        public HttpContext Context
+        {
+            get { return HttpContext.Current; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Galbenia.Web.Script.Actions
+{
+    public enum ReportMode
+    {
+        Default,
+        Design,
+        Preview,
+        Print
+    }
+}

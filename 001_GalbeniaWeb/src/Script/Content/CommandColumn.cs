@@ -1,0 +1,6 @@
+namespace Galbenia.Web.Script.Content
+{
+    public class CommandColumn : TextColumn
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Galbenia.Web.Script.Content
+{
+    /// <summary>
+    /// The DataField's value as text.
+    /// </summary>
+    public class DataFloatHint : Text
+    {
+    }
+}

@@ -1,0 +1,122 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using Galbenia.Web.Html;
+
+namespace Galbenia.Web.Script.Content
+{
+    /// <summary>
+    /// A table over DataSource (a DataTable or any list of rows): its column tags register
+    /// while the body runs, then a header row and one row per item are written.
+    /// </summary>
+    [ChildType(typeof(CustomColumn), TypeName = "Column")]
+    public class GridView : ContentTag
+    {
+        private readonly List<CustomColumn> columns = new List<CustomColumn>();
+        private object curRow;
+        private int curRowIndex = -1;
+
+        public object DataSource { get; set; }
+
+        public string HeaderCssClass { get; set; }
+
+        public string TextCssClass { get; set; }
+
+        public int CurRowIndex
+        {
+            get { return curRowIndex; }
+        }
+
+        public void AddColumn(CustomColumn column)
+        {
+            column.SetGridView(this);
+            columns.Add(column);
+        }
+
+        public int VisibleIndexOf(CustomColumn column)
+        {
+            return columns.IndexOf(column);
+        }
+
+        protected override void DoRender(HtmlTextWriter writer)
+        {
+            columns.Clear();
+            InvokeBody(writer);
+
+            writer.WriteBeginTable();
+            writer.WriteTableAttribute();
+            writer.WriteClassAttribute(HtmlUtils.JoinCssClass("GridView", CssClass));
+            writer.WriteStyleAttribute(Style.Value);
+            writer.WriteBeginTr();
+            foreach (CustomColumn column in columns)
+            {
+                column.RenderHeader(writer, HeaderCssClass);
+            }
+            writer.WriteEndTag();
+
+            curRowIndex = 0;
+            foreach (object row in GetRows())
+            {
+                curRow = row;
+                writer.WriteBeginTr();
+                foreach (CustomColumn column in columns)
+                {
+                    column.RenderText(writer, row, curRowIndex == 0, TextCssClass);
+                }
+                writer.WriteEndTag();
+                curRowIndex++;
+            }
+            curRow = null;
+            curRowIndex = -1;
+            writer.WriteEndTag();
+        }
+
+        private IEnumerable GetRows()
+        {
+            object source = DataSource;
+            if (source is IExpression)
+            {
+                source = ((IExpression)source).Evaluate(context);
+            }
+            if (source is DataTable)
+            {
+                return ((DataTable)source).Rows;
+            }
+            if (source is DataView)
+            {
+                return ((DataView)source).Cast<DataRowView>().Select(v => v.Row);
+            }
+            return source as IEnumerable ?? new object[0];
+        }
+
+        /// <summary>A field of the current row: a DataRow column, a dictionary key or a property.</summary>
+        internal object GetCurRowValue(string field)
+        {
+            object row = curRow;
+            if (row == null)
+            {
+                return null;
+            }
+            DataRow dataRow = row as DataRow;
+            if (dataRow != null)
+            {
+                return dataRow.Table.Columns.Contains(field) && !dataRow.IsNull(field) ? dataRow[field] : null;
+            }
+            IDictionary<string, object> dict = row as IDictionary<string, object>;
+            if (dict != null)
+            {
+                object value;
+                return dict.TryGetValue(field, out value) ? value : null;
+            }
+            IDictionary legacy = row as IDictionary;
+            if (legacy != null)
+            {
+                return legacy.Contains(field) ? legacy[field] : null;
+            }
+            PropertyInfo property = row.GetType().GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            return property != null ? property.GetValue(row, null) : null;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Galbenia.Web.Script.Content
+{
+    /// <summary>
+    /// A &lt;div&gt; around its body.
+    /// </summary>
+    public class HintMenu : Group
+    {
+    }
+}

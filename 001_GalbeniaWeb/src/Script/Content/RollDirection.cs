@@ -1,0 +1,10 @@
+namespace Galbenia.Web.Script.Content
+{
+    public enum RollDirection
+    {
+        Up,
+        Down,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,13 @@
+namespace Galbenia.Web.Script.Content
+{
+    /// <summary>
+    /// Runs its body in place.
+    /// </summary>
+    public class SetActiveMenuLink : Tag
+    {
+        public override void DoTag(HtmlTextWriter writer)
+        {
+            InvokeBody(writer);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Galbenia.Web.Script.UI
+{
+    public class DateEdit : TextEdit
+    {
+    }
+}

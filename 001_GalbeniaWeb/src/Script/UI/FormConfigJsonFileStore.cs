@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script.UI
+{
+    public class FormConfigJsonFileStore : UIConfigJsonFileStore
+    {
+        public FormConfigJsonFileStore() : base("form") { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script.UI
+{
+    public class MenuConfigJsonFileStore : UIConfigJsonFileStore
+    {
+        public MenuConfigJsonFileStore() : base("menu") { }
+    }
+}

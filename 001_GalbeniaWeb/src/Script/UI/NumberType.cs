@@ -1,0 +1,9 @@
+namespace Galbenia.Web.Script.UI
+{
+    public enum NumberType
+    {
+        Float,
+        Int,
+        PositiveInt
+    }
+}

@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script.UI
+{
+    public class PanelConfigJsonFileStore : UIConfigJsonFileStore
+    {
+        public PanelConfigJsonFileStore() : base("panel") { }
+    }
+}

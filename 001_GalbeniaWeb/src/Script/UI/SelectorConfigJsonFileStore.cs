@@ -1,0 +1,7 @@
+namespace Galbenia.Web.Script.UI
+{
+    public class SelectorConfigJsonFileStore : UIConfigJsonFileStore
+    {
+        public SelectorConfigJsonFileStore() : base("selector") { }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Galbenia.Web.Script.UI
+{
+    /// <summary>
+    /// Runs its body in place.
+    /// </summary>
+    public class TreeNode : Tag
+    {
+        public override void DoTag(HtmlTextWriter writer)
+        {
+            InvokeBody(writer);
+        }
+    }
+}
