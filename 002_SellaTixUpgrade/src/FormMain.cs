@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using CallaRa.SelfUpgrade;
+using ConfigGuide.Util;
 using Newtonsoft.Json;
 using SellaTix.Upgrade.Commands;
 using SellaTix.Upgrade.Models;
@@ -66,12 +67,12 @@ namespace SellaTix.Upgrade
             {
                 string baseDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
                 UpdateParameter parameter = new UpdateParameter { IniFile = Path.Combine(baseDir, "main.ini") };
-                List<DaltetecApp> apps = (JsonConvert.DeserializeObject<List<DaltetecApp>>(IniRead(parameter.IniFile, "DALTETEC_APPS")) ?? new List<DaltetecApp>())
+                List<DaltetecApp> apps = (JsonConvert.DeserializeObject<List<DaltetecApp>>(IniHelper.INIGetStringValue(parameter.IniFile, INISection, "DALTETEC_APPS", string.Empty)) ?? new List<DaltetecApp>())
                     .Distinct(new DaltetecAppComparer()).ToList();
-                parameter.LocalVersion = IniRead(parameter.IniFile, "VERSION");
+                parameter.LocalVersion = IniHelper.INIGetStringValue(parameter.IniFile, INISection, "VERSION", string.Empty);
 
                 ShowStatus("正在检查更新");
-                MUpdateVersionParam remote = JsonConvert.DeserializeObject<MUpdateVersionParam>(HttpHelper.DownString(IniRead(parameter.IniFile, "UPDATE_URL")));
+                MUpdateVersionParam remote = JsonConvert.DeserializeObject<MUpdateVersionParam>(HttpHelper.DownString(IniHelper.INIGetStringValue(parameter.IniFile, INISection, "UPDATE_URL", string.Empty)));
                 parameter.RemoteVersion = remote?.Version;
                 parameter.ZipUri = remote?.ZipUrl;
                 if (!IsNewer(parameter.RemoteVersion, parameter.LocalVersion))
@@ -94,7 +95,7 @@ namespace SellaTix.Upgrade
                 {
                     UpdateApp(app, packageDir, script, parameter.RemoteVersion);
                 }
-                IniWrite(parameter.IniFile, "VERSION", parameter.RemoteVersion);
+                IniHelper.INIWriteValue(parameter.IniFile, INISection, "VERSION", parameter.RemoteVersion);
                 ShowStatus($"已升级到【{parameter.RemoteVersion}】");
 
                 if (IsNewer(remote.SelfVersion, Assembly.GetExecutingAssembly().GetName().Version.ToString()))
@@ -168,41 +169,6 @@ namespace SellaTix.Upgrade
         private static bool IsNewer(string version, string than)
         {
             return Version.TryParse(version, out Version v) && (!Version.TryParse(than, out Version t) || v > t);
-        }
-
-        private static bool IsKey(string line, string key)
-        {
-            int i = line.IndexOf('=');
-            return i > 0 && line.Substring(0, i).Trim().Equals(key, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static string IniRead(string file, string key)
-        {
-            string section = null;
-            foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
-            {
-                string text = line.Trim();
-                if (text.StartsWith("[")) section = text.Trim('[', ']');
-                else if (INISection.Equals(section, StringComparison.OrdinalIgnoreCase) && IsKey(text, key)) return text.Substring(text.IndexOf('=') + 1).Trim();
-            }
-            return string.Empty;
-        }
-
-        private static void IniWrite(string file, string key, string value)
-        {
-            List<string> lines = File.Exists(file) ? File.ReadAllLines(file).ToList() : new List<string>();
-            int start = lines.FindIndex(l => l.Trim().Equals("[" + INISection + "]", StringComparison.OrdinalIgnoreCase));
-            if (start < 0)
-            {
-                lines.Add("[" + INISection + "]");
-                start = lines.Count - 1;
-            }
-            int end = start + 1;
-            while (end < lines.Count && !lines[end].Trim().StartsWith("[")) end++;
-            int at = lines.FindIndex(start + 1, end - start - 1, l => IsKey(l, key));
-            if (at >= 0) lines[at] = key + "=" + value;
-            else lines.Insert(end, key + "=" + value);
-            File.WriteAllLines(file, lines);
         }
     }
 }
