@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
+
+namespace Galbenia.Web.Script
+{
+    /// <summary>
+    /// Runs SQL on one connection (MySQL, or SQL Server), with the parameters added before the
+    /// call (@name in the SQL), and turns tables into what the client gets.
+    /// </summary>
+    public partial class DbHelper : IDisposable
+    {
+        /// <summary>Rows as the grid's client takes them: the field names once, then each row's values.</summary>
+        public sealed class _ScriptDbItemList
+        {
+            public string[] fields;
+            public List<object[]> rows = new List<object[]>();
+        }
+
+        private readonly DbConnection connection;
+        private readonly DbType dbType;
+        private readonly List<KeyValuePair<string, object>> parameters = new List<KeyValuePair<string, object>>();
+
+        public DbHelper(string connectionString) : this(connectionString, DbType.MySql)
+        {
+        }
+
+        public DbHelper(string connectionString, DbType dbType)
+        {
+            this.dbType = dbType;
+            connection = dbType == DbType.SqlServer ? (DbConnection)new SqlConnection(connectionString) : new MySqlConnection(connectionString);
+        }
+
+        public DbType DbType { get { return dbType; } }
+
+        public DbConnection Connection { get { return connection; } }
+
+        /// <summary>A parameter of the next command; null is sent as DBNull.</summary>
+        public void AddParameter(string name, object value)
+        {
+            parameters.Add(new KeyValuePair<string, object>(name, value ?? DBNull.Value));
+        }
+
+        public DataTable ExecuteSQL(string sql)
+        {
+            return ExecuteSQL(sql, (IDictionary<string, object>)null);
+        }
+
+        public DataTable ExecuteSQL(string sql, IHashObject paramValues)
+        {
+            return ExecuteSQL(sql, (IDictionary<string, object>)paramValues);
+        }
+
+        public DataTable ExecuteSQL(string sql, IDictionary<string, object> paramValues)
+        {
+            using (DbCommand command = CreateCommand(sql, paramValues))
+            using (DbDataReader reader = command.ExecuteReader())
+            {
+                DataTable table = new DataTable();
+                table.Load(reader);
+                return table;
+            }
+        }
+
+        public int ExecuteNonQuerySQL(string sql)
+        {
+            using (DbCommand command = CreateCommand(sql, null))
+            {
+                return command.ExecuteNonQuery();
+            }
+        }
+
+        private DbCommand CreateCommand(string sql, IDictionary<string, object> paramValues)
+        {
+            if (connection.State != ConnectionState.Open)
+            {
+                connection.Open();
+            }
+            DbCommand command = connection.CreateCommand();
+            command.CommandText = sql;
+            if (paramValues != null)
+            {
+                foreach (KeyValuePair<string, object> pair in paramValues)
+                {
+                    AddParameter(pair.Key, pair.Value);
+                }
+            }
+            foreach (KeyValuePair<string, object> pair in parameters)
+            {
+                DbParameter parameter = command.CreateParameter();
+                parameter.ParameterName = pair.Key.StartsWith("@") ? pair.Key : "@" + pair.Key;
+                parameter.Value = pair.Value;
+                command.Parameters.Add(parameter);
+            }
+            parameters.Clear();
+            return command;
+        }
+
+        public void Dispose()
+        {
+            connection.Dispose();
+        }
+
+        /// <summary>Rows first.. of the table's view (its sort and filter); a negative count takes the rest.</summary>
+        public static _ScriptDbItemList DataTableToItemList(DataTable table, int first, int count)
+        {
+            _ScriptDbItemList list = new _ScriptDbItemList();
+            list.fields = new string[table.Columns.Count];
+            for (int i = 0; i < table.Columns.Count; i++)
+            {
+                list.fields[i] = table.Columns[i].ColumnName;
+            }
+            DataView view = table.DefaultView;
+            int end = count < 0 ? view.Count : Math.Min(view.Count, first + count);
+            for (int i = Math.Max(first, 0); i < end; i++)
+            {
+                object[] values = view[i].Row.ItemArray;
+                for (int j = 0; j < values.Length; j++)
+                {
+                    if (values[j] is DBNull) values[j] = null;
+                }
+                list.rows.Add(values);
+            }
+            return list;
+        }
+
+        /// <summary>Rows first.. of the table's view as name/value records.</summary>
+        public static IList<IHashObject> DataTableToObjectList(DataTable table, int first, int count)
+        {
+            List<IHashObject> list = new List<IHashObject>();
+            DataView view = table.DefaultView;
+            int end = count < 0 ? view.Count : Math.Min(view.Count, first + count);
+            for (int i = Math.Max(first, 0); i < end; i++)
+            {
+                list.Add(DataRowToObject(view[i].Row));
+            }
+            return list;
+        }
+
+        public static IHashObject DataRowToObject(DataRow row)
+        {
+            HashObject item = new HashObject();
+            foreach (DataColumn column in row.Table.Columns)
+            {
+                object value = row[column];
+                item[column.ColumnName] = value is DBNull ? null : value;
+            }
+            return item;
+        }
+
+        /// <summary>The first row as a record, or null for an empty table.</summary>
+        public static IHashObject DataTableFirstRowToObject(DataTable table)
+        {
+            return table.Rows.Count > 0 ? DataRowToObject(table.Rows[0]) : null;
+        }
+
+        /// <summary>Index in the table's view of the first row whose key field equals the value, or -1.</summary>
+        public static int IndexOfRow(DataTable table, string keyField, IComparable keyValue)
+        {
+            DataView view = table.DefaultView;
+            for (int i = 0; i < view.Count; i++)
+            {
+                object value = view[i][keyField];
+                if (!(value is DBNull) && keyValue.CompareTo(Convert.ChangeType(value, keyValue.GetType())) == 0)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+    }
+}

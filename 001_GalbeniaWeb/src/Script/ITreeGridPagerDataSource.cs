@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Galbenia.Web.Script
+{
+    public partial interface ITreeGridPagerDataSource
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Galbenia.Web.Script
+{
+    public enum PagerDataSourceState
+    {
+        Normal,
+        Subtotal
+    }
+}
