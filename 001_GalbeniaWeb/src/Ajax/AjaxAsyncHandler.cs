@@ -52,6 +52,11 @@ namespace Galbenia.Web.Ajax
                 return;
             }
             response.ContentType = "application/json";
+            if (method.NeedLogin && (context.Session == null || context.Session[Settings.ProfileKeySessionVarName] == null))
+            {
+                WriteError(response, 401, "请先登录", data);
+                return;
+            }
             try
             {
                 IDictionary<string, object> rawParams = ReadParams(context.Request, data.Serializer);

@@ -4,7 +4,7 @@ namespace Galbenia.Web.Ajax
 {
     /// <summary>
     /// The handler for "*.ajax" (registered in web.config): with session state when the service
-    /// or the called method asks for it.
+    /// or the called method asks for it, or the method needs a logged-in user.
     /// </summary>
     public class AjaxHandlerFactory : IHttpHandlerFactory
     {
@@ -14,7 +14,7 @@ namespace Galbenia.Web.Ajax
             {
                 WebServiceData data = WebServiceData.GetWebServiceData(AjaxAsyncHandler.ResolveType(context.Request.FilePath));
                 WebServiceMethodData method = data.GetMethodData(context.Request.PathInfo.Trim('/'));
-                if (method != null && method.RequiresSession)
+                if (method != null && (method.RequiresSession || method.NeedLogin))
                 {
                     return new AjaxAsyncHandlerWithSession();
                 }
