@@ -19,8 +19,8 @@ namespace EvdaTra.Controller
         /// </summary>
         private Dictionary<string, DlayFunction> m_dicFunction = null;
         /// <summary>
-        /// Function names in this list run only when the caller's secret equals the literal checked
-        /// in CallAPI. Any other secret gets the default error reply.
+        /// Function names in this list run only when the caller's secret equals the one the host
+        /// names in its appSettings under TestSecretKey. Any other secret gets the default error reply.
         /// </summary>
         private List<string> lstTest = new List<string>()
         {
@@ -37,6 +37,8 @@ namespace EvdaTra.Controller
             "Order.TallySamePriceDst",
             "Order.TallyOtherStorageOrder"
         };
+        /// <summary> appSettings key naming the one secret allowed to call the functions in lstTest </summary>
+        public const string TestSecretKey = "EvdaTra.OrderTestSecret";
         /// <summary> 构造 </summary>
         public OrderController()
         {
@@ -90,7 +92,8 @@ namespace EvdaTra.Controller
                 // The gate is checked only after the name resolves. Unknown names and gated names
                 // with the wrong secret both return the same error reply, so the caller cannot
                 // tell them apart.
-                if (lstTest.Contains(in_strFun) && in_strSecret != "YOUR_TEST_SECRET") return entityReply;
+                string strTestSecret = System.Configuration.ConfigurationManager.AppSettings[TestSecretKey];
+                if (lstTest.Contains(in_strFun) && (string.IsNullOrEmpty(strTestSecret) || in_strSecret != strTestSecret)) return entityReply;
                 // The endpoint, secret and raw request pass through unchanged. Each handler
                 // chooses which of them its logic method uses.
                 entityReply = dCallFun.Invoke(in_strEndPoint, in_strSecret, in_strRequest);
