@@ -4,8 +4,9 @@ using System.Text;
 namespace Galbenia.Web.Ajax
 {
     /// <summary>
-    /// The client proxy of a web service: a global named after the type whose functions (and
-    /// whose _staticInstance's) call the methods, <c>Name.Method(arg1, ..., onSuccess, onFailure)</c>.
+    /// The client proxy of a web service: an object at the type's full name (the page's
+    /// ControllerName) whose functions, and its _staticInstance's, call the methods:
+    /// <c>Namespace.Type.Method(arg1, ..., onSuccess, onFailure)</c>.
     /// A [NeedSyncProxy] method is called synchronously and returns its result.
     /// </summary>
     internal static class ProxyGenerator
@@ -23,7 +24,7 @@ namespace Galbenia.Web.Ajax
         {
             JavaScriptSerializer serializer = data.Serializer;
             var script = new StringBuilder(Invoke);
-            string name = data.Type.Name;
+            string name = data.Type.FullName;
             script.Append("(function(){var u=").Append(serializer.Serialize(servicePath + "/")).Append(";var p={};\n");
             foreach (WebServiceMethodData method in data.Methods)
             {
@@ -42,8 +43,9 @@ namespace Galbenia.Web.Ajax
                 }
                 script.Append("},").Append(sync ? "true" : "false").Append(",onSuccess,onFailure);};\n");
             }
-            script.Append("var c=function(){};for(var k in p){c[k]=p[k];}c._staticInstance=p;c._path=u;window[")
-                .Append(serializer.Serialize(name)).Append("]=c;})();\n");
+            script.Append("var c=function(){};for(var k in p){c[k]=p[k];}c._staticInstance=p;c._path=u;")
+                .Append("var n=").Append(serializer.Serialize(name)).Append(".split('.'),o=window;")
+                .Append("for(var i=0;i<n.length-1;i++){o=o[n[i]]=o[n[i]]||{};}o[n[n.length-1]]=c;})();\n");
             return script.ToString();
         }
     }
