@@ -26,18 +26,18 @@ namespace Galbenia.Web.Handlers
             Platform.Init();
             HttpResponse response = context.Response;
             PageInfo pageInfo = new PageInfo(context.Request.AppRelativeCurrentExecutionFilePath);
-            TagScript script = TagScript.Load(pageInfo);
-            if (script == null)
-            {
-                response.StatusCode = 404;
-                response.Write("Not found: " + HttpUtility.HtmlEncode(pageInfo.ScriptPath));
-                return;
-            }
             response.ContentEncoding = Encoding.GetEncoding(GalbeniaWebSection.ApplicationSettings.DefaultEncodingName);
             response.ContentType = "text/html";
             string html;
             try
             {
+                TagScript script = TagScript.Load(pageInfo);
+                if (script == null)
+                {
+                    response.StatusCode = 404;
+                    response.Write("Not found: " + HttpUtility.HtmlEncode(pageInfo.ScriptPath));
+                    return;
+                }
                 html = Render(context, pageInfo, script);
             }
             catch (Exception e)

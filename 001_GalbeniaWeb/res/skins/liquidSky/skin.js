@@ -1,0 +1,3 @@
+var Sys = window.Sys || {};
+// The liquidSky skin's settings for the client.
+Sys.Skin = { name: 'liquidSky' };
