@@ -27,7 +27,7 @@ namespace GatewayHost
                 Console.Error.WriteLine("no [Controller(Product = \"" + args[1] + "\")] in " + args[0]);
                 return 3;
             }
-            string request = args[5].StartsWith("@") ? File.ReadAllText(args[5].Substring(1)) : args[5];
+            string request = args[5].StartsWith("@") ? File.ReadAllText(args[5].Substring(1)).Trim() : args[5];
             IController controller = (IController)Activator.CreateInstance(entry);
             Console.WriteLine(JsonConvert.SerializeObject(controller.CallAPI(args[2], args[3], args[4], request)));
             return 0;

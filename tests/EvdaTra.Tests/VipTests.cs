@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -47,17 +46,6 @@ namespace EvdaTra.Tests
             return listener;
         }
 
-        object Scalar(string sql, string cardNo)
-        {
-            using (var connection = new SqlConnection(db.Secret))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.Parameters.AddWithValue("@CardNo", cardNo);
-                return command.ExecuteScalar();
-            }
-        }
-
         [Fact]
         public void MemberCardsAreListedQueriedCreatedAndModified()
         {
@@ -80,14 +68,14 @@ namespace EvdaTra.Tests
             JToken card = db.Data("VIP.QueryVIPCard", new { CardNo = "V1001" })["Data"].Single();
             Assert.Equal(new[] { "刘晓明", "8642", "V0001", "00002", "1", "300" },
                 new[] { (string)card["Cardholder"], (string)card["Password"], (string)card["TCardNo"], (string)card["BranchID"], (string)card["ShopID"], (string)card["CoinPurse"] });
-            Assert.Equal("LXM", Scalar("select HolderPY from vipcards where cardno=@CardNo", "V1001"));
-            Assert.Equal(Photo, (byte[])Scalar("select Graph from VipCardsGraph where CardNo=@CardNo", "V1001"));
+            Assert.Equal("LXM", db.Scalar("select HolderPY from vipcards where cardno=@p0", "V1001"));
+            Assert.Equal(Photo, (byte[])db.Scalar("select Graph from VipCardsGraph where CardNo=@p0", "V1001"));
             Assert.Equal("V1001", (string)db.Data("VIP.MemberList", new { Page = 1, Size = 10, Version = 21 })["Data"].Single()["CardNo"]);
 
             Assert.Empty(db.Data("VIP.ModifyVIPCard", new { Vips = new[] { new { CardNo = "V1001", Cardholder = "陈晓明", Phone = "13700000009" } } })["Data"]);
             card = db.Data("VIP.QueryVIPCard", new { Cardholder = "晓明" })["Data"].Single();
             Assert.Equal(new[] { "陈晓明", "13700000009", "8642" }, new[] { (string)card["Cardholder"], (string)card["Phone"], (string)card["Password"] });
-            Assert.Equal("CXM", Scalar("select HolderPY from vipcards where cardno=@CardNo", "V1001"));
+            Assert.Equal("CXM", db.Scalar("select HolderPY from vipcards where cardno=@p0", "V1001"));
         }
 
         [Theory]
@@ -102,7 +90,7 @@ namespace EvdaTra.Tests
         {
             JToken failed = db.Data(fun, "{\"Vips\":[" + vip + "]}")["Data"].Single();
             Assert.Equal(error, (string)failed["Error"]);
-            Assert.Null(Scalar("select cardno from vipcards where cardno=@CardNo", "V2001"));
+            Assert.Null(db.Scalar("select cardno from vipcards where cardno=@p0", "V2001"));
         }
 
         [Fact]

@@ -860,6 +860,7 @@ namespace EvdaTra.Logic
                                 itemSize["sizeid"] = stDetailColorSize.sizeid;
                                 itemSize["qty"] = stDetailColorSize.qty;
                                 itemSize["total"] = stDetailColorSize.total;
+                                total += stDetailColorSize.total;
                                 itemSize["convert"] = 0;
                                 itemSize["bargaintotal"] = itemSize["total"];
                                 itemSize["taxtotal"] = 0;
@@ -1164,6 +1165,7 @@ namespace EvdaTra.Logic
                         continue;
                     }
                     m_dbHelper.Commit();
+                    erp_response.Add(new GoodsOrderResponseEntity() { ID = stOrder.ID.ToString(), Vchcode = hashData["vchcode"].ToString() });
                 }
                 catch (Exception ex)
                 {
