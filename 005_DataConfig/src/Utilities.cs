@@ -82,12 +82,12 @@ namespace ConfigGuide
         public static string GetProgramFolderUp()
         {
             string _folder = GetApplicationFolder();
-            String[] strarr = _folder.Split("\\".ToCharArray());
+            String[] strarr = _folder.Split(("\\" + Path.DirectorySeparatorChar).ToCharArray());
             String applicationFolder = String.Empty;
             for (int i = 0; i < strarr.Length - 1; i++)
             {
                 applicationFolder += strarr[i];
-                applicationFolder += "\\";
+                applicationFolder += Path.DirectorySeparatorChar;
             }
             return applicationFolder;
         }
