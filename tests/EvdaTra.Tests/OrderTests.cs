@@ -63,6 +63,8 @@ namespace EvdaTra.Tests
             Assert.StartsWith("单据出入库失败", (string)saved[1]["Error"]);
             Assert.Equal(1, db.Scalar("select count(*) from SaleBill where Vchcode=@p0", long.Parse((string)saved[0]["Vchcode"])));
             Assert.Equal(1, db.Scalar("select count(*) from SaleBill where VchType=11"));
+            JToken sale = db.Data("Order.QueryGoodsOrder", new { Vchcodes = new[] { (string)saved[0]["Vchcode"] }, Vchtype = "11" })["Orders"].Single();
+            Assert.Equal(new[] { "11-20261210-0001", "C01", "199" }, new[] { (string)sale["Number"], (string)sale["BtypeCode"], ((decimal)sale["Total"]).ToString("0.##") });
             Assert.Equal(s1 + 1, db.Stock("0000100001", "00001", 1, 1));
             Assert.Equal(p2, db.Stock("0000100002", "00001", 2, 3));
         }
