@@ -2,7 +2,10 @@ using Galbenia.Web.Script.UI;
 
 namespace Galbenia.Web.Script.Core
 {
-    /// <summary>&lt;MakeSkin Name="..."/&gt;: the page is made with the named skin.</summary>
+    /// <summary>
+    /// &lt;MakeSkin Name="..."/&gt;: makes the named skin the user's (kept in the session, where
+    /// UserSkinInfo reads it, so the user's next pages show it) and this page's.
+    /// </summary>
     public class MakeSkin : Tag
     {
         private string name;
@@ -13,12 +16,15 @@ namespace Galbenia.Web.Script.Core
             {
                 throw new MissingAttributeException("Name");
             }
-            PageTag page = context.RootTag as PageTag;
-            if (page == null)
+            if (context.Session != null)
             {
-                throw new ScriptTagException("<MakeSkin> 必须在 <Page> 中");
+                context.Session[UserSkinInfo.SessionKey] = name;
             }
-            page.SkinName = name;
+            PageTag page = context.RootTag as PageTag;
+            if (page != null)
+            {
+                page.SkinName = name;
+            }
         }
 
         public string Name
