@@ -28,18 +28,20 @@ namespace Galbenia.Web.Tests
     public class AjaxTests
     {
         /// <summary>A request as ASP.NET hands it to a handler: method, file path + path info, body.</summary>
-        private sealed class Request : SimpleWorkerRequest
+        internal sealed class Request : SimpleWorkerRequest
         {
             private readonly string filePath, pathInfo;
             private readonly byte[] body;
+            private readonly string contentType;
             internal int Status = 200;
 
-            public Request(string filePath, string pathInfo, string body, TextWriter output)
+            public Request(string filePath, string pathInfo, string body, TextWriter output, string contentType = "application/json; charset=utf-8")
                 : base("/", Path.GetTempPath(), filePath.TrimStart('/'), "", output)
             {
                 this.filePath = filePath;
                 this.pathInfo = pathInfo;
                 this.body = Encoding.UTF8.GetBytes(body ?? "");
+                this.contentType = contentType;
             }
 
             public override string GetHttpVerbName() { return "POST"; }
@@ -49,12 +51,24 @@ namespace Galbenia.Web.Tests
             public override string GetKnownRequestHeader(int index)
             {
                 if (index == HeaderContentLength) return body.Length.ToString();
-                if (index == HeaderContentType) return "application/json; charset=utf-8";
+                if (index == HeaderContentType) return contentType;
                 return base.GetKnownRequestHeader(index);
             }
             public override byte[] GetPreloadedEntityBody() { return body; }
             public override bool IsEntireEntityBodyIsPreloaded() { return true; }
             public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
+            internal readonly MemoryStream Sent = new MemoryStream();
+            public override void SendResponseFromMemory(byte[] data, int length) { Sent.Write(data, 0, length); base.SendResponseFromMemory(data, length); }
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                using (var file = File.OpenRead(filename))
+                {
+                    file.Position = offset;
+                    byte[] data = new byte[length < 0 ? file.Length - offset : length];
+                    file.Read(data, 0, data.Length);
+                    Sent.Write(data, 0, data.Length);
+                }
+            }
         }
 
         private static string Call(string method, string body, out int status)

@@ -8,12 +8,20 @@ namespace Galbenia.Web.UI.Report
     /// </summary>
     public class FileContent : Page
     {
-        /// <summary>Sends what was written and ends the request.</summary>
+        /// <summary>
+        /// Sends what was written and ends the request; what the page's script writes after it is
+        /// not sent.
+        /// </summary>
         protected void End()
         {
             HttpResponse response = Context.Response;
             response.Flush();
-            response.End();
+            response.SuppressContent = true;
+            HttpApplication application = Context.HttpContext.ApplicationInstance;
+            if (application != null)
+            {
+                application.CompleteRequest();
+            }
         }
 
         /// <summary>The data source of a pager on the user's page (kept in the session).</summary>

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Web;
+using System.Web.SessionState;
+using Galbenia.Web.Handlers;
+using Galbenia.Web.Script;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace Galbenia.Web.Tests
+{
+    /// <summary>The Excel export page (_Sys/UI/Report/Export.gspx) as the page handler runs it for a posted report.</summary>
+    public class ExportTests
+    {
+        /// <summary>JavaScript's escape(), as the client sends the data.</summary>
+        private static string Escape(string s)
+        {
+            var sb = new StringBuilder();
+            foreach (char c in s)
+            {
+                if (c > 0xff) sb.AppendFormat("%u{0:X4}", (int)c);
+                else if (char.IsLetterOrDigit(c) || "@*_+-./".IndexOf(c) >= 0) sb.Append(c);
+                else sb.AppendFormat("%{0:X2}", (int)c);
+            }
+            return sb.ToString();
+        }
+
+        private const string Report = "{\"reportName\":\"销售[明细]\",\"detailFields\":[{\"name\":\"名称\",\"dataField\":\"name\"},"
+            + "{\"name\":\"金额\",\"dataField\":\"amt\",\"columnType\":\"Number\",\"decimalDigits\":1},"
+            + "{\"name\":\"状态\",\"dataField\":\"st\"}],"
+            + "\"detailData\":{\"itemList\":[{\"name\":\"甲\",\"amt\":1.26,\"st\":1},{\"name\":\"乙\",\"amt\":2,\"st\":0}]}}";
+
+        private static HttpContext Export(WebExportMode mode, AjaxTests.Request request)
+        {
+            var context = new HttpContext(request);
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            WebExportMode old = Settings.WebExportMode;
+            Settings.WebExportMode = mode;
+            try
+            {
+                // As GspxHandler runs a page once it has found it (outside a host the request has no app-relative path).
+                var pageInfo = new PageInfo("_Sys/UI/Report/Export.gspx");
+                GspxHandler.Render(context, pageInfo, Galbenia.Web.Script.Internal.TagScript.Load(pageInfo));
+                context.Response.Flush();
+            }
+            finally
+            {
+                Settings.WebExportMode = old;
+            }
+            return context;
+        }
+
+        private static AjaxTests.Request Post(string json)
+        {
+            return new AjaxTests.Request("/_Sys/UI/Report/Export.gspx", "", "data=" + HttpUtility.UrlEncode(Escape(json)), new StringWriter(),
+                "application/x-www-form-urlencoded");
+        }
+
+        [Theory]
+        [InlineData(WebExportMode.NPOI)]
+        [InlineData(WebExportMode.NPOI2007)]
+        public void PostedRowsExportedToExcel(WebExportMode mode)
+        {
+            // The xlsx is written through BaseDirectory + "data\\" (a site's folder ends with a slash; the test host's doesn't).
+            Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "data");
+            AjaxTests.Request request = Post(Report);
+            HttpContext context = Export(mode, request);
+            Assert.Contains("attachment; filename=", context.Response.Headers["content-disposition"] ?? string.Join(";", context.Response.Headers.AllKeys));
+            request.Sent.Position = 0;
+            IWorkbook book = WorkbookFactory.Create(request.Sent);
+            ISheet sheet = book.GetSheetAt(0);
+            Assert.Equal("销售【明细】", sheet.SheetName);
+            Assert.Equal("销售[明细]", sheet.GetRow(0).GetCell(0).StringCellValue);
+            Assert.Equal("金额", sheet.GetRow(1).GetCell(1).StringCellValue);
+            Assert.Equal("甲", sheet.GetRow(2).GetCell(0).StringCellValue);
+            // Rows the client sends are written as they come (formatters apply to a pager's rows).
+            Assert.Equal(1.26, sheet.GetRow(2).GetCell(1).NumericCellValue, 6);
+            Assert.Equal("乙", sheet.GetRow(3).GetCell(0).StringCellValue);
+            Assert.Equal(0, sheet.GetRow(3).GetCell(2).NumericCellValue, 6);
+        }
+    
+        [Fact]
+        public void AsposeModeRefusedWithoutLicence()
+        {
+            var e = Assert.ThrowsAny<Exception>(() => Export(WebExportMode.Aspose, Post(Report)));
+            Assert.Contains("许可", e.Message);
+        }
+    }
+}
