@@ -73,8 +73,13 @@ namespace Galbenia.Web.Tests
 
         private static string Call(string method, string body, out int status)
         {
+            return Call("/" + typeof(CalcService).Assembly.GetName().Name + "/Galbenia.Web.Tests.CalcService.ajax", method, body, out status);
+        }
+
+        private static string Call(string service, string method, string body, out int status)
+        {
             var output = new StringWriter();
-            var request = new Request("/" + typeof(CalcService).Assembly.GetName().Name + "/Galbenia.Web.Tests.CalcService.ajax", "/" + method, body, output);
+            var request = new Request(service, "/" + method, body, output);
             var context = new HttpContext(request);
             HttpContext.Current = context;
             try
@@ -121,6 +126,31 @@ namespace Galbenia.Web.Tests
             string answer = Call(method, body, out status);
             Assert.True(status == expectedStatus, status + " " + answer);
             Assert.Contains(expected, answer);
+        }
+    
+        private sealed class InfoLogger : Galbenia.Web.Common.IClientInfoLogger
+        {
+            internal Galbenia.Web.Script.HashObject Data;
+            public void LogClientInfo(Galbenia.Web.Script.HashObject data) { Data = data; }
+        }
+
+        [Fact]
+        public void AdminServiceCalls()
+        {
+            int status;
+            Assert.Contains("{\"result\":\"在线\"}", Call("/Galbenia.Web/Galbenia.Web.Admin.AdminService.ajax", "GetServerStatus", "{}", out status));
+            var logger = new InfoLogger();
+            Galbenia.Web.Script.Settings.ClientInfoLogger = logger;
+            try
+            {
+                Call("/Galbenia.Web/Galbenia.Web.Admin.AdminService.ajax", "LogClientInfo", "{\"data\": {\"screen\": \"1920x1080\"}}", out status);
+            }
+            finally
+            {
+                Galbenia.Web.Script.Settings.ClientInfoLogger = null;
+            }
+            Assert.Equal(200, status);
+            Assert.Equal("1920x1080", logger.Data["screen"]);
         }
     }
 }
