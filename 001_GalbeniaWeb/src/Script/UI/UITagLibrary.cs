@@ -27,6 +27,7 @@ namespace Galbenia.Web.Script.UI
             RegisterTag(typeof(InnerBlock));
             RegisterTag(typeof(BlockEx));
             RegisterTag(typeof(DataCheckBox));
+            RegisterTag(typeof(DataIndex));
             RegisterTag(typeof(Galbenia.Web.Script.Actions.Report));
             RegisterTag(typeof(Galbenia.Web.Script.Actions.MasterFields));
             RegisterTag(typeof(Galbenia.Web.Script.Actions.DetailFields));
