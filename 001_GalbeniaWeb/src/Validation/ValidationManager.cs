@@ -43,6 +43,10 @@ namespace Galbenia.Web.Validation
             }
         }
 
+        /// <summary>
+        /// The client validation tree of the type's members; false when none has a rule. The
+        /// page may pass its serializer before it has made one (null).
+        /// </summary>
         public static bool RenderScript(Type type, out string script, JavaScriptSerializer serializer)
         {
             script = null;
@@ -54,7 +58,7 @@ namespace Galbenia.Web.Validation
                 return false;
             }
             var sb = new StringBuilder();
-            root.Render(sb, serializer);
+            root.Render(sb, serializer ?? JavaScriptSerializer.CreateInstance());
             script = sb.ToString();
             return true;
         }
@@ -77,7 +81,7 @@ namespace Galbenia.Web.Validation
                 return false;
             }
             var sb = new StringBuilder();
-            node.Render(sb, serializer);
+            node.Render(sb, serializer ?? JavaScriptSerializer.CreateInstance());
             script = sb.ToString();
             return true;
         }
