@@ -661,6 +661,21 @@ partial class Session : IDisposable
         switch (name.ToLowerInvariant())
         {
             case "sp_addextendedproperty": case "sp_dropextendedproperty": case "sp_updateextendedproperty": case "sp_refreshview": case "sp_recompile": return true;
+            case "sp_executesql":
+                {
+                    var f = new Frame();
+                    var decl = args.Count > 1 ? Values.Text(args[1].Value) : null;
+                    if (!string.IsNullOrWhiteSpace(decl))
+                        foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\bOUT(PUT)?\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
+                            f.Vars[d.VariableName.Value] = new Var { Type = TypeOf(d.DataType) };
+                    for (int i = 2; i < args.Count; i++)
+                        if (args[i].Name != null && f.Vars.TryGetValue(args[i].Name, out var v)) v.Value = Values.Coerce(args[i].Value, v.Type);
+                    var saved = frame;
+                    frame = f;
+                    try { foreach (var b in Parse(Values.Text(args[0].Value)).Batches) ExecList(b.Statements); }
+                    finally { DropTableVars(f); frame = saved; }
+                    return true;
+                }
             case "sp_rename":
                 {
                     var (schema, obj) = SplitName(Values.Text(args[0].Value));

@@ -273,7 +273,7 @@ partial class Session
         var name = f.FunctionName.Value.ToUpperInvariant();
         var a = f.Parameters;
         string A(int i) => i < a.Count ? Expr(a[i]) : "NULL";
-        string Arg(int i) => a[i] is ColumnReferenceExpression c ? c.MultiPartIdentifier.Identifiers[^1].Value.ToLowerInvariant() : Expr(a[i]).Trim('\'').ToLowerInvariant();
+        string Arg(int i) => (a[i] is ColumnReferenceExpression c ? c.MultiPartIdentifier.Identifiers[^1].Value : a[i] is Literal l ? l.Value : Expr(a[i]).Trim('\'')).ToLowerInvariant();
         string StrArg(int i) => a[i] is StringLiteral s ? s.Value : throw new SqlError(8114, name + " needs a literal argument in the stand-in.");
         if (f.CallTarget != null) throw Unsupported(f);
         if (f.OverClause != null)
@@ -525,7 +525,7 @@ partial class Session
                             var t = Infer(f.Parameters[0], scope);
                             return t == null ? null : t.Wire == 0x6A ? new SqlType("DECIMAL", 0, 38, 6) : t.Wire == 0x26 ? new SqlType("INT") : t;
                         }
-                    case "DATEADD": return Infer(f.Parameters[2], scope) ?? new SqlType("DATETIME");
+                    case "DATEADD": return Infer(f.Parameters[2], scope) is { IsDate: true } dt ? dt : new SqlType("DATETIME");
                     case "SUBSTRING": case "REPLACE": case "UPPER": case "LOWER": case "LTRIM": case "RTRIM": case "STUFF": case "DB_NAME": case "OBJECT_NAME": case "CONCAT": case "REPLICATE":
                     case "DATABASEPROPERTYEX": case "SERVERPROPERTY": case "ERROR_MESSAGE":
                         return new SqlType("NVARCHAR", 4000);
