@@ -11,6 +11,8 @@ namespace Galbenia.Web.Script.UI
         public override void DoTag(HtmlTextWriter writer)
         {
             RegisterID();
+            // The body (ListItem children of a drop-down column) registers with the column.
+            InvokeBody(writer);
             if (HasClientObject)
             {
                 RegisterInitScript(writer);
