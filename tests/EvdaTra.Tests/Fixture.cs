@@ -62,6 +62,7 @@ namespace EvdaTra.Tests
             }
             return RunGatewayHost(secret ?? Secret, fun, request as string ?? JsonConvert.SerializeObject(request), host);
         }
+
         public static ReplyEntity Call(string secret, string fun, object request)
             => new AppEntry().CallAPI("127.0.0.1", secret, fun, request as string ?? JsonConvert.SerializeObject(request));
 

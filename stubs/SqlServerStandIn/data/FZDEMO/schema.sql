@@ -1,7 +1,7 @@
 -- FZDEMO: a small ERP account-set database for the EvdaTra plug-in (006), run by the SQL Server
 -- stand-in at start. Only the tables and columns EvdaTra's functions read and write, with a few
--- demo rows: two branches with their staff, stocks, partners, departments and shops; goods with
--- colours, sizes and stock; member cards.
+-- demo rows: three branches (one not opened) with their staff, stocks, partners, departments and
+-- shops; goods with colours, sizes and stock; member cards; orders and draft bills.
 
 CREATE TABLE sysdata (subname varchar(50) NOT NULL, subvalue varchar(200) NULL)
 INSERT INTO sysdata (subname, subvalue) VALUES ('IssueVersion', 'FZ.NET 9.0-1')
