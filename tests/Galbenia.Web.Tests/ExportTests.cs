@@ -87,5 +87,65 @@ namespace Galbenia.Web.Tests
             var e = Assert.ThrowsAny<Exception>(() => Export(WebExportMode.Aspose, Post(Report)));
             Assert.Contains("许可", e.Message);
         }
+    
+        /// <summary>A grid's data: the rows of a table, as a DbHelper query gives them.</summary>
+        public class TableSource : IPagerDataSource
+        {
+            private readonly System.Data.DataTable table;
+            public TableSource(System.Data.DataTable table) { this.table = table; }
+            public object GetItemList(int first, int count) { return DbHelper.DataTableToItemList(table, first, count); }
+            public int GetItemCount() { return table.Rows.Count; }
+            public void InvalidateCache() { }
+            public string SessionID { get; set; }
+            public string PagerId { get; set; }
+            public string PageUrl { get; set; }
+            public bool IsReporting { get; set; }
+            public bool RealRowItemCount { get; set; }
+        }
+
+        [Fact]
+        public void PagerRowsExportedThroughFormatters()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("amt", typeof(decimal));
+            table.Columns.Add("st", typeof(int));
+            table.Columns.Add("day", typeof(DateTime));
+            table.Columns.Add("kind", typeof(string));
+            table.Columns.Add("money", typeof(decimal));
+            table.Rows.Add(1234.567m, 1, new DateTime(2026, 5, 4, 13, 14, 15), "b", 10005.3m);
+
+            // The page's pager keeps its data source in the session, where the export finds it.
+            var context = new HttpContext(new AjaxTests.Request("/Grid.gspx", "", "", new StringWriter(), "text/html"));
+            var session = new HttpSessionStateContainer("s1", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
+                HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            var scriptContext = new ScriptContext(context, new PageInfo("Grid.gspx"));
+            scriptContext["ds"] = new TableSource(table);
+            Galbenia.Web.Script.Internal.TagScript.Parse(new StringReader("<c:Page xmlns:c=\"Galbenia.Content\" xmlns:u=\"Galbenia.UI\">"
+                + "<u:Pager ID=\"grid\" DataSource=\"${ds}\"/></c:Page>"), "Grid.gspx").Run(scriptContext, new HtmlTextWriter(new StringBuilder(), false));
+            string pagerId = null;
+            for (int i = 0; i < context.Session.Count; i++) if (context.Session.Keys[i].StartsWith("pi_")) pagerId = context.Session.Keys[i].Substring(3);
+
+            string json = "{\"detailPagerId\":\"" + pagerId.Replace("$", "\\u0024") + "\",\"detailFields\":["
+                + "{\"name\":\"a\",\"dataField\":\"amt\",\"columnType\":\"Number\",\"decimalDigits\":1},"
+                + "{\"name\":\"s\",\"dataField\":\"st\",\"replaceText\":\"0=未审,1=已审\"},"
+                + "{\"name\":\"d\",\"dataField\":\"day\",\"columnType\":\"Date\"},"
+                + "{\"name\":\"k\",\"dataField\":\"kind\",\"columnType\":\"DropDown\",\"itemData\":{\"a\":\"甲类\",\"b\":\"乙类\"}},"
+                + "{\"name\":\"m\",\"dataField\":\"money\",\"columnType\":\"Number\",\"upperCaseKind\":1}]}";
+            AjaxTests.Request request = Post(json);
+            var export = new HttpContext(request);
+            SessionStateUtility.AddHttpSessionStateToContext(export, session);
+            var pageInfo = new PageInfo("_Sys/UI/Report/Export.gspx");
+            GspxHandler.Render(export, pageInfo, Galbenia.Web.Script.Internal.TagScript.Load(pageInfo));
+            export.Response.Flush();
+
+            request.Sent.Position = 0;
+            IRow row = WorkbookFactory.Create(request.Sent).GetSheetAt(0).GetRow(1);
+            Assert.Equal(1234.6, row.GetCell(0).NumericCellValue, 6);
+            Assert.Equal("已审", row.GetCell(1).StringCellValue);
+            Assert.Equal(new DateTime(2026, 5, 4), row.GetCell(2).DateCellValue);
+            Assert.Equal("乙类", row.GetCell(3).StringCellValue);
+            Assert.Equal("壹万零伍元叁角", row.GetCell(4).StringCellValue);
+        }
     }
 }
