@@ -1,4 +1,5 @@
-// Stand-in for Microsoft SQL Server: entry point. Usage: --port N (0 = any free port) --data <folder> [--data <folder>...]
+// Stand-in for Microsoft SQL Server: entry point.
+// Usage: --port N (0 = any free port) --data <folder> [--data <folder>...] [--parent <pid>: exit when that process is gone]
 using System.Net;
 using System.Net.Sockets;
 
@@ -13,6 +14,7 @@ static class Program
         for (int i = 0; i + 1 < args.Length; i += 2)
             if (args[i] == "--port") port = int.Parse(args[i + 1]);
             else if (args[i] == "--data") data.Add(Path.GetFullPath(args[i + 1]));
+            else if (args[i] == "--parent") WatchParent(int.Parse(args[i + 1]));
         var server = new Server(data);
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
@@ -24,4 +26,14 @@ static class Program
             new Thread(() => new TdsSession(server, client).Run()) { IsBackground = true }.Start();
         }
     }
+
+    static void WatchParent(int pid) => new Thread(() =>
+    {
+        while (true)
+        {
+            Thread.Sleep(2000);
+            try { if (System.Diagnostics.Process.GetProcessById(pid).HasExited) Environment.Exit(0); }
+            catch (ArgumentException) { Environment.Exit(0); }
+        }
+    }) { IsBackground = true }.Start();
 }

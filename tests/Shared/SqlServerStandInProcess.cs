@@ -33,7 +33,7 @@ namespace Tests.Shared
         public static SqlServerStandInProcess Start(params string[] dataFolders)
         {
             var dll = Path.Combine(RepoRoot(), "stubs", "SqlServerStandIn", "bin", "Debug", "net10.0", "SqlServerStandIn.dll");
-            var args = "\"" + dll + "\" --port 0" + string.Concat(dataFolders.Select(d => " --data \"" + Path.GetFullPath(d) + "\""));
+            var args = "\"" + dll + "\" --port 0 --parent " + Process.GetCurrentProcess().Id + string.Concat(dataFolders.Select(d => " --data \"" + Path.GetFullPath(d) + "\""));
             var psi = new ProcessStartInfo("dotnet", args)
             {
                 UseShellExecute = false,
