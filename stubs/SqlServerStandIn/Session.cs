@@ -102,7 +102,7 @@ partial class Session : IDisposable
             var f = new Frame();
             var decl = ps.Count > 1 ? ps[1].Value as string : null;
             if (!string.IsNullOrWhiteSpace(decl))
-                foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\bOUT(PUT)?\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
+                foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\b(OUT(PUT)?|READONLY)\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
                     f.Vars[d.VariableName.Value] = new Var { Type = TypeOf(d.DataType) };
             var (saved, savedNoCount) = (frame, noCount);
             frame = f; inProc = true; returnStatus = 0;
@@ -666,7 +666,7 @@ partial class Session : IDisposable
                     var f = new Frame();
                     var decl = args.Count > 1 ? Values.Text(args[1].Value) : null;
                     if (!string.IsNullOrWhiteSpace(decl))
-                        foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\bOUT(PUT)?\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
+                        foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\b(OUT(PUT)?|READONLY)\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
                             f.Vars[d.VariableName.Value] = new Var { Type = TypeOf(d.DataType) };
                     for (int i = 2; i < args.Count; i++)
                         if (args[i].Name != null && f.Vars.TryGetValue(args[i].Name, out var v)) v.Value = Values.Coerce(args[i].Value, v.Type);

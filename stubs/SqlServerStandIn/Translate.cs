@@ -27,7 +27,7 @@ partial class Session
     string Schema(Identifier db)
     {
         if (db == null || db.Value.Equals(Database, StringComparison.OrdinalIgnoreCase)) return null;
-        return Attach(db.Value);
+        return db.Value.Equals("tempdb", StringComparison.OrdinalIgnoreCase) ? "temp" : Attach(db.Value);
     }
 
     string Table(SchemaObjectName n)
@@ -353,9 +353,9 @@ partial class Session
     {
         var parts = name.Split('.').Select(p => p.Trim().Trim('[', ']', '"')).ToArray();
         string db = parts.Length >= 3 ? parts[^3] : null, obj = parts[^1];
+        if (obj.StartsWith('#')) db = null;
         if (db != null && server.Find(db) == null) return "NULL";
-        var pre = db == null || db.Equals(Database, StringComparison.OrdinalIgnoreCase) ? "" : Q(Attach(db)) + ".";
-        if (obj.StartsWith('#')) pre = "temp.";
+        var pre = obj.StartsWith('#') ? "temp." : db == null || db.Equals(Database, StringComparison.OrdinalIgnoreCase) ? "" : Q(Attach(db)) + ".";
         var x = pre == "temp." ? Scalar("SELECT count(*) FROM temp.sqlite_master WHERE name = " + Lit(obj) + " COLLATE NOCASE")
             : Scalar("SELECT count(*) FROM " + pre + "sysobjects WHERE name = " + Lit(obj) + (type != null ? " AND xtype = " + Lit(type.Trim().ToUpperInvariant()) : ""));
         return Convert.ToInt64(x) > 0 ? (Values.Hash(obj) & 0x3FFFFFFF) + 1000 + "" : "NULL";
