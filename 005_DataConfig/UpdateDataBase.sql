@@ -1,2 +1,3 @@
-USE [kms]
+IF NOT EXISTS (SELECT 1 FROM [kms].dbo.sysobjects WHERE name = 'DaltetecVersion')
+CREATE TABLE [kms].dbo.DaltetecVersion (Version nvarchar(50))
 GO

@@ -8,15 +8,15 @@ namespace DataConfig.Tests
     /// <summary>What the tests set up around the wizard: Mono's file registry and the SQL Server stand-in.</summary>
     static class Host
     {
-        public static readonly string Root = Path.Combine(Path.GetTempPath(), "dataconfig-tests-" + Guid.NewGuid().ToString("N"));
+        public static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "work");
         public static readonly string TestData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
         public static readonly string ShippedData = Path.Combine(SqlServerStandInProcess.RepoRoot(), "stubs", "SqlServerStandIn", "data");
 
         static Host()
         {
+            if (Directory.Exists(Root)) Directory.Delete(Root, true);
             // Mono reads HKEY_LOCAL_MACHINE from this folder; it is read once, at the first registry use.
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(Root, true); } catch (IOException) { } };
         }
 
         /// <summary>0: no HKLM\SOFTWARE\Microsoft\InetStp, 1: the key without values, 2: the key with MajorVersion.</summary>

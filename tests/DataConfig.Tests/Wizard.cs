@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,17 +19,29 @@ namespace DataConfig.Tests
         static readonly FieldInfo MessageText = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic)
             .GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 
-        readonly Thread ui, watcher;
+        readonly Thread watcher;
+        readonly ManualResetEventSlim ended = new ManualResetEventSlim();
         readonly List<string> messages = new List<string>();
         volatile bool stopping;
         public FormMain Form { get; private set; }
 
+        // Mono's WinForms posts every BackgroundWorker event to the thread that made the first
+        // control, so each wizard runs on the same UI thread, one after the other.
+        static readonly BlockingCollection<Action> uiWork = new BlockingCollection<Action>();
+        static readonly Thread ui = StartUiThread();
+
+        static Thread StartUiThread()
+        {
+            var thread = new Thread(() => { foreach (Action work in uiWork.GetConsumingEnumerable()) work(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return thread;
+        }
+
         Wizard()
         {
             MethodInfo main = typeof(FormMain).Assembly.GetType("ConfigGuide.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-            ui = new Thread(() => main.Invoke(null, null)) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            uiWork.Add(() => { try { main.Invoke(null, null); } finally { ended.Set(); } });
             Form = Until(() => Application.OpenForms.OfType<FormMain>().FirstOrDefault(f => f.IsHandleCreated && f.Visible));
             watcher = new Thread(CloseMessageBoxes) { IsBackground = true };
             watcher.Start();
@@ -36,14 +49,14 @@ namespace DataConfig.Tests
 
         public static Wizard Start() => new Wizard();
 
-        static T Until<T>(Func<T> get, int seconds = 30) where T : class
+        public static T Until<T>(Func<T> get, int seconds = 30) where T : class
         {
             for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(50))
             {
                 T value = get();
                 if (value != null) return value;
             }
-            throw new TimeoutException();
+            throw new TimeoutException(string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.IsHandleCreated + ":" + f.Visible)));
         }
 
         void CloseMessageBoxes()
@@ -89,7 +102,7 @@ namespace DataConfig.Tests
         public void Dispose()
         {
             Form.Invoke((Action)(() => { Form.Close(); Form.Dispose(); }));
-            ui.Join(30000);
+            ended.Wait(30000);
             stopping = true;
             watcher.Join(5000);
         }

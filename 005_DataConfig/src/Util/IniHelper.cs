@@ -68,7 +68,7 @@ namespace ConfigGuide.Util
                 if (eq > 0 && string.Equals(text.Substring(0, eq).Trim(), key, StringComparison.OrdinalIgnoreCase))
                 {
                     lines[i] = key + "=" + value;
-                    File.WriteAllLines(file, lines, Encoding.Default);
+                    Write(file, lines);
                     return;
                 }
                 if (text.Length > 0)
@@ -82,7 +82,13 @@ namespace ConfigGuide.Util
                 sectionEnd = lines.Count;
             }
             lines.Insert(sectionEnd, key + "=" + value);
-            File.WriteAllLines(file, lines, Encoding.Default);
+            Write(file, lines);
+        }
+
+        /// <summary>CRLF lines in the system code page, without a byte order mark.</summary>
+        private static void Write(string file, List<string> lines)
+        {
+            File.WriteAllBytes(file, Encoding.Default.GetBytes(string.Join("\r\n", lines) + "\r\n"));
         }
     }
 }
