@@ -72,6 +72,13 @@ Sys.UI = Sys.UI || {};
         var type = resolve(typeName) || Sys.UI.Control;
         var component = new type(id, properties || {}, events || {});
         components[id] = component;
+        // "$page$name": the control is the page's form.name, as inline handlers (#{...}) use it.
+        var m = /^\$([^$]+)\$(.+)$/.exec(id);
+        if (m) {
+            var form = Sys.Application.getForm(m[1]);
+            component._form = form;
+            if (!(m[2] in form)) form[m[2]] = component;
+        }
         if (component.initialize) component.initialize();
         return component;
     };

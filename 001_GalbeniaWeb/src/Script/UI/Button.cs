@@ -1,7 +1,7 @@
 namespace Galbenia.Web.Script.UI
 {
     /// <summary>
-    /// A push button showing Text; OnClick runs on the client.
+    /// A push button showing Text; OnClick runs on the client, and so do the actions in its body.
     /// </summary>
     public class Button : WebControl
     {
@@ -30,6 +30,8 @@ namespace Galbenia.Web.Script.UI
         {
             base.EndRender(writer);
             writer.WriteEndInlineTag();
+            // The body holds the button's actions (Report, ...): they bind to it as their control.
+            InvokeBody(writer);
         }
 
         protected override void InitScript()

@@ -160,6 +160,7 @@ namespace Galbenia.Web.Script.UI
         {
             if (value != null)
             {
+                if (scriptProperties == null) scriptProperties = new HashObject();
                 scriptProperties[name] = value;
             }
         }
@@ -186,6 +187,7 @@ namespace Galbenia.Web.Script.UI
         {
             if (!string.IsNullOrEmpty(handler))
             {
+                if (scriptEvents == null) scriptEvents = new Dictionary<string, string>();
                 scriptEvents[name] = Page.GetScriptEvent(handler);
             }
         }
@@ -204,10 +206,11 @@ namespace Galbenia.Web.Script.UI
             return answer;
         }
 
+        /// <summary>Runs InitScript over what was added before it (a data control adds its events after its own InitScript).</summary>
         private void CollectScript()
         {
-            scriptProperties = new HashObject();
-            scriptEvents = new Dictionary<string, string>();
+            if (scriptProperties == null) scriptProperties = new HashObject();
+            if (scriptEvents == null) scriptEvents = new Dictionary<string, string>();
             InitScript();
         }
 

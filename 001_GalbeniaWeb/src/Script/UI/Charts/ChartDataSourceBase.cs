@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 
 namespace Galbenia.Web.Script.UI.Charts
 {
@@ -8,5 +9,10 @@ namespace Galbenia.Web.Script.UI.Charts
     [Serializable]
     public abstract class ChartDataSourceBase
     {
+        /// <summary>
+        /// The points: the first column holds each point's label, every other column is a series
+        /// (its caption or name is the series' name). A pie draws the first series.
+        /// </summary>
+        public abstract DataTable GetData();
     }
 }
