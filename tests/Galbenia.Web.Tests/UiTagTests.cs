@@ -164,6 +164,17 @@ namespace Galbenia.Web.Tests
         }
 
         [Theory]
+        [InlineData(null, 4)]
+        [InlineData("1010", 20)]
+        public void ListViewPageSizeFollowsTheClientWidth(string clientWidth, int pageSize)
+        {
+            // Rows times the items that fit the width (ItemWidth + ItemMargin + 1 each); no width keeps PageSize.
+            string html = Render("<ListView ID=\"lv\" DataSource=\"${src}\" PageSize=\"4\" DefaultRowCount=\"2\" ItemWidth=\"100\" Pager=\"Bottom\"><ListTemplate/></ListView>",
+                new Dictionary<string, object> { { "src", new ListSource(Goods()) }, { "ClientWidth", clientWidth } });
+            Assert.Contains("$create(\"Sys.UI.ListPager\", \"$test$lv_pager1\", {\"pageSize\":" + pageSize + ",", html);
+        }
+
+        [Theory]
         [InlineData("<ListView ID=\"lv\" DataSource=\"${src}\"><ListTemplate/></ListView>", "只有翻页的ListView才支持 IPagerDataSource")]
         [InlineData("<u:Pager DataSource=\"${goods}\"/>", "没有实现 IPagerDataSource 接口")]
         [InlineData("<u:MediaPlayer/>", "“Url”")]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections;
 
@@ -199,9 +200,9 @@ namespace Galbenia.Web.Script.UI
             if ( DefaultRowCount == 0 || ItemWidth == 0 ) return;
 
             int width = Width;
-            // Width 0 falls back to the client width posted in the request context; an unparsable
-            // value leaves width at 0.
-            if ( width == 0 ) int.TryParse( Context[Settings.ClientWidthContextName].ToString(),
+            // Width 0 falls back to the client width posted in the request context; a missing or
+            // unparsable value leaves width at 0.
+            if ( width == 0 ) int.TryParse( Convert.ToString( Context[Settings.ClientWidthContextName] ),
                 out width );
 
             if ( width == 0 ) return;
