@@ -518,7 +518,9 @@ partial class Session : IDisposable
         _ => throw Unsupported(t),
     };
 
-    static string DateWrap(Column c, string x) => c?.Type != null && c.Type.IsDate ? "_dt(" + x + ", " + (c.Type.Name == "DATE" ? 1 : 0) + ")" : x;
+    /// <summary>A value stored into a column takes the column's type, as SQL Server converts it.</summary>
+    static string DateWrap(Column c, string x) => c?.Type == null ? x : c.Type.IsDate ? "_dt(" + x + ", " + (c.Type.Name == "DATE" ? 1 : 0) + ")"
+        : c.Type.Wire is 0x26 or 0x68 or 0x6A ? "_cast(" + x + ", '" + c.Type.Decl + "', 0)" : x;
 
     void Insert(InsertSpecification spec, WithCtesAndXmlNamespaces with)
     {

@@ -148,6 +148,7 @@ static class Values
         if (v is string s)
         {
             s = s.Trim();
+            if (s.Length == 0) return 0L;
             if (long.TryParse(s, NumberStyles.Integer, Inv, out var l)) return l;
             throw new FormatException();
         }
