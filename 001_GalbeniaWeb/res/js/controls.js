@@ -188,8 +188,8 @@
             if (this._element) this._element.src = this._element.src.replace(/&t=\d+$/, '') + '&t=' + new Date().getTime();
         }
     });
-    // Pagers: the item count and page links; a new page is announced (pageIndexChanged) and
-    // handed to the target control (its set_pageIndex).
+    // Pagers: the item count and page links; a new page's rows come from the page's controller
+    // (GetPagerData) into the target control (set_dataSource), and pageIndexChanged tells of it.
     var Pager = define('Pager', Control, {
         initialize: function () {
             Control.prototype.initialize.call(this);
@@ -205,7 +205,18 @@
             if (index === this._pageIndex) return;
             this._pageIndex = index;
             this.render();
-            var target = Sys.UI.find(this._form, this._properties.target);
+            var self = this, target = Sys.UI.find(this._form, this._properties.target), size = this._properties.pageSize || 10;
+            var service = this._form && this._form.get_service ? this._form.get_service() : null;
+            if (service && service.GetPagerData) {
+                // The page's rows from the pager's source kept in the session (the controller's GetPagerData).
+                service.GetPagerData(this._id, null, null, null, index * size, size, function (data) {
+                    self._properties.itemCount = data.itemCount;
+                    self.render();
+                    if (target && target.set_dataSource) target.set_dataSource(data.itemList);
+                    self.raise('pageIndexChanged', { pageIndex: index, itemList: data.itemList });
+                }, function (error) { self.raise('error', error); });
+                return;
+            }
             if (target && target.set_pageIndex) target.set_pageIndex(index, this);
             this.raise('pageIndexChanged', { pageIndex: index });
         },
