@@ -292,6 +292,16 @@ namespace Galbenia.Web.Tests
         }
 
         [Fact]
+        public void ListViewTakesTheUsersStoredPageSize()
+        {
+            const string list = "<ListView ID=\"stored\" DataSource=\"${src}\" MaxPageSize=\"50\" ConfigID=\"3\" Pager=\"Bottom\"><ListTemplate/></ListView>";
+            var vars = new Dictionary<string, object> { { "src", new ListSource(Goods()) } };
+            Render(list, vars);
+            new PanelConfigJsonFileStore().SaveData(PageId + "$stored_3", new HashObject { { "PageSize", 25 } });
+            Assert.Contains("$create(\"Sys.UI.ListPager\", \"$test$stored_pager1\", {\"pageSize\":25,", Render(list, vars));
+        }
+
+        [Fact]
         public void UnknownSkinFallsBackToGalbeniaWebsPath()
         {
             SkinInfo skin;
