@@ -128,13 +128,13 @@ namespace Galbenia.Web.Tests
         public void DropDownsSendTheirItems()
         {
             string html = Render("<Block><u:DropDownColumn ID=\"unit\" DataSource=\"${units}\" DefaultValue=\"1\"/>" +
-                "<u:DropDownCheckColumn ID=\"tags\" ListItems=\"新,热,9=旧\"/>" +
+                "<u:DropDownCheckColumn ID=\"tags\" ListItems=\"新,热,9=旧\"><u:ListItem Text=\"全部\" Value=\"all\"/></u:DropDownCheckColumn>" +
                 "<u:ColorDropDownColumn ID=\"color\" Color=\"#FF0000\" DropDownStyle=\"DropDownList\"/><u:ImageDropDownColumn ID=\"icon\" ImageHeight=\"20\"/></Block>" +
                 "<u:ImageDropDownEdit ID=\"img\" ImageWidth=\"20\"/><u:ColorDropDownEdit ID=\"bg\" Text=\"#fff\"/>",
                 new Dictionary<string, object> { { "units", new Dictionary<int, string> { { 1, "个" }, { 2, "箱" } } } });
             Assert.Equal("$create(\"Sys.UI.DropDownColumn\", \"$test$unit\", {\"filterType\":1,\"items\":[{\"value\":\"1\",\"text\":\"个\"},{\"value\":\"2\",\"text\":\"箱\"}]," +
                 "\"dataValueField\":\"value\",\"dataTextField\":\"text\",\"defaultValue\":\"1\"}, {});", Create(html, "unit"));
-            Assert.Contains("{\"items\":[{\"value\":0,\"text\":\"新\"},{\"value\":1,\"text\":\"热\"},{\"value\":9,\"text\":\"旧\"}]", Create(html, "tags"));
+            Assert.Contains("{\"items\":[{\"value\":\"all\",\"text\":\"全部\"},{\"value\":0,\"text\":\"新\"},{\"value\":1,\"text\":\"热\"},{\"value\":9,\"text\":\"旧\"}]", Create(html, "tags"));
             Assert.Contains("\"dropDownStyle\":1,\"color\":\"#FF0000\"", Create(html, "color"));
             Assert.Contains("{\"width\":42,\"imageHeight\":20}", Create(html, "icon"));
             Assert.Contains("<input id=\"$test$img\" type=\"image\" src=\"/Galbenia.Web/skins/blank.gif\" style=\"width:45px;\" />", html);
@@ -178,6 +178,7 @@ namespace Galbenia.Web.Tests
         [InlineData("<ListView ID=\"lv\" DataSource=\"${src}\"><ListTemplate/></ListView>", "只有翻页的ListView才支持 IPagerDataSource")]
         [InlineData("<u:Pager DataSource=\"${goods}\"/>", "没有实现 IPagerDataSource 接口")]
         [InlineData("<u:MediaPlayer/>", "“Url”")]
+        [InlineData("<u:DropDownEdit><u:ListItem Value=\"1\"/></u:DropDownEdit>", "“Text”")]
         [InlineData("<Button><u:Report/></Button>", "ReportName 或 ReportNumber")]
         [InlineData("<Block><u:ReportField Name=\"x\"/></Block>", "MasterFields 或 DetailFields")]
         [InlineData("<Button OnClick=\"#{}\"/>", "内联事件脚本“#{}”语法错")]
