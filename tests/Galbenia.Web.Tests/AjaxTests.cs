@@ -76,7 +76,7 @@ namespace Galbenia.Web.Tests
             return Call("/" + typeof(CalcService).Assembly.GetName().Name + "/Galbenia.Web.Tests.CalcService.ajax", method, body, out status);
         }
 
-        private static string Call(string service, string method, string body, out int status)
+        internal static string Call(string service, string method, string body, out int status)
         {
             var output = new StringWriter();
             var request = new Request(service, "/" + method, body, output);

@@ -8,7 +8,6 @@ namespace Galbenia.Web.Ajax
     public class ClientLogItem : LogItem
     {
         public long RequestGuid;
-        public string Url;
         public long ClientElapsed;
     }
 }

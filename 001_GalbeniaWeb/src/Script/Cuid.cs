@@ -464,19 +464,32 @@ namespace Galbenia.Web.Script
             int fileSystemFlags;
 
             // Uses the serial of volume C:\ when the Windows call succeeds.
-            if (GetVolumeInformation(@"C:\", volumeName, 50, out serialNumber,
-                out maxFileNameLen, out fileSystemFlags, fileSystemName, 50))
+            try
             {
-                return serialNumber;
+                if (GetVolumeInformation(@"C:\", volumeName, 50, out serialNumber,
+                    out maxFileNameLen, out fileSystemFlags, fileSystemName, 50))
+                {
+                    return serialNumber;
+                }
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
             }
 
             //Linux 上没有 GetVolumeInformation，使用 随机数+Hardware ID
-            ManagementClass oMClass = new ManagementClass("WIN32_BaseBoard");
-            ManagementObjectCollection oMCollection = oMClass.GetInstances();
-            // Returns the hash of the first baseboard serial found.
-            foreach (ManagementObject oMObject in oMCollection)
+            try
             {
-                return oMObject["SerialNumber"].GetHashCode();
+                ManagementClass oMClass = new ManagementClass("WIN32_BaseBoard");
+                ManagementObjectCollection oMCollection = oMClass.GetInstances();
+                // Returns the hash of the first baseboard serial found.
+                foreach (ManagementObject oMObject in oMCollection)
+                {
+                    return oMObject["SerialNumber"].GetHashCode();
+                }
+            }
+            catch (Exception ex) when (ex is NotImplementedException || ex is PlatformNotSupportedException)
+            {
+                // Mono has no WMI.
             }
 
             //无法获取 Hardware Id 的情况
