@@ -30,6 +30,7 @@ http {
     }
 }
 CONF
+cd "$site"
 MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi_port /loglevels=Standard > "$run/fastcgi.log" 2>&1 &
 fcgi=$!
 nginx -c "$run/nginx.conf" -p "$run" -e "$run/nginx-error.log" &
