@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Diagnostics;
+using System.Text;
+using System.Web;
+using Galbenia.Web.Common;
 using MySql.Data.MySqlClient;
 
 namespace Galbenia.Web.Script
@@ -57,11 +61,16 @@ namespace Galbenia.Web.Script
         public DataTable ExecuteSQL(string sql, IDictionary<string, object> paramValues)
         {
             using (DbCommand command = CreateCommand(sql, paramValues))
-            using (DbDataReader reader = command.ExecuteReader())
             {
-                DataTable table = new DataTable();
-                table.Load(reader);
-                return table;
+                return Execute(command, delegate
+                {
+                    using (DbDataReader reader = command.ExecuteReader())
+                    {
+                        DataTable table = new DataTable();
+                        table.Load(reader);
+                        return table;
+                    }
+                });
             }
         }
 
@@ -69,7 +78,57 @@ namespace Galbenia.Web.Script
         {
             using (DbCommand command = CreateCommand(sql, null))
             {
-                return command.ExecuteNonQuery();
+                return Execute(command, command.ExecuteNonQuery);
+            }
+        }
+
+        /// <summary>
+        /// Runs the command between SqlLogManager's hooks: the registered ISqlExecute checks it before
+        /// and hears of it after (MySQL), the connection's last command is noted, and a failure is
+        /// written to the request's log when the log filter lets it.
+        /// </summary>
+        private T Execute<T>(DbCommand command, Func<T> run)
+        {
+            MySqlConnection mySqlConnection = connection as MySqlConnection;
+            ISqlExecute sqlExecute = mySqlConnection != null ? SqlLogManager.GetSqlExcute() : null;
+            SqlExecuteItem item = sqlExecute != null ? new SqlExecuteItem(command.CommandText, mySqlConnection) : null;
+            if (item != null)
+            {
+                sqlExecute.Check(item);
+            }
+            if (mySqlConnection != null)
+            {
+                StringBuilder paramsText = new StringBuilder();
+                foreach (DbParameter parameter in command.Parameters)
+                {
+                    paramsText.Append(parameter.ParameterName).Append('=').Append(parameter.Value).Append(';');
+                }
+                SqlLogManager.LogMySqlConnection(connection, DateTime.Now, command.CommandText, paramsText.ToString());
+            }
+            Stopwatch watch = Stopwatch.StartNew();
+            try
+            {
+                T result = run();
+                if (item != null) item.Status = true;
+                return result;
+            }
+            catch (Exception e)
+            {
+                if (item != null) item.Exception = e;
+                LogItem logItem = LogQueue.GetLogItem(HttpContext.Current);
+                if (logItem != null && SqlLogManager.CanWrittenSqlLog(command.CommandText, connection.DataSource))
+                {
+                    SqlLogManager.WriteLogItemToFile("SQL 执行失败：" + e.Message + "\n" + command.CommandText, logItem);
+                }
+                throw;
+            }
+            finally
+            {
+                if (item != null)
+                {
+                    item.ElapsedMilliseconds = watch.ElapsedMilliseconds;
+                    sqlExecute.After(item);
+                }
             }
         }
 

@@ -132,10 +132,10 @@ namespace Galbenia.Web.Script
 				// InvalidateCache removes table info by the same composed name, so both must build
 				// it alike.
 				queryCache.TableName = SessionID + "_" + PagerId;
-				SessionCacheManager.Add(SessionID, PagerId, queryCache);
-				// Stale table info under this name is dropped because the cached table was just
-				// replaced.
+				// Stale table info under this name is dropped before the table is replaced, so
+				// the info then kept is the new table's sort and filter.
 				DataTableCache.RemoveTableInfo(queryCache.TableName);
+				SessionCacheManager.Add(SessionID, PagerId, queryCache);
 			}
 			else
 			{ // debug
@@ -625,8 +625,9 @@ namespace Galbenia.Web.Script
 			}
 			DataRow[] array = new DataRow[table.Rows.Count];
 			table.Rows.CopyTo(array, 0);
-			// groupFields is consumed by GroupByFields, because RemoveAt alters the caller's list.
-			List<DataRow>[] listArray = GroupByFields(array, groupFields, subtotalFields, groupFields[0]);
+			// GroupByFields takes the fields off the list it gets, so it gets a copy and the
+			// source's own list serves the next query as well.
+			List<DataRow>[] listArray = GroupByFields(array, new List<string>(groupFields), subtotalFields, groupFields[0]);
 			foreach (List<DataRow> list in listArray)
 			{
 				foreach (DataRow row in list)

@@ -319,7 +319,7 @@ namespace Galbenia.Web.Script
 			if (!(dataSource is DbPagerDataSourceBase)) {
 				ThrowErrorFormat("必须是 DbPagerDataSource 类型");
 			}
-			return ((DbPagerDataSource)dataSource).GetPreloadItems(fields);
+			return ((DbPagerDataSourceBase)dataSource).GetPreloadItems(fields);
 		}
 	}
 

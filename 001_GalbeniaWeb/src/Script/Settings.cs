@@ -25,6 +25,8 @@ namespace Galbenia.Web.Script
             GridPagerDefaultShowGotoButton = true;
             GridPagerDefaultShowRefreshButton = true;
             DbPagerDataSourceRoundValueForSummary = true;
+            // Paged tables sort in memory unless a source, for a large table, sorts in its SQL.
+            DbPagerDataSourceDefaultUseMemorySort = true;
             ClientWidthContextName = "ClientWidth";
             ProfileKeySessionVarName = "UserId";
             WebExportMode = WebExportMode.NPOI;

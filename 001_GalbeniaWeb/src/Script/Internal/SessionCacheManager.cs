@@ -16,24 +16,37 @@ namespace Galbenia.Web.Script.Internal
         private static readonly DataTableCache cache = new DataTableCache(
             AppSettings.GetBool("SessionCache.UseMemcached"), AppSettings.GetString("SessionCache.Path"), AppSettings.GetBool("SessionCache.Debug"));
 
+        /// <summary>
+        /// The stores get the table's name (sessionID + "_" + itemID) as their item id, so their
+        /// table info ("ti_" + item id) is the one the paged sources keep under "ti_" + table name.
+        /// </summary>
+        private static string GetTableItemID(string sessionID, string itemID)
+        {
+            return sessionID + "_" + itemID;
+        }
+
+        /// <summary>Writes the table; its info keeps the view's sort and filter, and no stale chunk count.</summary>
         public static void Add(string sessionID, string itemID, DataTable table)
         {
-            cache.Write(sessionID, itemID, table, Stopwatch.StartNew());
+            table.TableName = GetTableItemID(sessionID, itemID);
+            cache.Write(sessionID, table.TableName, table, Stopwatch.StartNew());
+            DataTableCache.RemoveTableInfo(table.TableName);
             DataTableCache.InitCacheInfo(table);
         }
 
         /// <summary>The cached table with its sort and filter, or null.</summary>
         public static object Get(string sessionID, string itemID)
         {
-            if (!cache.Exists(sessionID, itemID))
+            string id = GetTableItemID(sessionID, itemID);
+            if (!cache.Exists(sessionID, id))
             {
                 return null;
             }
-            DataTable table = cache.Read(sessionID, itemID, Stopwatch.StartNew());
+            DataTable table = cache.Read(sessionID, id, Stopwatch.StartNew());
             if (table != null)
             {
-                table.TableName = sessionID + "_" + itemID;
-                DataTableCache.DealCacheTable(table, table.TableName);
+                table.TableName = id;
+                DataTableCache.DealCacheTable(table, id);
             }
             return table;
         }
@@ -42,7 +55,7 @@ namespace Galbenia.Web.Script.Internal
         {
             if (sessionID != null)
             {
-                cache.Remove(sessionID, itemID);
+                cache.Remove(sessionID, GetTableItemID(sessionID, itemID));
             }
         }
 
@@ -63,10 +76,13 @@ namespace Galbenia.Web.Script.Internal
             DataTableCache.InitCacheInfo(table);
         }
 
-        /// <summary>Stores the changed table again for the current session.</summary>
+        /// <summary>Stores the changed table again for the current session; null (nothing cached) is left.</summary>
         public static void UpdateTableCache(string itemID, DataTable table)
         {
-            Add(HttpContext.Current.Session.SessionID, itemID, table);
+            if (table != null)
+            {
+                Add(HttpContext.Current.Session.SessionID, itemID, table);
+            }
         }
     }
 }
