@@ -9,9 +9,11 @@ using System.Web;
 using System.Web.SessionState;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Entity;
+using Galbenia.Web.Handlers;
 using Galbenia.Web.ORM;
 using Galbenia.Web.Script;
 using Newtonsoft.Json.Linq;
+using NPOI.SS.UserModel;
 using Xunit;
 
 namespace Galbenia.Web.Tests
@@ -118,6 +120,17 @@ namespace Galbenia.Web.Tests
         public bool Active { get; set; }
         [DbIgnore]
         public string Note { get; set; }
+        // Relations are no columns of the table.
+        [OneToOne("kind_id")]
+        public ShopKind Kind { get; set; }
+        [OneToMany("Id")]
+        public List<ShopKind> Kinds { get; set; }
+    }
+
+    public class ShopKind
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
     }
 
     [Collection("data")]
@@ -257,6 +270,38 @@ namespace Galbenia.Web.Tests
             Assert.Equal(2.5m, (decimal)summary["qty"]);
             Assert.NotNull((string)summary["day"]);
             Assert.Equal(1, (int)summary["pid"]);
+        }
+
+        [Fact]
+        public void GridAsSortedAndFilteredExportedToExcel()
+        {
+            var session = NewSession();
+            string pagerId = RenderPager(session, new GoodsSource(servers.ConnectionString));
+            Page(session, pagerId, new { Kind = "饮料" }, 0, 1, new[] { new { DataField = "price", Desc = false } });
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(new { reportName = "商品", detailPagerId = pagerId,
+                detailFields = new object[] { new { name = "名称", dataField = "name" }, new { name = "单价", dataField = "price", columnType = "Number", decimalDigits = 1 } } });
+            var request = new AjaxTests.Request("/_Sys/UI/Report/Export.gspx", "", "data=" + HttpUtility.UrlEncode(ExportTests.Escape(json)),
+                new StringWriter(), "application/x-www-form-urlencoded");
+            var context = new HttpContext(request);
+            SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            var pageInfo = new PageInfo("_Sys/UI/Report/Export.gspx");
+            var script = Galbenia.Web.Script.Internal.TagScript.Load(pageInfo);
+            HttpContext.Current = context;
+            try
+            {
+                GspxHandler.Render(context, pageInfo, script);
+                context.Response.Flush();
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+            request.Sent.Position = 0;
+            ISheet sheet = WorkbookFactory.Create(request.Sent).GetSheetAt(0);
+            Assert.Equal("可乐", sheet.GetRow(2).GetCell(0).StringCellValue);
+            Assert.Equal("咖啡", sheet.GetRow(4).GetCell(0).StringCellValue);
+            Assert.Equal(30.3, sheet.GetRow(4).GetCell(1).NumericCellValue, 6);
+            Assert.Null(sheet.GetRow(5));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace Galbenia.Web.Tests
     public class ExportTests
     {
         /// <summary>JavaScript's escape(), as the client sends the data.</summary>
-        private static string Escape(string s)
+        internal static string Escape(string s)
         {
             var sb = new StringBuilder();
             foreach (char c in s)
