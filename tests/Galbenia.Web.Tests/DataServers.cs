@@ -54,6 +54,8 @@ CREATE PROCEDURE goods_sum() SELECT COUNT(*) AS cnt, SUM(price) AS price FROM go
                 }
             }
             ConnectionString = server + "Database=gw;";
+            // DbHelper reads its settings once, here outside a request (a test request has no site to read them from).
+            new Galbenia.Web.Script.DbHelper(ConnectionString).Dispose();
             using (var c = new MySqlConnection(ConnectionString))
             {
                 c.Open();

@@ -24,6 +24,9 @@ namespace Galbenia.Web.Script
             public List<object[]> rows = new List<object[]>();
         }
 
+        /// <summary>The charset part a MySQL connection string gets: the appSetting "DbHelper.ConnectionCharset" (e.g. "CharSet=utf8mb4").</summary>
+        private static readonly string connectionCharset = Galbenia.Configuration.AppSettings.GetString("DbHelper.ConnectionCharset");
+
         private readonly DbConnection connection;
         private readonly DbType dbType;
         private readonly List<KeyValuePair<string, object>> parameters = new List<KeyValuePair<string, object>>();
@@ -35,6 +38,10 @@ namespace Galbenia.Web.Script
         public DbHelper(string connectionString, DbType dbType)
         {
             this.dbType = dbType;
+            if (dbType == DbType.MySql && !string.IsNullOrEmpty(connectionCharset))
+            {
+                connectionString = connectionString.TrimEnd(';') + ";" + connectionCharset;
+            }
             connection = dbType == DbType.SqlServer ? (DbConnection)new SqlConnection(connectionString) : new MySqlConnection(connectionString);
         }
 
