@@ -76,7 +76,8 @@ namespace ConfigGuide
         }
 
         /// <summary>
-        /// Drops the last path segment and keeps a trailing backslash, so C:\App\Bin gives C:\App\.
+        /// Drops the last path segment and keeps a trailing separator, so C:\App\Bin gives C:\App\ (and
+        /// /opt/App/Bin gives /opt/App/ on Mono).
         /// At a drive root, C:\ stays C:\.
         /// </summary>
         public static string GetProgramFolderUp()

@@ -22,10 +22,19 @@ namespace DataConfig.Tests
         /// <summary>0: no HKLM\SOFTWARE\Microsoft\InetStp, 1: the key without values, 2: the key with MajorVersion.</summary>
         public static void Iis(int state)
         {
-            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\InetStp", false);
-            if (state == 0) return;
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\InetStp"))
+            const string inetStp = @"SOFTWARE\Microsoft\InetStp";
+            if (state == 0)
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(inetStp, false);
+                return;
+            }
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(inetStp))
+            {
                 if (state == 2) key.SetValue("MajorVersion", 10);
+                else key.DeleteValue("MajorVersion", false);
+                // Mono saves a changed key later, from a timer, unless told now.
+                key.Flush();
+            }
         }
     }
 

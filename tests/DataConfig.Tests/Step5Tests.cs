@@ -137,17 +137,12 @@ namespace DataConfig.Tests
 
                 // What the worker doesn't reach on Mono: the IE zone settings and the desktop shortcut.
                 string zone = @"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones\3";
+                // A fresh key (HOME is the tests' own, see test.runsettings); it stays, as Mono saves it later.
+                Registry.CurrentUser.DeleteSubKeyTree(zone, false);
                 Registry.CurrentUser.CreateSubKey(zone).Close();
-                try
-                {
-                    Assert.True(FormMain.SetIESecurity());
-                    using (RegistryKey key = Registry.CurrentUser.OpenSubKey(zone))
-                        Assert.Equal(new object[] { 1, 0, 0, 0x00011000 }, new[] { "1001", "1803", "2200", "CurrentLevel" }.Select(n => key.GetValue(n)));
-                }
-                finally
-                {
-                    Registry.CurrentUser.DeleteSubKeyTree(zone);
-                }
+                Assert.True(FormMain.SetIESecurity());
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(zone))
+                    Assert.Equal(new object[] { 1, 0, 0, 0x00011000 }, new[] { "1001", "1803", "2200", "CurrentLevel" }.Select(n => key.GetValue(n)));
 
                 string desktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 string lnk = Path.Combine(desktop, "全渠道业务同步中心SyncSite.lnk");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -22,6 +21,7 @@ namespace DataConfig.Tests
         readonly Thread watcher;
         readonly ManualResetEventSlim ended = new ManualResetEventSlim();
         readonly List<string> messages = new List<string>();
+        readonly HashSet<Form> seen = new HashSet<Form>();
         volatile bool stopping;
         public FormMain Form { get; private set; }
 
@@ -32,6 +32,8 @@ namespace DataConfig.Tests
 
         static Thread StartUiThread()
         {
+            // The registry folder is set before the wizard first reads the registry.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Host).TypeHandle);
             var thread = new Thread(() => { foreach (Action work in uiWork.GetConsumingEnumerable()) work(); }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -66,12 +68,11 @@ namespace DataConfig.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
                 {
                     if (box.GetType().DeclaringType != typeof(MessageBox) || !box.IsHandleCreated || !box.Visible) continue;
-                    lock (messages)
+                    if (seen.Add(box))
                     {
-                        string text = (string)MessageText.GetValue(box);
-                        if (messages.Count == 0 || !ReferenceEquals(messages[messages.Count - 1], text)) messages.Add(text);
+                        lock (messages) messages.Add((string)MessageText.GetValue(box));
+                        box.BeginInvoke((Action)box.Close);
                     }
-                    box.BeginInvoke((Action)box.Close);
                 }
                 Thread.Sleep(50);
             }
