@@ -248,6 +248,33 @@ namespace Galbenia.Web.Tests
             }
         }
 
+        private sealed class SqlWatch : Galbenia.Web.Common.ISqlExecute
+        {
+            internal readonly List<string> Seen = new List<string>();
+            public void Check(Galbenia.Web.Common.SqlExecuteItem item) { Seen.Add("check " + item.Sql); }
+            public void After(Galbenia.Web.Common.SqlExecuteItem item) { Seen.Add("after " + item.Status + " " + (item.Exception != null)); }
+        }
+
+        [Fact]
+        public void SqlExecuteHookSeesEachCommand()
+        {
+            var watch = new SqlWatch();
+            Galbenia.Web.Common.SqlLogManager.RegisterSqlExecute(watch);
+            try
+            {
+                using (var db = new DbHelper(servers.ConnectionString))
+                {
+                    db.ExecuteSQL("SELECT 1");
+                    Assert.ThrowsAny<Exception>(() => db.ExecuteNonQuerySQL("UPDATE nowhere SET x = 1"));
+                }
+            }
+            finally
+            {
+                Galbenia.Web.Common.SqlLogManager.SqlExecuteProvider = null;
+            }
+            Assert.Equal(new[] { "check SELECT 1", "after True False", "check UPDATE nowhere SET x = 1", "after False True" }, watch.Seen);
+        }
+
         [Fact]
         public void GridPageWithSortFilterAndSummaryThroughPagerCalls()
         {
