@@ -13,7 +13,7 @@ using Tests.Shared;
 namespace EvdaTra.Tests
 {
     /// <summary>The stand-in with the shipped FZDEMO account set, and calls into the plug-in as the gateway makes them.</summary>
-    public sealed class StandIn : IDisposable
+    public class StandIn : IDisposable
     {
         public readonly SqlServerStandInProcess Server = SqlServerStandInProcess.Start(
             Path.Combine(SqlServerStandInProcess.RepoRoot(), "stubs", "SqlServerStandIn", "data"));

@@ -1,0 +1,71 @@
+using System.Linq;
+using CommunicationLib.Entitys;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace EvdaTra.Tests
+{
+    /// <summary>Acknowledging downloaded bills: the acknowledge table and the codes, in one transaction.</summary>
+    public class OrderAcknowledgeTests : IClassFixture<StandIn>
+    {
+        readonly StandIn db;
+        public OrderAcknowledgeTests(StandIn db) { this.db = db; }
+
+        [Fact]
+        public void AcknowledgingCreatesTheTableAndRecordsTheCodesInOneTransaction()
+        {
+            // A code given twice breaks the table's key: the table made for it is rolled back too.
+            Assert.Equal(500, StandIn.Call(db.Secret, "Order.SetVchCodes", "{\"VchCodes\":\"9001,9001\"}").Code);
+            Assert.Equal(0, db.Scalar("select count(*) from sysobjects where name='API_DownedVchcode'"));
+            Assert.Equal(0, StandIn.Call(db.Secret, "Order.SetVchCodes", "{\"VchCodes\":\"9001,9002\"}").Code);
+            Assert.Equal(2, db.Scalar("select count(*) from API_DownedVchcode where in_strSecret='FZDEMO' and Vchcode in (9001,9002)"));
+        }
+    }
+
+    /// <summary>The stand-in after the sync centre has acknowledged purchase order 1002 and sales return 6001.</summary>
+    public sealed class AcknowledgedStandIn : StandIn
+    {
+        public AcknowledgedStandIn() { Data("Order.SetVchCodes", new { VchCodes = "1002,6001" }); }
+    }
+
+    /// <summary>The downloads: open bills with their lines, acknowledged ones left out.</summary>
+    public class OrderDownloadTests : IClassFixture<AcknowledgedStandIn>
+    {
+        readonly StandIn db;
+        public OrderDownloadTests(AcknowledgedStandIn db) { this.db = db; }
+
+        [Fact]
+        public void DownloadsListOpenBillsWithTheirLinesAndLeaveOutAcknowledgedOnes()
+        {
+            JToken purchase = db.Data("Order.QueryPurchaseOrder", Orders.Month);
+            Assert.Equal(new[] { "1001" }, Orders.Codes(purchase));
+            Assert.Equal(480m, (decimal)purchase["Orders"][0]["Total"]);
+            Assert.Equal(new[] { "P001/1/1:2=160", "P001/1/2:1=80", "P002/2/3:2=240" }, purchase["Orders"][0]["Details"]
+                .Select(d => d["UserCode"] + "/" + d["ColorCode"] + "/" + d["SizeCode"] + ":" + ((decimal)d["Qty"]).ToString("0.##") + "=" + ((decimal)d["Total"]).ToString("0.##")).OrderBy(x => x).ToArray());
+            Assert.Equal(new[] { "2001" }, Orders.Codes(db.Data("Order.QuerySaleOrder", Orders.Month)));
+            Assert.Equal(new[] { "3001" }, Orders.Codes(db.Call("Order.QDstGoodsApply", Orders.Month)));
+            JToken returns = db.Call("Order.QueryPurchaseOfReturn", Orders.Month);
+            Assert.Equal(1, (int)returns["TotalCount"]);
+            Assert.Equal(1m, (decimal)returns["Orders"].Single(o => (string)o["Vchcode"] == "5001")["Details"].Single()["Qty"]);
+            Assert.Equal(0, (int)db.Call("Order.QuerySalesReturn", Orders.Month)["TotalCount"]);
+            Assert.Equal(new[] { "7001" }, Orders.Codes(db.Call("Order.QuerySamePriceDst", Orders.Month), "Vchcode"));
+            Assert.Equal(new[] { "8001" }, Orders.Codes(db.Data("Order.QueryOtherStorageOrder", Orders.Month)));
+            JToken other = db.Data("Order.QueryGoodsOrder", new { Vchcodes = new[] { "8001" }, Vchtype = "252" })["Orders"].Single();
+            Assert.Equal(new[] { "QR-001", "1", "K02", "P002/2/3:2" }, new[] { (string)other["Number"], (string)other["Draft"], (string)other["StockCode"],
+                other["Details"].Select(d => d["UserCode"] + "/" + d["ColorCode"] + "/" + d["SizeCode"] + ":" + ((decimal)d["Qty"]).ToString("0.##")).Single() });
+        }
+
+        [Theory]
+        [InlineData("Order.QueryPurchaseOrder", "{\"StartDate\":\"2026-12-31\",\"EndDate\":\"2026-12-01\",\"Page\":1,\"PageSize\":10}", 0, "0")]
+        [InlineData("Order.QuerySaleOrder", "{\"StartDate\":\"2026-11-01\",\"EndDate\":\"2026-11-30\",\"Page\":1,\"PageSize\":10}", 0, "0")]
+        [InlineData("Order.QueryPurchaseOrder", "{\"StartDate\":\"2026-12-01\",\"EndDate\":\"2026-12-31\",\"Page\":1,\"PageSize\":0}", 500, null)]
+        [InlineData("Order.QueryGoodsOrder", "{\"Vchcodes\":[],\"Vchtype\":\"34\"}", 8, null)]
+        [InlineData("Order.QueryGoodsOrder", "{\"Vchcodes\":[\"1\"],\"Vchtype\":\"99\"}", 8, null)]
+        public void DownloadsOutsideTheirRangeFindNothing(string fun, string request, int code, string count)
+        {
+            ReplyEntity reply = StandIn.Call(db.Secret, fun, request);
+            Assert.Equal(code, reply.Code);
+            if (count != null) Assert.Equal(count, JToken.FromObject(reply.Data)["TotalCount"].ToString());
+        }
+    }
+}
