@@ -37,11 +37,6 @@ namespace Galbenia.Web.Script
             set { variables[name] = value; }
         }
 
-        public bool ContainsVariable(string name)
-        {
-            return variables.ContainsKey(name);
-        }
-
         public void RemoveVariable(string name)
         {
             variables.Remove(name);

@@ -93,20 +93,5 @@ namespace Galbenia.Web.Script
                 clientCacheVersions[key] = version + 1;
             }
         }
-
-        /// <summary>The key's data and its version; null data when no provider is registered.</summary>
-        public static object GetClientCacheData(string key, out int version)
-        {
-            IClientCacheProvider provider;
-            lock (clientCacheProviders)
-            {
-                clientCacheVersions.TryGetValue(key, out version);
-                if (!clientCacheProviders.TryGetValue(key, out provider))
-                {
-                    return null;
-                }
-            }
-            return provider.GetData();
-        }
     }
 }

@@ -47,12 +47,6 @@ namespace Galbenia.Web.Script
             set { location = value; }
         }
 
-        /// <summary>Whether attributes go to SetAttribute as they are instead of to properties.</summary>
-        public virtual bool HasDynamicAttributes
-        {
-            get { return false; }
-        }
-
         /// <summary>
         /// Sets the property named like the attribute. An IExpression property takes the
         /// expression itself (a plain value is wrapped); other properties take the value converted

@@ -18,9 +18,7 @@ namespace Galbenia.Web.Script.Expression
             this.column = column;
         }
 
-        public string FileName { get { return fileName; } }
         public int Line { get { return line; } }
-        public int Column { get { return column; } }
 
         /// <summary>The file, as " (文件 name)"; empty when the script has no file.</summary>
         public string FileInfo

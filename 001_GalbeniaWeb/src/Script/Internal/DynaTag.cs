@@ -5,9 +5,5 @@ namespace Galbenia.Web.Script.Internal
     /// </summary>
     internal abstract partial class DynaTag : Tag
     {
-        public override bool HasDynamicAttributes
-        {
-            get { return true; }
-        }
     }
 }

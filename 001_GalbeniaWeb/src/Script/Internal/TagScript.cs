@@ -32,23 +32,16 @@ namespace Galbenia.Web.Script.Internal
         private static readonly Dictionary<string, CacheEntry> cache = new Dictionary<string, CacheEntry>(StringComparer.OrdinalIgnoreCase);
 
         private readonly IScript root;
-        private readonly string fileName;
 
-        private TagScript(IScript root, string fileName)
+        private TagScript(IScript root)
         {
             this.root = root;
-            this.fileName = fileName;
         }
 
         /// <summary>The pages' rendered HTML by page id, while Settings.GspxResolveCache is on; else null.</summary>
         public static Dictionary<string, GspxResolveItem> GspxResolveCache
         {
             get { return Settings.GspxResolveCache ? gspxResolveCache : null; }
-        }
-
-        public string FileName
-        {
-            get { return fileName; }
         }
 
         public void Run(ScriptContext context, HtmlTextWriter writer)
@@ -141,7 +134,7 @@ namespace Galbenia.Web.Script.Internal
                 {
                     ScriptBlock block = new ScriptBlock();
                     ParseContent(reader, block, new List<ElementScript>(), fileName);
-                    return new TagScript(block.Compile(), fileName);
+                    return new TagScript(block.Compile());
                 }
             }
             catch (XmlException e)
