@@ -123,6 +123,13 @@ namespace Galbenia.Web.Script
             }
         }
 
+        /// <summary>As WriteEndInlineTag; lineBreak adds a line break after it when indenting.</summary>
+        public void WriteEndInlineTag(bool lineBreak)
+        {
+            WriteEndInlineTag();
+            if (lineBreak && Indenting) Write(Environment.NewLine);
+        }
+
         /// <summary>An attribute may only follow WriteBeginTag; a null value writes nothing.</summary>
         public void WriteAttribute(string name, object value)
         {
@@ -286,6 +293,12 @@ namespace Galbenia.Web.Script
         {
             string text = HAlignToString(align);
             if (text != null) WriteAttribute("align", text);
+        }
+
+        /// <summary>An align attribute given as text; null or empty writes nothing.</summary>
+        public void WriteAlignAttribute(string align)
+        {
+            if (!string.IsNullOrEmpty(align)) WriteAttribute("align", align);
         }
 
         public void WriteVAlignAttribute(VAlign align)

@@ -41,6 +41,12 @@ namespace Galbenia.Web.Script
             tags[name] = type;
         }
 
+        /// <summary>Registers the type under its class name.</summary>
+        protected void RegisterTag(Type type)
+        {
+            RegisterTag(type.Name, type);
+        }
+
         /// <summary>The tag class of the element name, or null.</summary>
         public Type GetTagType(string name)
         {

@@ -1,17 +1,15 @@
 using System;
 using System.Diagnostics;
+using Newtonsoft.Json;
 
 namespace Galbenia.Logging
 {
     /// <summary>
     /// The framework's log: each entry goes to System.Diagnostics.Trace (its listeners come from
-    /// the site's configuration) and to the Logged event.
+    /// the site's configuration).
     /// </summary>
     public static partial class Log
     {
-        /// <summary>Raised for every entry: level (Info, Warn, Error, Fatal), message, exception or null.</summary>
-        public static event Action<string, string, Exception> Logged;
-
         public static void Info(string message)
         {
             Write("Info", message, null);
@@ -25,6 +23,12 @@ namespace Galbenia.Logging
         public static void Error(string message)
         {
             Write("Error", message, null);
+        }
+
+        /// <summary>Logs a record (e.g. an anonymous object) as its JSON text.</summary>
+        public static void Error(object message)
+        {
+            Error(message as string ?? JsonConvert.SerializeObject(message));
         }
 
         public static void Error(string message, Exception exception)
@@ -58,11 +62,6 @@ namespace Galbenia.Logging
             else
             {
                 Trace.TraceError(line);
-            }
-            Action<string, string, Exception> handler = Logged;
-            if (handler != null)
-            {
-                handler(level, message, exception);
             }
         }
     }
