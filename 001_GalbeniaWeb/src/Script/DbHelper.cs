@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Text;
 using System.Web;
@@ -12,7 +11,7 @@ using MySql.Data.MySqlClient;
 namespace Galbenia.Web.Script
 {
     /// <summary>
-    /// Runs SQL on one connection (MySQL, or SQL Server), with the parameters added before the
+    /// Runs SQL on one MySQL connection, with the parameters added before the
     /// call (@name in the SQL), and turns tables into what the client gets.
     /// </summary>
     public partial class DbHelper : IDisposable
@@ -27,27 +26,17 @@ namespace Galbenia.Web.Script
         /// <summary>The charset part a MySQL connection string gets: the appSetting "DbHelper.ConnectionCharset" (e.g. "CharSet=utf8mb4").</summary>
         private static readonly string connectionCharset = Galbenia.Configuration.AppSettings.GetString("DbHelper.ConnectionCharset");
 
-        private readonly DbConnection connection;
-        private readonly DbType dbType;
+        private readonly MySqlConnection connection;
         private readonly List<KeyValuePair<string, object>> parameters = new List<KeyValuePair<string, object>>();
 
-        public DbHelper(string connectionString) : this(connectionString, DbType.MySql)
+        public DbHelper(string connectionString)
         {
-        }
-
-        public DbHelper(string connectionString, DbType dbType)
-        {
-            this.dbType = dbType;
-            if (dbType == DbType.MySql && !string.IsNullOrEmpty(connectionCharset))
+            if (!string.IsNullOrEmpty(connectionCharset))
             {
                 connectionString = connectionString.TrimEnd(';') + ";" + connectionCharset;
             }
-            connection = dbType == DbType.SqlServer ? (DbConnection)new SqlConnection(connectionString) : new MySqlConnection(connectionString);
+            connection = new MySqlConnection(connectionString);
         }
-
-        public DbType DbType { get { return dbType; } }
-
-        public DbConnection Connection { get { return connection; } }
 
         /// <summary>A parameter of the next command; null is sent as DBNull.</summary>
         public void AddParameter(string name, object value)
@@ -58,11 +47,6 @@ namespace Galbenia.Web.Script
         public DataTable ExecuteSQL(string sql)
         {
             return ExecuteSQL(sql, (IDictionary<string, object>)null);
-        }
-
-        public DataTable ExecuteSQL(string sql, IHashObject paramValues)
-        {
-            return ExecuteSQL(sql, (IDictionary<string, object>)paramValues);
         }
 
         public DataTable ExecuteSQL(string sql, IDictionary<string, object> paramValues)
@@ -91,27 +75,23 @@ namespace Galbenia.Web.Script
 
         /// <summary>
         /// Runs the command between SqlLogManager's hooks: the registered ISqlExecute checks it before
-        /// and hears of it after (MySQL), the connection's last command is noted, and a failure is
+        /// and hears of it after, the connection's last command is noted, and a failure is
         /// written to the request's log when the log filter lets it.
         /// </summary>
         private T Execute<T>(DbCommand command, Func<T> run)
         {
-            MySqlConnection mySqlConnection = connection as MySqlConnection;
-            ISqlExecute sqlExecute = mySqlConnection != null ? SqlLogManager.GetSqlExcute() : null;
-            SqlExecuteItem item = sqlExecute != null ? new SqlExecuteItem(command.CommandText, mySqlConnection) : null;
+            ISqlExecute sqlExecute = SqlLogManager.GetSqlExcute();
+            SqlExecuteItem item = sqlExecute != null ? new SqlExecuteItem(command.CommandText, connection) : null;
             if (item != null)
             {
                 sqlExecute.Check(item);
             }
-            if (mySqlConnection != null)
+            StringBuilder paramsText = new StringBuilder();
+            foreach (DbParameter parameter in command.Parameters)
             {
-                StringBuilder paramsText = new StringBuilder();
-                foreach (DbParameter parameter in command.Parameters)
-                {
-                    paramsText.Append(parameter.ParameterName).Append('=').Append(parameter.Value).Append(';');
-                }
-                SqlLogManager.LogMySqlConnection(connection, DateTime.Now, command.CommandText, paramsText.ToString());
+                paramsText.Append(parameter.ParameterName).Append('=').Append(parameter.Value).Append(';');
             }
+            SqlLogManager.LogMySqlConnection(connection, DateTime.Now, command.CommandText, paramsText.ToString());
             Stopwatch watch = Stopwatch.StartNew();
             try
             {
