@@ -10,7 +10,7 @@ using Enyim.Caching.Memcached;
 
 namespace Enyim.Caching
 {
-    public class MemcachedClient : IDisposable
+    public class MemcachedClient
     {
         private const uint RawFlag = 1, StringFlag = 2, ObjectFlag = 3;
         private readonly string host;
@@ -92,14 +92,6 @@ namespace Enyim.Caching
                 Send("delete " + CheckKey(key) + "\r\n");
                 return ReadLine() == "DELETED";
             }, false);
-        }
-
-        public void Dispose()
-        {
-            lock (sync)
-            {
-                Close();
-            }
         }
 
         private object Run(Func<object> action, object failed)

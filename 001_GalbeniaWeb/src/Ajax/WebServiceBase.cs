@@ -1,5 +1,3 @@
-using System.Web;
-
 namespace Galbenia.Web.Ajax
 {
     /// <summary>
@@ -7,9 +5,5 @@ namespace Galbenia.Web.Ajax
     /// </summary>
     public class WebServiceBase
     {
-        public HttpContext Context
-        {
-            get { return HttpContext.Current; }
-        }
     }
 }
