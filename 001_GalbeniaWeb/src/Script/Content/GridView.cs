@@ -1,9 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
-using System.Reflection;
 using Galbenia.Web.Html;
+using Galbenia.Web.Script.Internal;
 
 namespace Galbenia.Web.Script.Content
 {
@@ -84,39 +83,13 @@ namespace Galbenia.Web.Script.Content
             {
                 return ((DataTable)source).Rows;
             }
-            if (source is DataView)
-            {
-                return ((DataView)source).Cast<DataRowView>().Select(v => v.Row);
-            }
             return source as IEnumerable ?? new object[0];
         }
 
-        /// <summary>A field of the current row: a DataRow column, a dictionary key or a property.</summary>
+        /// <summary>A field of the current row, read as an expression reads a variable's member.</summary>
         internal object GetCurRowValue(string field)
         {
-            object row = curRow;
-            if (row == null)
-            {
-                return null;
-            }
-            DataRow dataRow = row as DataRow;
-            if (dataRow != null)
-            {
-                return dataRow.Table.Columns.Contains(field) && !dataRow.IsNull(field) ? dataRow[field] : null;
-            }
-            IDictionary<string, object> dict = row as IDictionary<string, object>;
-            if (dict != null)
-            {
-                object value;
-                return dict.TryGetValue(field, out value) ? value : null;
-            }
-            IDictionary legacy = row as IDictionary;
-            if (legacy != null)
-            {
-                return legacy.Contains(field) ? legacy[field] : null;
-            }
-            PropertyInfo property = row.GetType().GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-            return property != null ? property.GetValue(row, null) : null;
+            return curRow == null ? null : VariableExpression.GetMember(curRow, field);
         }
     }
 }
