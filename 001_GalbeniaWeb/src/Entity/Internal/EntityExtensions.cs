@@ -61,15 +61,6 @@ namespace Galbenia.Web.Entity.Internal
             {
                 return value is string ? Enum.Parse(target, (string)value, true) : Enum.ToObject(target, Convert.ToInt64(value));
             }
-            if (target == typeof(Guid))
-            {
-                return value is byte[] ? new Guid((byte[])value) : new Guid(value.ToString());
-            }
-            if (target == typeof(bool) && value is string)
-            {
-                string s = (string)value;
-                return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
-            }
             return Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
