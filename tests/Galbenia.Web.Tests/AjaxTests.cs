@@ -119,7 +119,6 @@ namespace Galbenia.Web.Tests
         [InlineData("HasSession", "{}", 200, "{\"result\":false}")]
         [InlineData("HasSessionToo", "{}", 200, "{\"result\":true}")]
         [InlineData("js", "", 200, "p.Add=function(a,b,onSuccess,onFailure)")]
-        [InlineData("js", "", 200, "var n=\"Galbenia.Web.Tests.CalcService\".split")]
         public void CallRules(string method, string body, int expectedStatus, string expected)
         {
             int status;

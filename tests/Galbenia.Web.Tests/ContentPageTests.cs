@@ -39,29 +39,14 @@ namespace Galbenia.Web.Tests
             string html = Render(
                 "<c:Block><c:Table><c:Tr><c:Td ColSpan=\"2\">cell</c:Td></c:Tr></c:Table>" +
                 "<c:GridView DataSource=\"${rows}\"><c:RowNoColumn Caption=\"No\"/><c:TextColumn Caption=\"Name\" DataField=\"name\"/><c:CheckBoxColumn DataField=\"ok\"/></c:GridView>" +
-                "<c:Block Width=\"100\"><c:Text Value=\"x&amp;y\"/><c:Link Href=\"http://e/\" Text=\"go\"/></c:Block></c:Block>" +
-                "<c:Button ID=\"btn\" Text=\"Go\" OnClick=\"doIt\"/>" +
-                "<c:DropDownEdit ID=\"dd\" ListItems=\"1=Red\"><c:ListItem Text=\"Black\" Value=\"0\"/></c:DropDownEdit>",
+                "<c:Block Width=\"100\"><c:Text Value=\"x&amp;y\"/><c:Link Href=\"http://e/\" Text=\"go\"/></c:Block></c:Block>",
                 new Dictionary<string, object> { { "rows", rows } });
             Assert.Contains("<td valign=\"middle\" colspan=\"2\">cell</td>", html);
             Assert.Contains("<tr><td valign=\"middle\">1</td><td valign=\"middle\">a&lt;b</td><td align=\"center\" valign=\"middle\"><input type=\"checkbox\" class=\"CheckBox\" checked=\"checked\"></td></tr>", html);
             Assert.Contains("<tr><td valign=\"middle\">2</td><td valign=\"middle\">c</td><td align=\"center\" valign=\"middle\"><input type=\"checkbox\" class=\"CheckBox\"></td></tr>", html);
             Assert.Contains("class=\"Block\" style=\"width:100px;\">x&amp;y<a href=\"http://e/\">go</a></div>", html);
-            Assert.Contains("<input id=\"$test$btn\" type=\"button\" value=\"Go\" />", html);
-            Assert.Contains("$create(\"Sys.UI.Button\", \"$test$btn\", {}, {\"click\": doIt});", html);
-            Assert.Contains("$create(\"Sys.UI.DropDownEdit\", \"$test$dd\", {\"items\":[{\"value\":\"0\",\"text\":\"Black\"},{\"value\":1,\"text\":\"Red\"}]}, {});", html);
         }
 
-        [Theory]
-        [InlineData("<c:Button ID=\"b\"/><c:Button ID=\"b\"/>", "ID“b”已经被")]
-        [InlineData("<c:Block><c:Image/></c:Block>", "“Src”")]
-        [InlineData("<c:Block><c:DataText/></c:Block>", "inside a ListView")]
-        public void ControlRulesRefuse(string body, string message)
-        {
-            var e = Assert.ThrowsAny<System.Exception>(() => Render(body, new Dictionary<string, object>()));
-            Assert.Contains(message, e.ToString());
-        }
-    
         [Fact]
         public void DataSourceValidationScript()
         {

@@ -177,6 +177,8 @@ namespace Galbenia.Web.Tests
         [Theory]
         [InlineData("<ListView ID=\"lv\" DataSource=\"${src}\"><ListTemplate/></ListView>", "只有翻页的ListView才支持 IPagerDataSource")]
         [InlineData("<u:Pager DataSource=\"${goods}\"/>", "没有实现 IPagerDataSource 接口")]
+        [InlineData("<Button ID=\"b\"/><Button ID=\"b\"/>", "ID“b”已经被")]
+        [InlineData("<Block><DataText/></Block>", "inside a ListView")]
         [InlineData("<u:MediaPlayer/>", "“Url”")]
         [InlineData("<u:DropDownEdit><u:ListItem Value=\"1\"/></u:DropDownEdit>", "“Text”")]
         [InlineData("<Button><u:Report/></Button>", "ReportName 或 ReportNumber")]
