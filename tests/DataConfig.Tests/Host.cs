@@ -8,7 +8,7 @@ namespace DataConfig.Tests
     /// <summary>What the tests set up around the wizard: Mono's file registry and the SQL Server stand-in.</summary>
     static class Host
     {
-        public static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "work");
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "DataConfig.Tests.work");
         public static readonly string TestData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
         public static readonly string ShippedData = Path.Combine(SqlServerStandInProcess.RepoRoot(), "stubs", "SqlServerStandIn", "data");
 

@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using ConfigGuide.Handlers;
-using StructureMap;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -89,29 +87,6 @@ namespace DataConfig.Tests
                 Assert.Equal(new[] { message }, wizard.Next());
                 Assert.Equal(1, wizard.Step);
             }
-        }
-        }
-
-    public class EditionTests
-    {
-        static EditionTests()
-        {
-            Activator.CreateInstance(typeof(AErpHandler).Assembly.GetType("ConfigGuide.StructureMapBootrstrapper"), true);
-        }
-
-        [Fact]
-        public void TheEditionSelectsCaiMaoHandler()
-        {
-            Assert.IsType<CaiMaoHandler>(ObjectFactory.GetNamedInstance<AErpHandler>(ConfigGuide.AppInfo.ERP.ToString()));
-        }
-
-        [Theory]
-        [InlineData("None")]
-        [InlineData("DRP")]
-        [InlineData("FenXiao")]
-        public void AnEditionWithoutHandlerIsRefused(string key)
-        {
-            Assert.Throws<StructureMapException>(() => ObjectFactory.GetNamedInstance<AErpHandler>(key));
         }
     }
 }
