@@ -7,18 +7,14 @@ using System.Xml;
 namespace Microsoft.Web.Administration
 {
     /// <summary>Loads and saves the applicationHost.config-shaped file (the one place for it).</summary>
-    public static class ApplicationHostFile
+    internal static class ApplicationHostFile
     {
-        public const string Setting = "IIS_APPLICATIONHOST_CONFIG";
-
-        /// <summary>Environment variable, else the exe's appSettings key, else applicationHost.config beside the exe.</summary>
+        /// <summary>The environment variable IIS_APPLICATIONHOST_CONFIG, else applicationHost.config beside the exe.</summary>
         public static string Path
         {
             get
             {
-                string path = Environment.GetEnvironmentVariable(Setting);
-                if (string.IsNullOrEmpty(path))
-                    path = System.Configuration.ConfigurationManager.AppSettings[Setting];
+                string path = Environment.GetEnvironmentVariable("IIS_APPLICATIONHOST_CONFIG");
                 if (string.IsNullOrEmpty(path))
                     path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "applicationHost.config");
                 return path;
@@ -51,8 +47,6 @@ namespace Microsoft.Web.Administration
         {
             _doc = ApplicationHostFile.Load();
         }
-
-        internal XmlDocument Document { get { return _doc; } }
 
         private ConfigurationElement AppHostSection(string name)
         {

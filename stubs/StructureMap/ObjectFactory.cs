@@ -8,7 +8,7 @@ using System.Reflection;
 namespace StructureMap
 {
     /// <summary>Marks a base type whose [Pluggable] subtypes are registered by a scan.</summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public sealed class PluginFamilyAttribute : Attribute
     {
     }
@@ -68,7 +68,6 @@ namespace StructureMap
     public interface IContainer
     {
         void Configure(Action<ConfigurationExpression> configure);
-        T GetInstance<T>(string instanceKey);
     }
 
     public sealed class Container : IContainer
@@ -88,8 +87,6 @@ namespace StructureMap
                     if (pluggable == null || type.IsAbstract)
                         continue;
                     for (Type family = type.BaseType; family != null; family = family.BaseType)
-                        Register(family, pluggable.ConcreteKey, type);
-                    foreach (Type family in type.GetInterfaces())
                         Register(family, pluggable.ConcreteKey, type);
                 }
             }
