@@ -8,8 +8,7 @@ namespace Galbenia.Web.Script.Internal
     /// <summary>
     /// The scripts' expression language. Text without "${" is a constant; "${...}" alone gives
     /// the expression's value; text mixing both gives a string. Inside ${ }: variables with
-    /// .Property and [key] steps, 'text' or "text", numbers, true, false, null, parentheses,
-    /// !, == and !=.
+    /// .Property and [key] steps, 'text' or "text", numbers, true, false, null.
     /// </summary>
     internal static class ExpressionParser
     {
@@ -77,7 +76,7 @@ namespace Galbenia.Web.Script.Internal
         public static IExpression ParseExpression(string text)
         {
             Parser parser = new Parser(text);
-            IExpression expression = parser.ParseEquality();
+            IExpression expression = parser.ParsePrimary();
             parser.SkipSpace();
             if (!parser.AtEnd)
             {
@@ -119,38 +118,11 @@ namespace Galbenia.Web.Script.Internal
                 return false;
             }
 
-            public IExpression ParseEquality()
-            {
-                IExpression left = ParseUnary();
-                while (true)
-                {
-                    if (Take("==")) left = new OperatorExpression("==", left, ParseUnary());
-                    else if (Take("!=")) left = new OperatorExpression("!=", left, ParseUnary());
-                    else return left;
-                }
-            }
-
-            private IExpression ParseUnary()
-            {
-                if (Take("!"))
-                {
-                    return new OperatorExpression("!", ParseUnary(), null);
-                }
-                return ParsePrimary();
-            }
-
-            private IExpression ParsePrimary()
+            public IExpression ParsePrimary()
             {
                 SkipSpace();
                 if (AtEnd) throw Error();
                 char ch = text[pos];
-                if (ch == '(')
-                {
-                    pos++;
-                    IExpression inner = ParseEquality();
-                    if (!Take(")")) throw Error();
-                    return inner;
-                }
                 if (ch == '\'' || ch == '"' || char.IsDigit(ch) || ch == '-')
                 {
                     return new ConstantExpression(ParseLiteral());
