@@ -29,14 +29,9 @@ namespace Galbenia.Web.Script.UI
             return LoadData<HashObject>(id);
         }
 
-        public void SaveData(string id, object data)
+        public void SaveData(string id, HashObject data)
         {
             WriteFile(GetConfigFilename(id), data);
-        }
-
-        void IUIConfigStoreProvider.SaveData(string id, HashObject data)
-        {
-            SaveData(id, data);
         }
     }
 }
