@@ -22,11 +22,6 @@ namespace Galbenia.Web.Validation
         /// </summary>
         internal string Tag { get; set; }
 
-        public bool Negated
-        {
-            get { return negated; }
-        }
-
         public string MessageTemplate
         {
             get

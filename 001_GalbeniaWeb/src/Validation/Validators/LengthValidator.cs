@@ -3,25 +3,16 @@ namespace Galbenia.Web.Validation.Validators
     /// <summary>
     /// 字符串长度在范围内；null 的长度按 0 计
     /// </summary>
-    public class LengthValidator : Validator
+    public class LengthValidator : RangeValidator
     {
-        private readonly RangeChecker rangeChecker;
-
         public LengthValidator(int lowerBound, RangeBoundaryType lowerBoundType, int upperBound, RangeBoundaryType upperBoundType, bool negated)
-            : base(null, negated)
+            : base(upperBound, upperBoundType, lowerBound, lowerBoundType, null, negated)
         {
-            rangeChecker = new RangeChecker(lowerBound, lowerBoundType, upperBound, upperBoundType);
         }
 
         protected override bool IsValid(object target)
         {
-            string s = target == null ? string.Empty : target.ToString();
-            return rangeChecker.IsInRange(s.Length);
-        }
-
-        protected override string GetMessage(object target, string key)
-        {
-            return string.Format(MessageTemplate, GetTag(key), rangeChecker.LowerBound, rangeChecker.UpperBound, target);
+            return base.IsValid((target == null ? string.Empty : target.ToString()).Length);
         }
 
         protected override string DefaultNonNegatedMessageTemplate

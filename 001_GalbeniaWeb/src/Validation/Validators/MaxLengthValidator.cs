@@ -3,20 +3,16 @@ namespace Galbenia.Web.Validation.Validators
     /// <summary>
     /// 字符串长度不超过上限；null 的长度按 0 计
     /// </summary>
-    public class MaxLengthValidator : Validator
+    public class MaxLengthValidator : RangeValidator
     {
-        private readonly RangeChecker rangeChecker;
-
         public MaxLengthValidator(int upperBound, RangeBoundaryType upperBoundType, bool negated)
-            : base(null, negated)
+            : base(upperBound, upperBoundType, null, RangeBoundaryType.Ignore, null, negated)
         {
-            rangeChecker = new RangeChecker(null, RangeBoundaryType.Ignore, upperBound, upperBoundType);
         }
 
         protected override bool IsValid(object target)
         {
-            string s = target == null ? string.Empty : target.ToString();
-            return rangeChecker.IsInRange(s.Length);
+            return base.IsValid((target == null ? string.Empty : target.ToString()).Length);
         }
 
         protected override string GetMessage(object target, string key)
