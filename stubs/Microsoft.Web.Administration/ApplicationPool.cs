@@ -77,18 +77,11 @@ namespace Microsoft.Web.Administration
 
         public ProcessModelIdentityType IdentityType
         {
-            get
-            {
-                object value = GetAttributeValue("identityType");
-                return value == null ? ProcessModelIdentityType.ApplicationPoolIdentity
-                    : (ProcessModelIdentityType)Enum.Parse(typeof(ProcessModelIdentityType), (string)value, true);
-            }
             set { SetAttributeValue("identityType", value.ToString()); }
         }
 
         public TimeSpan IdleTimeout
         {
-            get { return GetTimeSpan("idleTimeout", TimeSpan.FromMinutes(20)); }
             set { SetTimeSpan("idleTimeout", value); }
         }
     }
@@ -113,7 +106,6 @@ namespace Microsoft.Web.Administration
 
         public TimeSpan Time
         {
-            get { return GetTimeSpan("time", TimeSpan.FromMinutes(1740)); }
             set { SetTimeSpan("time", value); }
         }
     }

@@ -80,12 +80,6 @@ namespace Microsoft.Web.Administration
             return child;
         }
 
-        internal TimeSpan GetTimeSpan(string attributeName, TimeSpan defaultValue)
-        {
-            object value = GetAttributeValue(attributeName);
-            return value == null ? defaultValue : TimeSpan.Parse((string)value, System.Globalization.CultureInfo.InvariantCulture);
-        }
-
         internal void SetTimeSpan(string attributeName, TimeSpan value)
         {
             SetAttributeValue(attributeName, value.ToString("c"));
