@@ -53,14 +53,7 @@ namespace Galbenia.Web.Validation
             var root = new ValidatorScriptNode("");
             root.Root = root;
             AddScriptMembers(root, type, new HashSet<Type>());
-            if (!root.HasValidation)
-            {
-                return false;
-            }
-            var sb = new StringBuilder();
-            root.Render(sb, serializer ?? JavaScriptSerializer.CreateInstance());
-            script = sb.ToString();
-            return true;
+            return Render(root, serializer, ref script);
         }
 
         public static bool RenderScriptFromRule(string target, ValidationRule rule, out string script, JavaScriptSerializer serializer)
@@ -76,6 +69,11 @@ namespace Galbenia.Web.Validation
                     node.AddValidator(validatorScript);
                 }
             }
+            return Render(node, serializer, ref script);
+        }
+
+        private static bool Render(ValidatorScriptNode node, JavaScriptSerializer serializer, ref string script)
+        {
             if (!node.HasValidation)
             {
                 return false;
