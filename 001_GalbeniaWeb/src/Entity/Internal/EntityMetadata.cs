@@ -34,7 +34,7 @@ namespace Galbenia.Web.Entity.Internal
                 {
                     continue;
                 }
-                var meta = new PropertyMeta(field.FieldName, property);
+                var meta = new PropertyMeta(property);
                 properties[field.FieldName] = meta;
                 if (!properties.ContainsKey(field.PropertyName))
                 {

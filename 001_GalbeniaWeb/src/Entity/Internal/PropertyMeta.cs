@@ -7,13 +7,10 @@ namespace Galbenia.Web.Entity.Internal
     /// </summary>
     internal sealed class PropertyMeta
     {
-        public PropertyMeta(string fieldName, PropertyInfo propertyInfo)
+        public PropertyMeta(PropertyInfo propertyInfo)
         {
-            FieldName = fieldName;
             PropertyInfo = propertyInfo;
         }
-
-        public string FieldName { get; private set; }
 
         public PropertyInfo PropertyInfo { get; private set; }
     }
