@@ -114,7 +114,12 @@ namespace CallaRa.PlugInUpgrade.Tests
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(install, "CallaRa.PlugInUpgrade.exe") + "\" " + args) { WorkingDirectory = install, UseShellExecute = false };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["IIS_APPLICATIONHOST_CONFIG"] = iisConfig;
-            using (var p = Process.Start(psi)) Assert.True(p.WaitForExit(60000));
+            using (var p = Process.Start(psi))
+            {
+                bool exited = p.WaitForExit(60000);
+                if (!exited) p.Kill();
+                Assert.True(exited);
+            }
         }
 
         static object Scalar(SqlServerStandInProcess sql, string database, string query)

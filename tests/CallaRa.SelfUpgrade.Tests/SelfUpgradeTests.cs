@@ -33,7 +33,12 @@ namespace CallaRa.SelfUpgrade.Tests
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CallaRa.SelfUpgrade.exe");
             var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args)) { WorkingDirectory = work, UseShellExecute = false };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var p = Process.Start(psi)) Assert.True(p.WaitForExit(60000));
+            using (var p = Process.Start(psi))
+            {
+                bool exited = p.WaitForExit(60000);
+                if (!exited) p.Kill();
+                Assert.True(exited);
+            }
             for (int i = 0; i < 100 && !File.Exists(argsFile); i++) Thread.Sleep(100);
             Thread.Sleep(200);
             return File.ReadAllText(argsFile);
