@@ -47,9 +47,6 @@ Sys.UI = Sys.UI || {};
     Form.prototype.doInit = function (service) { this._service = service || null; };
     Form.prototype.get_service = function () { return this._service; };
     Form.prototype.setValidationNode = function (name, node) { this._validation[name] = node; };
-    Form.prototype.addValidationNode = function (name, node) {
-        (this._validation[name] = this._validation[name] || []).push(node);
-    };
     Form.prototype._addChilds = function (ids) { this._childs = this._childs.concat(ids); };
     Form.prototype.focusActiveControl = function (id) {
         var element = id ? ($get(id) || $get('$' + this._id + '$' + id)) : null;
@@ -86,9 +83,7 @@ Sys.UI = Sys.UI || {};
     Sys.Application = {
         _settings: {},
         initialize: function (settings) { this._settings = settings || {}; },
-        get_settings: function () { return this._settings; },
         set_scriptPath: function (path) { this._scriptPath = path; },
-        get_scriptPath: function () { return this._scriptPath; },
         add_init: function (fn) { if (loaded) fn(); else inits.push(fn); },
         getForm: function (id, isAsync) { return forms[id] || (forms[id] = new Form(id, isAsync)); },
         get_forms: function () { return forms; }

@@ -6,7 +6,6 @@ namespace Galbenia.Web.Script
 {
     public enum DbHelperCommandKind
     {
-        Text,
-        StoredProcedure
+        Text
     }
 }

@@ -13,12 +13,10 @@ namespace Galbenia.Web.Script.Internal
     {
         private static readonly Enyim.Caching.MemcachedClient shared = new Enyim.Caching.MemcachedClient();
         private readonly string key;
-        private readonly bool isDebugging;
 
         public MemcachedClient(string key, bool isDebugging)
         {
             this.key = key;
-            this.isDebugging = isDebugging;
         }
 
         public static Enyim.Caching.MemcachedClient CreateMemcached()
