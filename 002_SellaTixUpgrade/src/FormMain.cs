@@ -48,8 +48,9 @@ namespace SellaTix.Upgrade
             btnCheck.Click += (s, e) => { if (CheckCommand.CanExecute(null)) CheckCommand.Execute(null); };
             if (selfUpdateFail)
             {
+                // In the title: the status line is taken by the check that checkNow starts at once.
                 LogHelper.Instance.Error("升级程序自身更新失败");
-                lblStatus.Text = "升级程序自身更新失败";
+                Text += " - 升级程序自身更新失败";
             }
         }
 
