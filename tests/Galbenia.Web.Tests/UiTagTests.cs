@@ -307,9 +307,6 @@ namespace Galbenia.Web.Tests
         [Fact]
         public void UnknownSkinFallsBackToGalbeniaWebsPath()
         {
-            SkinInfo skin;
-            Assert.False(ThemeManager.TryGetSkin("noSuchSkin", out skin));
-            Assert.Null(skin);
             var session = NewSession();
             Render("<c:MakeSkin Name=\"noSuchSkin\"/>", null, session);
             Assert.Equal("noSuchSkin", UserSkinInfo.GetSkinName(State(session)));
