@@ -11,7 +11,7 @@ namespace Galbenia.Web.Ajax
 {
     /// <summary>
     /// Serves <c>&lt;AppRoot&gt;&lt;assembly&gt;/&lt;Type&gt;.ajax/&lt;Method&gt;</c>: the posted JSON object
-    /// (or the form/query values) gives the arguments by name; the answer is
+    /// gives the arguments by name; the answer is
     /// <c>{"result": value}</c>, or status 500 with <c>{"error": message}</c>.
     /// <c>.../&lt;Type&gt;.ajax/js</c> is the type's client proxy.
     /// </summary>
@@ -152,20 +152,7 @@ namespace Galbenia.Web.Ajax
             {
                 body = reader.ReadToEnd();
             }
-            if (!string.IsNullOrEmpty(body) && body.TrimStart().StartsWith("{"))
-            {
-                return (IDictionary<string, object>)serializer.DeserializeObject(body);
-            }
-            var values = new HashObject();
-            foreach (string key in request.QueryString.AllKeys)
-            {
-                if (key != null) values[key] = request.QueryString[key];
-            }
-            foreach (string key in request.Form.AllKeys)
-            {
-                if (key != null) values[key] = request.Form[key];
-            }
-            return values;
+            return string.IsNullOrWhiteSpace(body) ? new HashObject() : (IDictionary<string, object>)serializer.DeserializeObject(body);
         }
 
         private static void WriteResult(HttpResponse response, object result, WebServiceData data)
