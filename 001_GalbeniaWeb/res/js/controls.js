@@ -23,8 +23,6 @@
     Control.prototype.get_id = function () { return this._id; };
     Control.prototype.get_element = function () { return this._element; };
     Control.prototype.get_form = function () { return this._form || null; };
-    Control.prototype.get = function (name) { return this._properties[name]; };
-    Control.prototype.set = function (name, value) { this._properties[name] = value; };
     Control.prototype.get_value = function () {
         return this._element && 'value' in this._element ? this._element.value : this._properties.value;
     };
@@ -104,7 +102,6 @@
 
     // Columns of a client grid: no element, only what a grid asks of them.
     var Column = define('Column', Control, {
-        initialize: function () { Control.prototype.initialize.call(this); },
         getText: function (value) { return value == null ? '' : String(value); }
     });
     var DropDownColumn = define('DropDownColumn', Column, {
