@@ -43,11 +43,11 @@ namespace Enyim.Caching
             return value is T ? (T)value : default(T);
         }
 
-        public object Get(string key)
+        private object Get(string key)
         {
             return Run(() =>
             {
-                Send("get " + CheckKey(key) + "\r\n");
+                Send("get " + key + "\r\n");
                 string line = ReadLine();
                 if (line == "END")
                 {
@@ -70,17 +70,17 @@ namespace Enyim.Caching
         }
 
         /// <summary>
-        /// Add stores only a new key, Replace only an existing one, Set either; false when the
-        /// server refused or can't be reached.
+        /// Replace stores only an existing key, Set any; false when the server refused or can't
+        /// be reached.
         /// </summary>
         public bool Store(StoreMode mode, string key, object value)
         {
             uint flags;
             byte[] data = Encode(value, out flags);
-            string command = mode == StoreMode.Add ? "add" : mode == StoreMode.Replace ? "replace" : "set";
+            string command = mode == StoreMode.Replace ? "replace" : "set";
             return (bool)Run(() =>
             {
-                Send(command + " " + CheckKey(key) + " " + flags + " 0 " + data.Length + "\r\n", data);
+                Send(command + " " + key + " " + flags + " 0 " + data.Length + "\r\n", data);
                 return ReadLine() == "STORED";
             }, false);
         }
@@ -89,7 +89,7 @@ namespace Enyim.Caching
         {
             return (bool)Run(() =>
             {
-                Send("delete " + CheckKey(key) + "\r\n");
+                Send("delete " + key + "\r\n");
                 return ReadLine() == "DELETED";
             }, false);
         }
@@ -123,22 +123,6 @@ namespace Enyim.Caching
             }
             client = null;
             stream = null;
-        }
-
-        private static string CheckKey(string key)
-        {
-            if (string.IsNullOrEmpty(key) || key.Length > 250)
-            {
-                throw new ArgumentException("memcached key must be 1..250 characters", "key");
-            }
-            foreach (char c in key)
-            {
-                if (c <= ' ' || c == 127)
-                {
-                    throw new ArgumentException("memcached key may not hold spaces or control characters", "key");
-                }
-            }
-            return key;
         }
 
         private void Send(string line, byte[] data = null)

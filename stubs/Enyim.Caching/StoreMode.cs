@@ -3,8 +3,6 @@ namespace Enyim.Caching.Memcached
 {
     public enum StoreMode
     {
-        /// <summary>Store only when the key is new.</summary>
-        Add,
         /// <summary>Store only when the key exists.</summary>
         Replace,
         /// <summary>Store in any case.</summary>
