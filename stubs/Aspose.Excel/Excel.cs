@@ -16,11 +16,7 @@ namespace Aspose.Excel
     public enum TextAlignmentType
     {
         General,
-        Left,
-        Center,
-        Right,
-        Top,
-        Bottom
+        Center
     }
 
     public class Excel
@@ -217,8 +213,8 @@ namespace Aspose.Excel
                 }
                 font.IsBold = style.Font.IsBold;
                 cellStyle.SetFont(font);
-                cellStyle.Alignment = ToHorizontal(style.HorizontalAlignment);
-                cellStyle.VerticalAlignment = ToVertical(style.VerticalAlignment);
+                cellStyle.Alignment = style.HorizontalAlignment == TextAlignmentType.Center ? HorizontalAlignment.Center : HorizontalAlignment.General;
+                cellStyle.VerticalAlignment = style.VerticalAlignment == TextAlignmentType.Center ? VerticalAlignment.Center : VerticalAlignment.Bottom;
                 if (format != null)
                 {
                     cellStyle.DataFormat = workbook.CreateDataFormat().GetFormat(format);
@@ -226,27 +222,6 @@ namespace Aspose.Excel
                 styles.Add(key, cellStyle);
             }
             cell.CellStyle = cellStyle;
-        }
-
-        private static HorizontalAlignment ToHorizontal(TextAlignmentType type)
-        {
-            switch (type)
-            {
-                case TextAlignmentType.Left: return HorizontalAlignment.Left;
-                case TextAlignmentType.Center: return HorizontalAlignment.Center;
-                case TextAlignmentType.Right: return HorizontalAlignment.Right;
-                default: return HorizontalAlignment.General;
-            }
-        }
-
-        private static VerticalAlignment ToVertical(TextAlignmentType type)
-        {
-            switch (type)
-            {
-                case TextAlignmentType.Top: return VerticalAlignment.Top;
-                case TextAlignmentType.Center: return VerticalAlignment.Center;
-                default: return VerticalAlignment.Bottom;
-            }
         }
     }
 
