@@ -14,6 +14,7 @@ using Galbenia.Web.Script.Content;
 using Galbenia.Web.Script.Internal;
 using Galbenia.Web.Script.UI;
 using Galbenia.Web.Script.UI.Charts;
+using Galbenia.Web.Validation.Validators;
 using Xunit;
 
 namespace Galbenia.Web.Tests
@@ -70,9 +71,9 @@ namespace Galbenia.Web.Tests
         }
 
         /// <summary>A page of the given body, run as GspxHandler.Render runs it, with the variables a controller would set.</summary>
-        private static string Render(string body, IDictionary<string, object> vars = null, HttpSessionStateContainer session = null)
+        private static string Render(string body, IDictionary<string, object> vars = null, HttpSessionStateContainer session = null, string pageAttributes = "")
         {
-            string xml = "<Page xmlns=\"Galbenia.Content\" xmlns:u=\"Galbenia.UI\" xmlns:c=\"Galbenia.Core\" Title=\"T\">" + body + "</Page>";
+            string xml = "<Page xmlns=\"Galbenia.Content\" xmlns:u=\"Galbenia.UI\" xmlns:c=\"Galbenia.Core\" Title=\"T\"" + pageAttributes + ">" + body + "</Page>";
             Platform.Init();
             HttpContext context = NewContext(new PageRequest("Ui.gspx", ""), session ?? NewSession());
             TagScript script = TagScript.Parse(new StringReader(xml), "Ui.gspx");
@@ -101,6 +102,39 @@ namespace Galbenia.Web.Tests
                 new HashObject { { "name", "苹果" }, { "qty", 3 } },
                 new HashObject { { "name", "梨" }, { "qty", 5 } },
                 new HashObject { { "name", "桃" }, { "qty", 7 } } };
+        }
+
+        public class User
+        {
+            [NotNull, MaxLength(5)]
+            public string Name { get; set; }
+
+            public int Age { get; set; }
+        }
+
+        [Fact]
+        public void ContentTagsRender()
+        {
+            var rows = new List<HashObject> {
+                new HashObject { { "name", "a<b" }, { "ok", true } },
+                new HashObject { { "name", "c" }, { "ok", false } } };
+            string html = Render(
+                "<Block><Table><Tr><Td ColSpan=\"2\">cell</Td></Tr></Table>" +
+                "<GridView DataSource=\"${rows}\"><RowNoColumn Caption=\"No\"/><TextColumn Caption=\"Name\" DataField=\"name\"/><CheckBoxColumn DataField=\"ok\"/></GridView>" +
+                "<Block Width=\"100\"><Text Value=\"x&amp;y\"/><Link Href=\"http://e/\" Text=\"go\"/></Block></Block>",
+                new Dictionary<string, object> { { "rows", rows } });
+            Assert.Contains("<td valign=\"middle\" colspan=\"2\">cell</td>", html);
+            Assert.Contains("<tr><td valign=\"middle\">1</td><td valign=\"middle\">a&lt;b</td><td align=\"center\" valign=\"middle\"><input type=\"checkbox\" class=\"CheckBox\" checked=\"checked\"></td></tr>", html);
+            Assert.Contains("<tr><td valign=\"middle\">2</td><td valign=\"middle\">c</td><td align=\"center\" valign=\"middle\"><input type=\"checkbox\" class=\"CheckBox\"></td></tr>", html);
+            Assert.Contains("class=\"Block\" style=\"width:100px;\">x&amp;y<a href=\"http://e/\">go</a></div>", html);
+        }
+
+        [Fact]
+        public void DataSourceValidationScript()
+        {
+            string html = Render("<Button/>", new Dictionary<string, object> { { "user", new User { Name = "ann" } } }, null, " DataSource=\"${user}\"");
+            Assert.Contains("form.setValidationNode(\"\", {\"\": [], childNodes: [{\"Name\": [$createValidator(NotNullValidator),"
+                + "$createValidator(MaxLengthValidator, {\"upperBound\":5,\"upperBoundType\":1})]}]});", html);
         }
 
         [Fact]
