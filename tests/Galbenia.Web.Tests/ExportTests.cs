@@ -10,7 +10,11 @@ using Xunit;
 
 namespace Galbenia.Web.Tests
 {
-    /// <summary>The Excel export page (_Sys/UI/Report/Export.gspx) as the page handler runs it for a posted report.</summary>
+    /// <summary>
+    /// The Excel export page (_Sys/UI/Report/Export.gspx) as the page handler runs it for a posted report; in the data
+    /// tests' collection, which export too, so no test runs while another has set Settings.WebExportMode.
+    /// </summary>
+    [Collection("data")]
     public class ExportTests
     {
         /// <summary>JavaScript's escape(), as the client sends the data.</summary>
