@@ -1,4 +1,5 @@
 using System;
+using Galbenia.Web.Script.UI.Tabs;
 using Galbenia.Common;
 using Galbenia.Web.Common;
 using Galbenia.Web.Script;

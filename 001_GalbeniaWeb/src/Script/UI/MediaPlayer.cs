@@ -4,6 +4,8 @@ using System.Security.Principal;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.Design;
+using Galbenia.Web.Design;
+using EID=Galbenia.Web.ErrorInfoDisplay;
 
 namespace Galbenia.Web.Script.UI
 {

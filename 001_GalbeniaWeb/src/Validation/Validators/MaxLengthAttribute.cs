@@ -1,5 +1,6 @@
 using System;
 using Galbenia.Validation.Configuration;
+using Galbenia.Utility;
 
 namespace Galbenia.Web.Validation.Validators
 {
