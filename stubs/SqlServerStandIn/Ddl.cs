@@ -9,7 +9,8 @@ partial class Session
     static string Text(TSqlFragment f) =>
         string.Concat(Enumerable.Range(f.FirstTokenIndex, f.LastTokenIndex - f.FirstTokenIndex + 1).Select(i => f.ScriptTokenStream[i].Text));
 
-    string ColumnDef(ColumnDefinition c, bool alter)
+    /// <summary>A column of the table's primary key is NOT NULL, as on SQL Server (SQLite would let it hold NULL).</summary>
+    string ColumnDef(ColumnDefinition c, bool alter, bool key = false)
     {
         if (c.ComputedColumnExpression != null)
             return Ident(c.ColumnIdentifier) + " GENERATED ALWAYS AS (" + Expr(c.ComputedColumnExpression) + ") VIRTUAL";
@@ -21,8 +22,9 @@ partial class Session
             switch (k)
             {
                 case NullableConstraintDefinition n when !n.Nullable && (!alter || hasDefault) && c.IdentityOptions == null: s += " NOT NULL"; break;
-                case UniqueConstraintDefinition u when !alter: s += u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE"; break;
+                case UniqueConstraintDefinition u when !alter: s += u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE"; key |= u.IsPrimaryKey; break;
             }
+        if (key && c.IdentityOptions == null && !s.Contains(" NOT NULL")) s += " NOT NULL";
         if (hasDefault) s += " DEFAULT (" + Expr(c.DefaultConstraint.Expression) + ")";
         return s;
     }
@@ -30,7 +32,9 @@ partial class Session
     /// <summary>CREATE TABLE from a T-SQL table definition; IDENTITY columns are filled by a trigger from the rowid.</summary>
     void Create(string target, string name, TableDefinition def, bool temp)
     {
-        var parts = def.ColumnDefinitions.Select(c => ColumnDef(c, false)).ToList();
+        var keys = def.TableConstraints.OfType<UniqueConstraintDefinition>().Where(u => u.IsPrimaryKey)
+            .SelectMany(u => u.Columns.Select(c => c.Column.MultiPartIdentifier.Identifiers[^1].Value)).ToHashSet(StringComparer.OrdinalIgnoreCase);
+        var parts = def.ColumnDefinitions.Select(c => ColumnDef(c, false, keys.Contains(c.ColumnIdentifier.Value))).ToList();
         foreach (var k in def.TableConstraints)
             if (k is UniqueConstraintDefinition u)
                 parts.Add((u.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(c => Q(c.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");

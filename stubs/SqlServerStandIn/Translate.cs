@@ -334,7 +334,7 @@ partial class Session
                     var prop = StrArg(1).ToLowerInvariant();
                     var kind = prop switch { "isusertable" => "'U'", "isprocedure" => "'P'", "isview" => "'V'", _ => null };
                     if (kind == null) throw new SqlError(8114, "OBJECTPROPERTY '" + prop + "' is not supported by the stand-in.");
-                    return "(SELECT count(*) FROM sysobjects WHERE id = " + A(0) + " AND xtype = " + kind + ")";
+                    return "(CASE WHEN " + A(0) + " IN (SELECT id FROM sysobjects WHERE xtype = " + kind + ") THEN 1 ELSE 0 END)";
                 }
             case "DATABASEPROPERTYEX":
                 {
