@@ -19,6 +19,9 @@ namespace EvdaTra.Tests
             Assert.Equal(0, db.Scalar("select count(*) from sysobjects where name='API_DownedVchcode'"));
             Assert.Equal(0, StandIn.Call(db.Secret, "Order.SetVchCodes", "{\"VchCodes\":\"9001,9002\"}").Code);
             Assert.Equal(2, db.Scalar("select count(*) from API_DownedVchcode where in_strSecret='FZDEMO' and Vchcode in (9001,9002)"));
+            // Again, into the table that now exists: codes already recorded are skipped.
+            Assert.Equal(0, StandIn.Call(db.Secret, "Order.SetVchCodes", "{\"VchCodes\":\"9002,9003\"}").Code);
+            Assert.Equal(3, db.Scalar("select count(*) from API_DownedVchcode where in_strSecret='FZDEMO' and Vchcode in (9001,9002,9003)"));
         }
     }
 
@@ -53,6 +56,10 @@ namespace EvdaTra.Tests
             JToken other = db.Data("Order.QueryGoodsOrder", new { Vchcodes = new[] { "8001" }, Vchtype = "252" })["Orders"].Single();
             Assert.Equal(new[] { "QR-001", "1", "K02", "P002/2/3:2" }, new[] { (string)other["Number"], (string)other["Draft"], (string)other["StockCode"],
                 other["Details"].Select(d => d["UserCode"] + "/" + d["ColorCode"] + "/" + d["SizeCode"] + ":" + ((decimal)d["Qty"]).ToString("0.##")).Single() });
+
+            db.Data("Order.SetVchCodes", new { VchCodes = "1001,5001" });
+            Assert.Equal(0, (int)db.Data("Order.QueryPurchaseOrder", Orders.Month)["TotalCount"]);
+            Assert.Equal(0, (int)db.Call("Order.QueryPurchaseOfReturn", Orders.Month)["TotalCount"]);
         }
 
         [Theory]
