@@ -175,11 +175,8 @@ static class Values
         if (v == null || v is DBNull || t == null) return v is DBNull ? null : v;
         if (t.IsText && (style != 0 || v is string) && !(v is long or double))
         {
-            if (style != 0 && v is string ds && ds.Length >= 8 && char.IsDigit(ds[0]) && DateTime.TryParse(ds, Inv, DateTimeStyles.None, out var dt))
-            {
-                var fmt = style switch { 20 or 120 => "yyyy-MM-dd HH:mm:ss", 21 or 121 => "yyyy-MM-dd HH:mm:ss.fff", 23 => "yyyy-MM-dd", 112 => "yyyyMMdd", 111 => "yyyy/MM/dd", 108 => "HH:mm:ss", 102 => "yyyy.MM.dd", 126 => "yyyy-MM-ddTHH:mm:ss.fff", _ => "MMM d yyyy h:mmtt" };
-                v = dt.ToString(fmt, Inv);
-            }
+            if (style == 20 && v is string ds && ds.Length >= 8 && char.IsDigit(ds[0]) && DateTime.TryParse(ds, Inv, DateTimeStyles.None, out var dt))
+                v = dt.ToString("yyyy-MM-dd HH:mm:ss", Inv);
             var s = (string)v;
             return t.Length > 0 && s.Length > t.Length ? s.Substring(0, t.Length) : s;
         }
@@ -196,49 +193,6 @@ static class Values
         var d = ParseDate(v);
         return dateOnly ? d.ToString("yyyy-MM-dd", Inv) : d.ToString(DateFormat, Inv);
     }
-
-    static DateTime AddPart(string part, long n, DateTime d) => part switch
-    {
-        "year" or "yy" or "yyyy" => d.AddYears((int)n),
-        "quarter" or "qq" or "q" => d.AddMonths(3 * (int)n),
-        "month" or "mm" or "m" => d.AddMonths((int)n),
-        "day" or "dd" or "d" or "dayofyear" or "dy" or "y" or "weekday" or "dw" => d.AddDays(n),
-        "week" or "wk" or "ww" => d.AddDays(7 * n),
-        "hour" or "hh" => d.AddHours(n),
-        "minute" or "mi" or "n" => d.AddMinutes(n),
-        "second" or "ss" or "s" => d.AddSeconds(n),
-        "millisecond" or "ms" => d.AddMilliseconds(n),
-        _ => throw new SqlError(155, "'" + part + "' is not a recognized dateadd option."),
-    };
-
-    static long DiffPart(string part, DateTime a, DateTime b) => part switch
-    {
-        "year" or "yy" or "yyyy" => b.Year - a.Year,
-        "quarter" or "qq" or "q" => (b.Year - a.Year) * 4 + (b.Month - 1) / 3 - (a.Month - 1) / 3,
-        "month" or "mm" or "m" => (b.Year - a.Year) * 12 + b.Month - a.Month,
-        "day" or "dd" or "d" or "dayofyear" or "dy" or "y" => (long)(b.Date - a.Date).TotalDays,
-        "week" or "wk" or "ww" => (long)((b.Date.AddDays(-(int)b.DayOfWeek) - a.Date.AddDays(-(int)a.DayOfWeek)).TotalDays / 7),
-        "hour" or "hh" => (long)(Trunc(b, TimeSpan.TicksPerHour) - Trunc(a, TimeSpan.TicksPerHour)) / TimeSpan.TicksPerHour,
-        "minute" or "mi" or "n" => (long)(Trunc(b, TimeSpan.TicksPerMinute) - Trunc(a, TimeSpan.TicksPerMinute)) / TimeSpan.TicksPerMinute,
-        "second" or "ss" or "s" => (long)(Trunc(b, TimeSpan.TicksPerSecond) - Trunc(a, TimeSpan.TicksPerSecond)) / TimeSpan.TicksPerSecond,
-        _ => (long)(b - a).TotalMilliseconds,
-    };
-    static long Trunc(DateTime d, long unit) => d.Ticks / unit * unit;
-
-    static long DatePart(string part, DateTime d) => part switch
-    {
-        "year" or "yy" or "yyyy" => d.Year,
-        "quarter" or "qq" or "q" => (d.Month - 1) / 3 + 1,
-        "month" or "mm" or "m" => d.Month,
-        "day" or "dd" or "d" => d.Day,
-        "dayofyear" or "dy" or "y" => d.DayOfYear,
-        "weekday" or "dw" => (int)d.DayOfWeek + 1,
-        "week" or "wk" or "ww" => CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday),
-        "hour" or "hh" => d.Hour,
-        "minute" or "mi" or "n" => d.Minute,
-        "second" or "ss" or "s" => d.Second,
-        _ => d.Millisecond,
-    };
 
     static string Str(object v) => v == null || v is DBNull ? null : Text(v);
     static object N(object v) => v is DBNull ? null : v;
@@ -262,38 +216,7 @@ static class Values
         c.CreateFunction("_add", (object a, object b) => Add(a, b), true);
         c.CreateFunction("_cast", (object v, string t, long style) => Cast(N(v), t, style), true);
         c.CreateFunction("_dt", (object v, long dateOnly) => Date(N(v), dateOnly != 0), true);
-        c.CreateFunction("_getdate", () => DateTime.Now.ToString(DateFormat, Inv), false);
-        c.CreateFunction("_newid", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
-        c.CreateFunction("_dateadd", (string p, object n, object d) => N(d) == null || N(n) == null ? null : AddPart(p.ToLowerInvariant(), Convert.ToInt64(Num(n)), ParseDate(d)).ToString(DateFormat, Inv), true);
-        c.CreateFunction("_datediff", (string p, object a, object b) => N(a) == null || N(b) == null ? null : (object)DiffPart(p.ToLowerInvariant(), ParseDate(a), ParseDate(b)), true);
-        c.CreateFunction("_datepart", (string p, object d) => N(d) == null ? null : (object)DatePart(p.ToLowerInvariant(), ParseDate(d)), true);
-        c.CreateFunction("_left", (object s, long n) => Str(s) is string x ? x.Substring(0, (int)Math.Clamp(n, 0, x.Length)) : null, true);
         c.CreateFunction("_right", (object s, long n) => Str(s) is string x ? x.Substring(x.Length - (int)Math.Clamp(n, 0, x.Length)) : null, true);
-        c.CreateFunction("_len", (object s) => Str(s) is string x ? (object)(long)x.TrimEnd(' ').Length : null, true);
-        c.CreateFunction("_charindex", (object f, object s, long start) =>
-            Str(f) is string x && Str(s) is string y ? (object)(long)(y.IndexOf(x, (int)Math.Clamp(start - 1, 0, y.Length), StringComparison.OrdinalIgnoreCase) + 1) : null, true);
-        c.CreateFunction("_stuff", (object s, long start, long len, object ins) =>
-        {
-            if (Str(s) is not string x || start < 1 || start > x.Length) return null;
-            int st = (int)start - 1;
-            return x.Substring(0, st) + (Str(ins) ?? "") + x.Substring(Math.Min(x.Length, st + (int)Math.Max(0, len)));
-        }, true);
-        c.CreateFunction("_replicate", (object s, long n) => Str(s) is string x ? string.Concat(Enumerable.Repeat(x, (int)Math.Max(0, n))) : null, true);
-        c.CreateFunction("_space", (long n) => new string(' ', (int)Math.Max(0, n)), true);
-        c.CreateFunction("_isnumeric", (object v) => N(v) switch { null => 0L, long or double => 1L, var x => double.TryParse(Text(x), NumberStyles.Float, Inv, out _) ? 1L : 0L }, true);
-        c.CreateFunction("_isdate", (object v) => N(v) is string s && DateTime.TryParse(s, Inv, DateTimeStyles.None, out _) ? 1L : 0L, true);
-        c.CreateFunction("_ceiling", (object v) => N(v) == null ? null : (object)Math.Ceiling(Convert.ToDouble(v, Inv)), true);
-        c.CreateFunction("_floor", (object v) => N(v) == null ? null : (object)Math.Floor(Convert.ToDouble(v, Inv)), true);
-        c.CreateFunction<object, long, long, object>("_round", (v, n, trunc) =>
-        {
-            if (N(v) == null) return null;
-            if (v is long l) { var p = (long)Math.Pow(10, Math.Max(0, -n)); return trunc != 0 ? l / p * p : (object)((long)Math.Round((double)l / p, MidpointRounding.AwayFromZero) * p); }
-            var m = Convert.ToDecimal(v, Inv);
-            if (n < 0) { var p = (decimal)Math.Pow(10, -n); return (double)((trunc != 0 ? decimal.Truncate(m / p) : decimal.Round(m / p, MidpointRounding.AwayFromZero)) * p); }
-            if (trunc != 0) { var p = (decimal)Math.Pow(10, n); return (double)(decimal.Truncate(m * p) / p); }
-            return (double)decimal.Round(m, (int)n, MidpointRounding.AwayFromZero);
-        }, true);
-        c.CreateFunction("_concat", (object[] a) => string.Concat(a.Select(Str)), true);
         c.CreateFunction("_objid", (string name) => (long)(Hash(name) & 0x3FFFFFFF) + 1000, true);
     }
 
