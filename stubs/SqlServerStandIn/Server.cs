@@ -61,7 +61,6 @@ class Server
     {
         lock (dbs)
         {
-            if (dbs.ContainsKey(name)) throw new SqlError(1801, "Database '" + name + "' already exists. Choose a different database name.");
             var info = new DbInfo { Name = name, File = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".db"), Created = new DateTime(2020, 1, 1).AddMinutes(++created) };
             using (var c = Open(info.File))
             using (var cmd = c.CreateCommand())
@@ -70,27 +69,12 @@ class Server
 CREATE TABLE __procs(name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT);
 CREATE TABLE __types(name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT);
 CREATE VIEW sysobjects AS
- SELECT _objid(name) AS id, _objid(name) AS object_id, name COLLATE NOCASE AS name, CASE type WHEN 'view' THEN 'V' ELSE 'U' END AS xtype,
-  CASE type WHEN 'view' THEN 'V' ELSE 'U' END AS type, 0 AS parent_obj, 1 AS uid, 1 AS schema_id, '2020-01-01 00:00:00.000' AS crdate, '2020-01-01 00:00:00.000' AS create_date
- FROM sqlite_master WHERE type IN ('table','view') AND name NOT LIKE '\_\_%' ESCAPE '\' AND name NOT LIKE 'sqlite%' AND name NOT IN ('sysobjects','syscolumns')
- UNION ALL SELECT _objid(name), _objid(name), name, 'P', 'P', 0, 1, 1, '2020-01-01 00:00:00.000', '2020-01-01 00:00:00.000' FROM __procs
- UNION ALL SELECT _objid('PK_' || m.name), _objid('PK_' || m.name), 'PK_' || m.name, 'PK', 'PK', _objid(m.name), 1, 1, '2020-01-01 00:00:00.000', '2020-01-01 00:00:00.000'
-  FROM sqlite_master m, pragma_index_list(m.name) i WHERE m.type = 'table' AND i.origin = 'pk' AND m.name NOT LIKE '\_\_%' ESCAPE '\';
-CREATE VIEW syscolumns AS
- SELECT _objid(m.name) AS id, _objid(m.name) AS object_id, p.name COLLATE NOCASE AS name, p.cid + 1 AS colid, p.cid + 1 AS column_id, p.type AS type_name, m.name AS table_name
- FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type IN ('table','view') AND m.name NOT LIKE '\_\_%' ESCAPE '\';";
+ SELECT _objid(name) AS id, name COLLATE NOCASE AS name, 'U' AS xtype
+ FROM sqlite_master WHERE type = 'table' AND name NOT LIKE '\_\_%' ESCAPE '\' AND name NOT LIKE 'sqlite%';";
                 cmd.ExecuteNonQuery();
             }
             dbs[name] = info;
             return info;
-        }
-    }
-
-    public void DropDatabase(string name)
-    {
-        lock (dbs)
-        {
-            if (!dbs.Remove(name)) throw new SqlError(3701, "Cannot drop the database '" + name + "', because it does not exist or you do not have permission.");
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft SQL Server: one login's session. Runs T-SQL batches, sp_executesql and stored
-// procedures statement by statement on SQLite (variables, IF/WHILE, procedures with OUTPUT parameters and
+// procedures statement by statement on SQLite (variables, IF, procedures with OUTPUT parameters and
 // RETURN, table-valued parameters, transactions), writing results as TDS tokens.
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -26,22 +26,20 @@ class Arg
     public bool Output;
 }
 
-enum Flow { Next, Return, Break, Continue }
+enum Flow { Next, Return }
 
 partial class Session : IDisposable
 {
     readonly Server server;
     public string Database;
-    readonly string initialDb;
     SqliteConnection conn;
     readonly HashSet<string> attached = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<string, List<Column>> colCache = new(StringComparer.OrdinalIgnoreCase);
     Frame frame = new();
     TdsWriter w;
-    bool inProc, noCount;
-    int tranCount, returnStatus, lastError, errorNumber;
+    bool inProc;
+    int tranCount, returnStatus;
     long tranId, rowCount;
-    string errorMessage;
     static int tableVars;
     static readonly Dictionary<string, TSqlScript> parsed = new();
 
@@ -50,7 +48,7 @@ partial class Session : IDisposable
         this.server = server;
         var info = server.Find(db) ?? throw new SqlError(4060, "Cannot open database \"" + db + "\" requested by the login. The login failed.", 11);
         if (info.Offline) throw new SqlError(942, "Database '" + info.Name + "' cannot be opened because it is offline.", 14);
-        Database = initialDb = info.Name;
+        Database = info.Name;
         conn = Server.Open(info.File);
     }
 
@@ -80,16 +78,12 @@ partial class Session : IDisposable
 
     public void RunScript(string sql, TdsWriter writer)
     {
-        w = writer; inProc = false; frame = new Frame();
-        try
+        w = writer; inProc = false;
+        foreach (var b in Parse(sql).Batches)
         {
-            foreach (var b in Parse(sql).Batches)
-            {
-                frame = new Frame();
-                ExecList(b.Statements);
-            }
+            frame = new Frame();
+            ExecList(b.Statements);
         }
-        finally { DropTableVars(frame); }
     }
 
     public void RunRpc(string name, List<RpcParam> ps, TdsWriter writer)
@@ -102,23 +96,22 @@ partial class Session : IDisposable
             var f = new Frame();
             var decl = ps.Count > 1 ? ps[1].Value as string : null;
             if (!string.IsNullOrWhiteSpace(decl))
-                foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\b(OUT(PUT)?|READONLY)\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
+                foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\bOUT(PUT)?\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
                     f.Vars[d.VariableName.Value] = new Var { Type = TypeOf(d.DataType) };
-            var (saved, savedNoCount) = (frame, noCount);
+            var saved = frame;
             frame = f; inProc = true; returnStatus = 0;
             try
             {
                 for (int i = 2; i < ps.Count; i++)
                 {
                     if (!f.Vars.TryGetValue(ps[i].Name, out var v)) throw new SqlError(8145, ps[i].Name + " is not a parameter for procedure sp_executesql.");
-                    if (v.Type.Name == "TABLE") v.Table = TableVar(v.Type.TypeName, ps[i].Value as List<object[]>);
-                    else v.Value = Values.Coerce(ps[i].Value, v.Type);
+                    v.Value = Values.Coerce(ps[i].Value, v.Type);
                 }
                 foreach (var b in Parse((string)ps[0].Value).Batches)
                     if (ExecList(b.Statements) == Flow.Return) break;
                 for (int i = 2; i < ps.Count; i++) if (ps[i].Output) outs[i] = f.Vars[ps[i].Name].Value;
             }
-            finally { DropTableVars(f); frame = saved; inProc = false; noCount = savedNoCount; }
+            finally { frame = saved; inProc = false; }
             status = 0;
         }
         else
@@ -133,14 +126,10 @@ partial class Session : IDisposable
         w.Done(0xFE, 0, null);
     }
 
-    /// <summary>A pooled connection is reused: roll back, drop temp tables, back to the initial database.</summary>
-    public void Reset(TdsWriter writer)
+    /// <summary>A pooled connection is reused: roll back.</summary>
+    public void Reset()
     {
-        w = writer;
         if (tranCount > 0) { try { Raw("ROLLBACK"); } catch (SqliteException) { } tranCount = 0; }
-        if (!Database.Equals(initialDb, StringComparison.OrdinalIgnoreCase)) UseDatabase(initialDb);
-        foreach (var t in RawList("SELECT name FROM temp.sqlite_master WHERE type = 'table'")) Raw("DROP TABLE temp." + Q(t));
-        noCount = false; frame = new Frame();
     }
 
     // ---------------------------------------------------------------- SQLite access
@@ -174,15 +163,6 @@ partial class Session : IDisposable
     }
 
     void Raw(string sql) { using var c = conn.CreateCommand(); c.CommandText = sql; c.ExecuteNonQuery(); }
-
-    List<string> RawList(string sql)
-    {
-        using var c = conn.CreateCommand(); c.CommandText = sql;
-        using var r = c.ExecuteReader();
-        var list = new List<string>();
-        while (r.Read()) list.Add(r.GetString(0));
-        return list;
-    }
 
     ResultSet Rows(string sql, List<SqlType> hints)
     {
@@ -293,27 +273,12 @@ partial class Session : IDisposable
         return info.Name;
     }
 
-    void UseDatabase(string name)
-    {
-        var info = server.Find(name) ?? throw new SqlError(911, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
-        if (info.Name.Equals(Database, StringComparison.OrdinalIgnoreCase)) return;
-        if (info.Offline) throw new SqlError(942, "Database '" + info.Name + "' cannot be opened because it is offline.", 14);
-        if (tranCount > 0) throw new SqlError(50000, "The SQL Server stand-in cannot change database inside a transaction.");
-        conn.Dispose();
-        attached.Clear(); colCache.Clear();
-        conn = Server.Open(info.File);
-        var old = Database;
-        Database = info.Name;
-        w.EnvChange(1, Database, old);
-    }
-
     // ---------------------------------------------------------------- transactions
 
     byte[] Descriptor => BitConverter.GetBytes(tranId);
 
     public void BeginTran(TdsWriter writer)
     {
-        if (tranCount > 0) { tranCount++; return; }
         foreach (var d in server.All.Take(9)) if (!d.Offline && !d.Name.Equals(Database, StringComparison.OrdinalIgnoreCase)) Attach(d.Name);
         tranCount = 1;
         Raw("BEGIN IMMEDIATE");
@@ -321,10 +286,9 @@ partial class Session : IDisposable
         writer.EnvChangeBytes(8, Descriptor, Array.Empty<byte>());
     }
 
-    public void CommitTran(TdsWriter writer, bool fromClient)
+    public void CommitTran(TdsWriter writer)
     {
         if (tranCount == 0) throw new SqlError(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-        if (--tranCount > 0 && !fromClient) return;
         tranCount = 0;
         try { Raw("COMMIT"); } catch (SqliteException e) { throw Map(e); }
         writer.EnvChangeBytes(9, Array.Empty<byte>(), Descriptor);
@@ -341,7 +305,7 @@ partial class Session : IDisposable
 
     // ---------------------------------------------------------------- statements
 
-    void Done(long? count) => w.Done(inProc ? 0xFF : 0xFD, 0x01, noCount ? null : count);
+    void Done(long? count) => w.Done(inProc ? 0xFF : 0xFD, 0x01, count);
 
     object Eval(ScalarExpression e) => Scalar("SELECT " + Expr(e));
 
@@ -368,92 +332,21 @@ partial class Session : IDisposable
             case InsertStatement ins: Insert(ins.InsertSpecification, ins.WithCtesAndXmlNamespaces); break;
             case UpdateStatement upd: Update(upd.UpdateSpecification, upd.WithCtesAndXmlNamespaces); break;
             case DeleteStatement del: Delete(del.DeleteSpecification, del.WithCtesAndXmlNamespaces); break;
-            case TruncateTableStatement tr: NonQuery("DELETE FROM " + Table(tr.TableName)); break;
             case DeclareVariableStatement d:
                 foreach (var e in d.Declarations)
                 {
                     var t = TypeOf(e.DataType);
                     var v = frame.Vars[e.VariableName.Value] = new Var { Type = t };
-                    if (t.Name == "TABLE") v.Table = TableVar(t.TypeName, null);
-                    else if (e.Value != null) v.Value = Values.Coerce(Eval(e.Value), t);
+                    if (e.Value != null) v.Value = Values.Coerce(Eval(e.Value), t);
                 }
                 break;
-            case DeclareTableVariableStatement dt:
-                {
-                    var name = "__tv" + Interlocked.Increment(ref tableVars);
-                    Create("temp." + Q(name), name, dt.Body.Definition, true);
-                    frame.Vars[dt.Body.VariableName.Value] = new Var { Type = new SqlType("TABLE"), Table = name };
-                    break;
-                }
-            case SetVariableStatement sv:
-                {
-                    var val = Eval(sv.Expression);
-                    if (sv.AssignmentKind == AssignmentKind.AddEquals) val = Values.Add(Values.ToSqlite(Variable(sv.Variable.Name).Value), val);
-                    else if (sv.AssignmentKind != AssignmentKind.Equals) throw Unsupported(sv);
-                    Assign(sv.Variable.Name, val);
-                    break;
-                }
+            case SetVariableStatement sv when sv.AssignmentKind == AssignmentKind.Equals: Assign(sv.Variable.Name, Eval(sv.Expression)); break;
             case IfStatement i:
                 return Test(i.Predicate) ? Exec(i.ThenStatement) : i.ElseStatement != null ? Exec(i.ElseStatement) : Flow.Next;
-            case WhileStatement wh:
-                while (Test(wh.Predicate))
-                {
-                    var f = Exec(wh.Statement);
-                    if (f == Flow.Break) break;
-                    if (f == Flow.Return) return f;
-                }
-                break;
             case BeginEndBlockStatement be: return ExecList(be.StatementList.Statements);
             case ReturnStatement r:
                 returnStatus = r.Expression == null ? 0 : Convert.ToInt32(Values.Coerce(Eval(r.Expression), new SqlType("INT")));
                 return Flow.Return;
-            case BreakStatement: return Flow.Break;
-            case ContinueStatement: return Flow.Continue;
-            case BeginTransactionStatement: BeginTran(w); break;
-            case CommitTransactionStatement: CommitTran(w, false); break;
-            case RollbackTransactionStatement rb:
-                if (rb.Name != null && tranCount > 0 && savepoints.Contains(rb.Name.Value)) Raw("ROLLBACK TO " + Q(rb.Name.Value));
-                else RollbackTran(w);
-                break;
-            case SaveTransactionStatement sp:
-                if (tranCount == 0) throw new SqlError(628, "Cannot issue SAVE TRANSACTION when there is no active transaction.");
-                savepoints.Add(sp.Name.Value); Raw("SAVEPOINT " + Q(sp.Name.Value));
-                break;
-            case ExecuteStatement ex: Execute(ex.ExecuteSpecification); break;
-            case PrintStatement pr: w.Message(false, 0, 0, Values.Text(Eval(pr.Expression)) ?? ""); break;
-            case RaiseErrorStatement re:
-                {
-                    var msg = Values.Text(Eval(re.FirstParameter)) ?? "";
-                    foreach (var p in re.OptionalParameters)
-                        msg = new Regex("%[-+ 0#]*\\d*[sdiuxX]").Replace(msg, Values.Text(Eval(p)) ?? "(null)", 1);
-                    var sev = Convert.ToInt32(Eval(re.SecondParameter));
-                    if (sev <= 10) w.Message(false, 50000, sev, msg);
-                    else throw new SqlError(50000, msg, sev);
-                    break;
-                }
-            case ThrowStatement th:
-                if (th.ErrorNumber == null) throw new SqlError(errorNumber, errorMessage);
-                throw new SqlError(Convert.ToInt32(Eval(th.ErrorNumber)), Values.Text(Eval(th.Message)));
-            case TryCatchStatement tc:
-                try { return ExecList(tc.TryStatements.Statements); }
-                catch (SqlError e)
-                {
-                    errorNumber = e.Number; errorMessage = e.Message; lastError = e.Number;
-                    return ExecList(tc.CatchStatements.Statements);
-                }
-            case PredicateSetStatement ps:
-                if (ps.Options.HasFlag(SetOptions.NoCount)) noCount = ps.IsOn;
-                break;
-            case UseStatement u: UseDatabase(u.DatabaseName.Value); break;
-            case CreateDatabaseStatement cd: server.CreateDatabase(cd.DatabaseName.Value); break;
-            case DropDatabaseStatement dd:
-                foreach (var d in dd.Databases)
-                {
-                    if (dd.IsIfExists && server.Find(d.Value) == null) continue;
-                    if (attached.Remove(d.Value)) Raw("DETACH DATABASE " + Q(d.Value));
-                    server.DropDatabase(d.Value);
-                }
-                break;
             case AlterDatabaseSetStatement ad:
                 {
                     var info = server.Find(ad.DatabaseName.Value) ?? throw new SqlError(5011, "User does not have permission to alter database '" + ad.DatabaseName.Value + "', the database does not exist, or the database is not in a state that allows access checks.", 14);
@@ -464,28 +357,16 @@ partial class Session : IDisposable
                 }
             default:
                 if (Ddl(s)) { colCache.Clear(); break; }
-                if (s.GetType().Name.StartsWith("Set")) break; // SET options (IDENTITY_INSERT, isolation level, …) change nothing here
                 throw Unsupported(s);
         }
-        lastError = 0;
         return Flow.Next;
     }
-
-    readonly HashSet<string> savepoints = new(StringComparer.OrdinalIgnoreCase);
 
     void Select(SelectStatement sel)
     {
         var q = sel.QueryExpression;
         var with = With(sel.WithCtesAndXmlNamespaces);
-        if (sel.Into != null)
-        {
-            var target = Table(sel.Into);
-            NonQuery("CREATE " + (target.StartsWith("temp.") ? "TEMP " : "") + "TABLE " + target + " AS " + with + Query(q));
-            colCache.Clear();
-            rowCount = Convert.ToInt64(Scalar("SELECT count(*) FROM " + target));
-            Done(rowCount);
-            return;
-        }
+        if (sel.Into != null) throw Unsupported(sel.Into);
         if (q is QuerySpecification qs && qs.SelectElements.Any(e => e is SelectSetVariable))
         {
             var hints = Hints(q);
@@ -497,24 +378,21 @@ partial class Session : IDisposable
                 for (int i = 0; i < qs.SelectElements.Count; i++)
                 {
                     var v = (SelectSetVariable)qs.SelectElements[i];
-                    var val = Values.ToSqlite(last[i]);
-                    if (v.AssignmentKind == AssignmentKind.AddEquals) val = Values.Add(Values.ToSqlite(Variable(v.Variable.Name).Value), val);
-                    Assign(v.Variable.Name, val);
+                    if (v.AssignmentKind != AssignmentKind.Equals) throw Unsupported(v);
+                    Assign(v.Variable.Name, Values.ToSqlite(last[i]));
                 }
             }
             return;
         }
         var result = Rows(with + Query(q), Hints(q));
         rowCount = result.Rows.Count;
-        if (capture != null) { capture.Add(result); return; }
         w.Rows(result);
         w.Done(inProc ? 0xFF : 0xFD, 0x01, null);
     }
 
     (string sql, string schema, string table) Target(TableReference t) => t switch
     {
-        NamedTableReference n => (Table(n.SchemaObject), n.SchemaObject.BaseIdentifier.Value.StartsWith('#') ? "temp" : Schema(n.SchemaObject.DatabaseIdentifier), n.SchemaObject.BaseIdentifier.Value),
-        VariableTableReference v => ("temp." + Q(TableVar(v.Variable.Name)), "temp", TableVar(v.Variable.Name)),
+        NamedTableReference n => (Table(n.SchemaObject), Schema(n.SchemaObject.DatabaseIdentifier), n.SchemaObject.BaseIdentifier.Value),
         _ => throw Unsupported(t),
     };
 
@@ -527,38 +405,20 @@ partial class Session : IDisposable
         var (target, schema, table) = Target(spec.Target);
         var cols = Columns(schema, table) ?? throw new SqlError(208, "Invalid object name '" + table + "'.");
         var names = spec.Columns.Count > 0 ? spec.Columns.Select(c => c.MultiPartIdentifier.Identifiers[^1].Value).ToList()
-            : cols.Where(c => c.Type == null || !c.Type.Identity).Select(c => c.Name).ToList();
+            : cols.Select(c => c.Name).ToList();
         var byName = names.Select(n => cols.FirstOrDefault(c => c.Name.Equals(n, StringComparison.OrdinalIgnoreCase))).ToList();
         string Wrap(int i, string x) => i < byName.Count ? DateWrap(byName[i], x) : x;
         string src;
         switch (spec.InsertSource)
         {
-            case ValuesInsertSource v when v.IsDefaultValues: src = "DEFAULT VALUES"; names.Clear(); break;
             case ValuesInsertSource v: src = "VALUES " + string.Join(", ", v.RowValues.Select(r => "(" + string.Join(", ", r.ColumnValues.Select((e, i) => Wrap(i, Expr(e)))) + ")")); break;
             case SelectInsertSource s: src = Query(s.Select, Wrap); break;
-            case ExecuteInsertSource e:
-                {
-                    var outer = w;
-                    w = new TdsWriter();
-                    var sets = new List<ResultSet>();
-                    capture = sets;
-                    try { Execute(e.Execute); } finally { w = outer; capture = null; }
-                    long n = 0;
-                    foreach (var r in sets.SelectMany(x => x.Rows))
-                    {
-                        n += NonQuery("INSERT INTO " + target + " (" + string.Join(", ", names.Select(Q)) + ") VALUES (" + string.Join(", ", r.Select((x, i) => Wrap(i, P(x)))) + ")");
-                    }
-                    rowCount = n; Done(n);
-                    return;
-                }
             default: throw Unsupported(spec.InsertSource);
         }
-        var sql = With(with) + "INSERT INTO " + target + (names.Count > 0 ? " (" + string.Join(", ", names.Select(Q)) + ") " : " ") + src;
+        var sql = With(with) + "INSERT INTO " + target + " (" + string.Join(", ", names.Select(Q)) + ") " + src;
         rowCount = NonQuery(sql);
         Done(rowCount);
     }
-
-    List<ResultSet> capture;
 
     /// <summary>The FROM-clause table that an UPDATE/DELETE … FROM names as its target.</summary>
     static NamedTableReference FindRef(IEnumerable<TableReference> refs, string name)
@@ -590,9 +450,7 @@ partial class Session : IDisposable
             if (c is not AssignmentSetClause a || a.Column == null) throw Unsupported(c);
             var name = a.Column.MultiPartIdentifier.Identifiers[^1].Value;
             var val = Expr(a.NewValue);
-            if (a.AssignmentKind == AssignmentKind.AddEquals) val = "_add(" + Q(name) + ", " + val + ")";
-            else if (a.AssignmentKind == AssignmentKind.SubtractEquals) val = Q(name) + " - " + val;
-            else if (a.AssignmentKind != AssignmentKind.Equals) throw Unsupported(c);
+            if (a.AssignmentKind != AssignmentKind.Equals) throw Unsupported(c);
             setCols.Add(Q(name));
             setVals.Add(DateWrap(cols?.FirstOrDefault(x => x.Name.Equals(name, StringComparison.OrdinalIgnoreCase)), val));
         }
@@ -630,73 +488,6 @@ partial class Session : IDisposable
         Done(rowCount);
     }
 
-    void Execute(ExecuteSpecification spec)
-    {
-        if (spec.ExecutableEntity is ExecutableStringList sl)
-        {
-            var text = string.Concat(sl.Strings.Select(v => Values.Text(Eval(v))));
-            var saved = frame;
-            frame = new Frame();
-            try { foreach (var b in Parse(text).Batches) ExecList(b.Statements); }
-            finally { DropTableVars(frame); frame = saved; }
-            return;
-        }
-        var pr = (ExecutableProcedureReference)spec.ExecutableEntity;
-        var name = pr.ProcedureReference.ProcedureReference?.Name ?? throw Unsupported(pr);
-        var args = new List<Arg>();
-        foreach (var p in pr.Parameters)
-        {
-            var a = new Arg { Name = p.Variable?.Name, Output = p.IsOutput };
-            a.Value = p.ParameterValue is DefaultLiteral ? DBNull.Value : p.ParameterValue is VariableReference vr && Variable(vr.Name).Table != null ? Variable(vr.Name) : Eval(p.ParameterValue);
-            args.Add(a);
-        }
-        var fullName = string.Join(".", new[] { name.DatabaseIdentifier, name.SchemaIdentifier, name.BaseIdentifier }.Where(i => i != null).Select(i => i.Value));
-        if (SystemProc(name.BaseIdentifier.Value, args)) return;
-        var (status, outs) = CallProc(fullName, args);
-        for (int i = 0; i < args.Count; i++)
-            if (args[i].Output && pr.Parameters[i].ParameterValue is VariableReference ov) Assign(ov.Name, Values.ToSqlite(outs[i]));
-        if (spec.Variable != null) Assign(spec.Variable.Name, (long)status);
-    }
-
-    bool SystemProc(string name, List<Arg> args)
-    {
-        switch (name.ToLowerInvariant())
-        {
-            case "sp_addextendedproperty": case "sp_dropextendedproperty": case "sp_updateextendedproperty": case "sp_refreshview": case "sp_recompile": return true;
-            case "sp_executesql":
-                {
-                    var f = new Frame();
-                    var decl = args.Count > 1 ? Values.Text(args[1].Value) : null;
-                    if (!string.IsNullOrWhiteSpace(decl))
-                        foreach (var d in ((DeclareVariableStatement)Parse("DECLARE " + Regex.Replace(decl, @"\b(OUT(PUT)?|READONLY)\b", "", RegexOptions.IgnoreCase)).Batches[0].Statements[0]).Declarations)
-                            f.Vars[d.VariableName.Value] = new Var { Type = TypeOf(d.DataType) };
-                    for (int i = 2; i < args.Count; i++)
-                        if (args[i].Name != null && f.Vars.TryGetValue(args[i].Name, out var v)) v.Value = Values.Coerce(args[i].Value, v.Type);
-                    var saved = frame;
-                    frame = f;
-                    try { foreach (var b in Parse(Values.Text(args[0].Value)).Batches) ExecList(b.Statements); }
-                    finally { DropTableVars(f); frame = saved; }
-                    return true;
-                }
-            case "sp_rename":
-                {
-                    var (schema, obj) = SplitName(Values.Text(args[0].Value));
-                    var pre = schema == null ? "" : Q(schema) + ".";
-                    var newName = Values.Text(args[1].Value);
-                    if (args.Count > 2 && Values.Text(args[2].Value).Equals("COLUMN", StringComparison.OrdinalIgnoreCase))
-                    {
-                        var dot = Values.Text(args[0].Value).LastIndexOf('.');
-                        var (s2, t2) = SplitName(Values.Text(args[0].Value).Substring(0, dot));
-                        Raw("ALTER TABLE " + (s2 == null ? "" : Q(s2) + ".") + Q(t2) + " RENAME COLUMN " + Q(obj) + " TO " + Q(newName));
-                    }
-                    else Raw("ALTER TABLE " + pre + Q(obj) + " RENAME TO " + Q(newName));
-                    colCache.Clear();
-                    return true;
-                }
-        }
-        return false;
-    }
-
     /// <summary>Runs a stored procedure kept in the database's procedure table.</summary>
     (int, object[]) CallProc(string name, List<Arg> args)
     {
@@ -722,16 +513,14 @@ partial class Session : IDisposable
             var v = f.Vars[pd.VariableName.Value] = new Var { Type = t };
             if (t.Name == "TABLE")
             {
-                var rows = given ? args[ai].Value as List<object[]> : null;
-                if (given && args[ai].Value is Var tv) rows = Rows("SELECT * FROM temp." + Q(tv.Table), null).Rows.Select(r => r.Select(Values.ToSqlite).ToArray()).ToList();
-                v.Table = TableVar(t.TypeName, rows);
+                v.Table = TableVar(t.TypeName, given ? args[ai].Value as List<object[]> : null);
             }
             else if (given) v.Value = Values.Coerce(args[ai].Value, t);
             else if (pd.Value != null) v.Value = Values.Coerce(Eval(pd.Value), t);
             else if (pd.Modifier != ParameterModifier.Output)
                 throw new SqlError(201, "Procedure or function '" + proc + "' expects parameter '" + pd.VariableName.Value + "', which was not supplied.");
         }
-        var saved = (frame, inProc, returnStatus, noCount);
+        var saved = (frame, inProc, returnStatus);
         frame = f; inProc = true; returnStatus = 0;
         try
         {
@@ -742,7 +531,7 @@ partial class Session : IDisposable
         finally
         {
             DropTableVars(f);
-            (frame, inProc, returnStatus, noCount) = saved;
+            (frame, inProc, returnStatus) = saved;
         }
     }
 
@@ -753,7 +542,7 @@ partial class Session : IDisposable
             ?? throw new SqlError(2715, "Column, parameter, or variable: Cannot find data type " + typeName + ".");
         var def = (CreateTypeTableStatement)Parse(body).Batches[0].Statements[0];
         var name = "__tv" + Interlocked.Increment(ref tableVars);
-        Create("temp." + Q(name), name, def.Definition, true);
+        Create("temp." + Q(name), def.Definition, true);
         if (rows != null && rows.Count > 0)
         {
             var cols = Columns("temp", name);

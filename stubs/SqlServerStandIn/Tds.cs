@@ -14,14 +14,12 @@ class TdsReader
     public bool More => Pos < B.Length;
     public byte U8() => B[Pos++];
     public ushort U16() { var v = BitConverter.ToUInt16(B, Pos); Pos += 2; return v; }
-    public ushort U16BE() { var v = (ushort)(B[Pos] << 8 | B[Pos + 1]); Pos += 2; return v; }
     public int I32() { var v = BitConverter.ToInt32(B, Pos); Pos += 4; return v; }
     public uint U32() { var v = BitConverter.ToUInt32(B, Pos); Pos += 4; return v; }
     public long I64() { var v = BitConverter.ToInt64(B, Pos); Pos += 8; return v; }
     public byte[] Bytes(int n) { var r = new byte[n]; Array.Copy(B, Pos, r, 0, n); Pos += n; return r; }
     public string UStr(int chars) { var s = Encoding.Unicode.GetString(B, Pos, chars * 2); Pos += chars * 2; return s; }
     public string BVarChar() => UStr(U8());
-    public string UsVarChar() => UStr(U16());
 
     /// <summary>TYPE_INFO of an RPC parameter or TVP column.</summary>
     public TdsType TypeInfo()
@@ -34,17 +32,15 @@ class TdsReader
                 if (t.Token == 0x6A || t.Token == 0x6C) { t.Precision = U8(); t.Scale = U8(); }
                 break;
             case 0x28: break;
-            case 0x29: case 0x2A: case 0x2B: t.Scale = U8(); break;
-            case 0xE7: case 0xA7: case 0xEF: case 0xAF: t.MaxLen = U16(); t.Collation = Bytes(5); break;
+            case 0x2A: t.Scale = U8(); break;
+            case 0xE7: case 0xA7: case 0xEF: case 0xAF: t.MaxLen = U16(); Pos += 5; break;
             case 0xA5: case 0xAD: t.MaxLen = U16(); break;
-            case 0x23: case 0x63: t.MaxLen = I32(); t.Collation = Bytes(5); break;
-            case 0x22: t.MaxLen = I32(); break;
             case 0xF3:
                 BVarChar(); BVarChar(); t.TypeName = BVarChar();
                 var n = U16();
                 t.Columns = new List<TdsType>();
                 if (n != 0xFFFF)
-                    for (int i = 0; i < n; i++) { U32(); var flags = U16(); var c = TypeInfo(); c.Flags = flags; BVarChar(); t.Columns.Add(c); }
+                    for (int i = 0; i < n; i++) { U32(); U16(); t.Columns.Add(TypeInfo()); BVarChar(); }
                 for (byte tok; (tok = U8()) != 0;)
                     if (tok == 0x10) Pos += U16() * 2; else if (tok == 0x11) { var m = U16(); Pos += m * 3; }
                 break;
@@ -74,12 +70,6 @@ class TdsReader
                 if (b == null) return null;
                 if (t.Token == 0xA5 || t.Token == 0xAD) return b;
                 return t.Token == 0xE7 || t.Token == 0xEF ? Encoding.Unicode.GetString(b) : TdsType.Ansi.GetString(b);
-            case 0x23: case 0x63: case 0x22:
-                {
-                    int ptr = U8(); if (ptr == 0) return null;
-                    Pos += ptr + 8; var data = Bytes(I32());
-                    return t.Token == 0x22 ? data : t.Token == 0x63 ? Encoding.Unicode.GetString(data) : TdsType.Ansi.GetString(data);
-                }
             case 0xF3:
                 {
                     var rows = new List<object[]>();
@@ -116,13 +106,12 @@ class TdsReader
                     return v;
                 }
             case 0x28: return Date3(start);
-            case 0x2A: case 0x2B: case 0x29:
+            case 0x2A:
                 {
                     int tlen = t.Scale <= 2 ? 3 : t.Scale <= 4 ? 4 : 5;
                     long ticks = 0;
                     for (int i = tlen - 1; i >= 0; i--) ticks = ticks << 8 | B[start + i];
                     for (int i = t.Scale; i < 7; i++) ticks *= 10;
-                    if (t.Token == 0x29) return new DateTime(ticks).ToString("HH:mm:ss.fffffff");
                     return Date3(start + tlen).AddTicks(ticks);
                 }
         }
@@ -143,8 +132,6 @@ class TdsType
     }
     public byte Token, Precision, Scale;
     public int MaxLen;
-    public ushort Flags;
-    public byte[] Collation;
     public string TypeName;
     public List<TdsType> Columns;
 
@@ -161,9 +148,9 @@ class TdsType
             case 0x24: return new SqlType("UNIQUEIDENTIFIER");
             case 0x6A: case 0x6C: return new SqlType("DECIMAL", 0, Precision, Scale);
             case 0x28: return new SqlType("DATE");
-            case 0x2A: case 0x2B: return new SqlType("DATETIME2");
-            case 0xA5: case 0xAD: case 0x22: return new SqlType("VARBINARY", MaxLen == 0xFFFF ? -1 : MaxLen);
-            case 0xE7: case 0xEF: case 0x63: return new SqlType("NVARCHAR", MaxLen == 0xFFFF ? -1 : MaxLen / 2);
+            case 0x2A: return new SqlType("DATETIME");
+            case 0xA5: case 0xAD: return new SqlType("VARBINARY", MaxLen == 0xFFFF ? -1 : MaxLen);
+            case 0xE7: case 0xEF: return new SqlType("NVARCHAR", MaxLen == 0xFFFF ? -1 : MaxLen / 2);
             case 0xF3: return new SqlType("TABLE") { TypeName = TypeName };
             default: return new SqlType("VARCHAR", MaxLen == 0xFFFF ? -1 : MaxLen);
         }
@@ -200,10 +187,10 @@ class TdsWriter
         U8(newValue.Length); Bytes(newValue); U8(oldValue.Length); Bytes(oldValue);
     }
 
-    public void Message(bool error, int number, int cls, string text, string proc = "", int line = 1)
+    public void Message(bool error, int number, int cls, string text)
     {
         var t = new TdsWriter();
-        t.I32(number); t.U8(1); t.U8(cls); t.UsVarChar(text); t.BVarChar("STANDIN"); t.BVarChar(proc ?? ""); t.I32(line);
+        t.I32(number); t.U8(1); t.U8(cls); t.UsVarChar(text); t.BVarChar("STANDIN"); t.BVarChar(""); t.I32(1);
         U8(error ? 0xAA : 0xAB); U16((int)t.S.Length); Bytes(t.S.ToArray());
     }
 
@@ -336,7 +323,7 @@ partial class TdsSession
                 var w = new TdsWriter();
                 try
                 {
-                    if ((status & 0x18) != 0) session?.Reset(w);
+                    if ((status & 0x18) != 0) session?.Reset();
                     switch (type)
                     {
                         case 0x12: Prelogin(w); break;
@@ -519,11 +506,10 @@ partial class TdsSession
                 {
                     r.BVarChar();
                     int flags = r.U8();
-                    if (req == 7) session.CommitTran(w, true); else session.RollbackTran(w);
+                    if (req == 7) session.CommitTran(w); else session.RollbackTran(w);
                     if ((flags & 1) != 0) session.BeginTran(w);
                     break;
                 }
-            case 9: break;
             default: throw new SqlError(8523, "Distributed transactions are not supported.");
         }
         w.Done(0xFD, 0, null);

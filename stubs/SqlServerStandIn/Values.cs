@@ -13,56 +13,49 @@ class SqlType
     public readonly int Length;
     public readonly byte Precision, Scale;
     public string TypeName;
-    public bool Identity;
     public SqlType(string name, int length = 0, int precision = 0, int scale = 0)
     {
         Name = name.ToUpperInvariant();
         if (Name == "NUMERIC") Name = "DECIMAL";
         if (Name == "INTEGER") Name = "INT";
-        if (Name == "SYSNAME") { Name = "NVARCHAR"; length = 128; }
         Length = length; Precision = (byte)precision; Scale = (byte)scale;
         if (Name == "DECIMAL" && Precision == 0) Precision = 18;
         if (IsText && length == 0) Length = Name.Contains("CHAR") ? 1 : -1;
     }
 
-    public static readonly string[] TextNames = { "NVARCHAR", "VARCHAR", "NCHAR", "CHAR", "TEXT", "NTEXT", "XML", "SQL_VARIANT", "TIME" };
-    public bool IsText => TextNames.Contains(Name);
-    public bool IsMax => Length == -1 || Name is "TEXT" or "NTEXT" or "XML" or "IMAGE";
-    public bool IsDate => Name is "DATETIME" or "DATE" or "SMALLDATETIME" or "DATETIME2" or "DATETIMEOFFSET";
+    public bool IsText => Name is "NVARCHAR" or "VARCHAR" or "NCHAR" or "CHAR";
+    public bool IsMax => Length == -1;
+    public bool IsDate => Name is "DATETIME" or "DATE";
 
     public static SqlType Parse(string decl)
     {
         if (string.IsNullOrEmpty(decl)) return null;
         var parts = decl.Replace('(', '_').Replace(',', '_').Replace(")", "").Replace(" ", "").Split('_', StringSplitOptions.RemoveEmptyEntries);
-        bool identity = parts[^1].Equals("IDENTITY", StringComparison.OrdinalIgnoreCase);
-        if (identity) parts = parts[..^1];
         var name = parts[0].ToUpperInvariant();
-        if (name == "SQL" && parts.Length > 1) { name = "SQL_VARIANT"; parts = parts.Skip(1).ToArray(); }
         if (!Known.Contains(name)) return null;
         int a = parts.Length > 1 ? (parts[1].Equals("MAX", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(parts[1])) : 0;
         int b = parts.Length > 2 ? int.Parse(parts[2]) : 0;
-        return new SqlType(name, name is "DECIMAL" or "NUMERIC" ? 0 : a, name is "DECIMAL" or "NUMERIC" ? a : 0, b) { Identity = identity };
+        return new SqlType(name, name is "DECIMAL" or "NUMERIC" ? 0 : a, name is "DECIMAL" or "NUMERIC" ? a : 0, b) ;
     }
 
     static readonly HashSet<string> Known = new(StringComparer.OrdinalIgnoreCase) {
-        "INT", "INTEGER", "BIGINT", "SMALLINT", "TINYINT", "BIT", "DECIMAL", "NUMERIC", "MONEY", "SMALLMONEY", "FLOAT", "REAL",
-        "DATETIME", "SMALLDATETIME", "DATE", "DATETIME2", "DATETIMEOFFSET", "TIME", "NVARCHAR", "VARCHAR", "NCHAR", "CHAR", "TEXT", "NTEXT",
-        "XML", "SQL_VARIANT", "UNIQUEIDENTIFIER", "VARBINARY", "BINARY", "IMAGE", "TIMESTAMP", "ROWVERSION", "SYSNAME" };
+        "INT", "INTEGER", "BIGINT", "SMALLINT", "TINYINT", "BIT", "DECIMAL", "NUMERIC", "MONEY", "FLOAT", "REAL",
+        "DATETIME", "DATE", "NVARCHAR", "VARCHAR", "NCHAR", "CHAR", "UNIQUEIDENTIFIER", "VARBINARY" };
 
     /// <summary>The form written into SQLite column declarations.</summary>
     public string Decl => Name == "DECIMAL" ? $"DECIMAL_{Precision}_{Scale}"
-        : (IsText || Name.Contains("BINARY")) && !(Name is "TEXT" or "NTEXT" or "XML" or "SQL_VARIANT" or "TIME") ? Name + "_" + (Length == -1 ? "MAX" : Length.ToString()) : Name;
+        : IsText || Name == "VARBINARY" ? Name + "_" + (Length == -1 ? "MAX" : Length.ToString()) : Name;
 
     public int Wire => Name switch
     {
         "INT" or "BIGINT" or "SMALLINT" or "TINYINT" => 0x26,
         "BIT" => 0x68,
-        "DECIMAL" or "MONEY" or "SMALLMONEY" => 0x6A,
+        "DECIMAL" or "MONEY" => 0x6A,
         "FLOAT" or "REAL" => 0x6D,
-        "DATETIME" or "SMALLDATETIME" or "DATETIME2" or "DATETIMEOFFSET" => 0x6F,
+        "DATETIME" => 0x6F,
         "DATE" => 0x28,
         "UNIQUEIDENTIFIER" => 0x24,
-        "VARBINARY" or "BINARY" or "IMAGE" or "TIMESTAMP" or "ROWVERSION" => 0xA5,
+        "VARBINARY" => 0xA5,
         _ => 0xE7,
     };
     public int IntSize => Name switch { "TINYINT" => 1, "SMALLINT" => 2, "INT" => 4, _ => 8 };
@@ -124,17 +117,17 @@ static class Values
                 case "SMALLINT": return Convert.ToInt16(Num(v));
                 case "TINYINT": return Convert.ToByte(Num(v));
                 case "BIT": return v is string s0 ? (s0.Equals("true", StringComparison.OrdinalIgnoreCase) || (double.TryParse(s0, NumberStyles.Float, Inv, out var x) && x != 0)) : Convert.ToDouble(v, Inv) != 0;
-                case "DECIMAL": case "MONEY": case "SMALLMONEY":
+                case "DECIMAL": case "MONEY":
                     return decimal.Round(v is double dd ? (decimal)dd : Convert.ToDecimal(v is string s1 ? decimal.Parse(s1.Trim(), NumberStyles.Float, Inv) : v, Inv), t.Name == "DECIMAL" ? t.Scale : 4, MidpointRounding.AwayFromZero);
                 case "FLOAT": case "REAL": return v is string s2 ? double.Parse(s2, NumberStyles.Float, Inv) : Convert.ToDouble(v, Inv);
-                case "DATETIME": case "SMALLDATETIME": case "DATETIME2": case "DATETIMEOFFSET": case "DATE":
+                case "DATETIME": case "DATE":
                     return t.Name == "DATE" ? ParseDate(v).Date : ParseDate(v);
                 case "UNIQUEIDENTIFIER": return v is byte[] gb ? new Guid(gb) : v is Guid g ? g : Guid.Parse(Convert.ToString(v, Inv));
-                case "VARBINARY": case "BINARY": case "IMAGE": case "TIMESTAMP": case "ROWVERSION":
+                case "VARBINARY":
                     return v is byte[] b ? b : v is string s3 ? Encoding.Unicode.GetBytes(s3) : BitConverter.GetBytes(Convert.ToInt64(v));
                 default:
                     var str = Text(v);
-                    return t.Length > 0 && str.Length > t.Length && t.Name != "SQL_VARIANT" ? str.Substring(0, t.Length) : str;
+                    return t.Length > 0 && str.Length > t.Length ? str.Substring(0, t.Length) : str;
             }
         }
         catch (Exception e) when (e is FormatException or InvalidCastException or OverflowException)
