@@ -302,7 +302,7 @@ class TdsWriter
 }
 
 /// <summary>One client connection.</summary>
-partial class TdsSession
+class TdsSession
 {
     readonly Server server;
     readonly TcpClient client;
@@ -337,7 +337,6 @@ partial class TdsSession
                 }
                 catch (SqlError e)
                 {
-                    Trace("error " + e.Number + ": " + e.Message);
                     w.Message(true, e.Number, e.Class, e.Message);
                     w.Done(type == 0x03 ? 0xFE : 0xFD, 0x02, null);
                 }
@@ -467,7 +466,6 @@ partial class TdsSession
         var r = new TdsReader(p);
         SkipHeaders(r);
         var sql = r.UStr((p.Length - r.Pos) / 2);
-        Trace("batch: " + sql);
         session.RunBatch(sql, w);
     }
 
@@ -488,7 +486,6 @@ partial class TdsSession
                 prm.Value = r.Value(prm.Type);
                 ps.Add(prm);
             }
-            Trace("rpc " + name + ": " + string.Join(", ", ps.Select(x => x.Name + "=" + (x.Value is string sv ? sv : Values.Text(Values.ToSqlite(x.Value))))));
             session.RunRpc(name, ps, w);
             if (r.More) r.Pos++;
         }
@@ -513,18 +510,6 @@ partial class TdsSession
             default: throw new SqlError(8523, "Distributed transactions are not supported.");
         }
         w.Done(0xFD, 0, null);
-    }
-}
-
-partial class TdsSession
-{
-    static readonly string trace = Environment.GetEnvironmentVariable("STANDIN_TRACE");
-
-    /// <summary>With STANDIN_TRACE=&lt;file&gt; set, each request and error is appended to that file.</summary>
-    static void Trace(string line)
-    {
-        if (string.IsNullOrEmpty(trace)) return;
-        lock (trace) File.AppendAllText(trace, DateTime.Now.ToString("HH:mm:ss.fff ") + line + "\n");
     }
 }
 
