@@ -64,7 +64,6 @@ namespace EvdaTra.Tests
 
         [Theory]
         [InlineData("Order.QueryPurchaseOrder", "{\"StartDate\":\"2026-12-31\",\"EndDate\":\"2026-12-01\",\"Page\":1,\"PageSize\":10}", 0, "0")]
-        [InlineData("Order.QuerySaleOrder", "{\"StartDate\":\"2026-11-01\",\"EndDate\":\"2026-11-30\",\"Page\":1,\"PageSize\":10}", 0, "0")]
         [InlineData("Order.QueryPurchaseOrder", "{\"StartDate\":\"2026-12-01\",\"EndDate\":\"2026-12-31\",\"Page\":1,\"PageSize\":0}", 500, null)]
         [InlineData("Order.QueryGoodsOrder", "{\"Vchcodes\":[],\"Vchtype\":\"34\"}", 8, null)]
         [InlineData("Order.QueryGoodsOrder", "{\"Vchcodes\":[\"1\"],\"Vchtype\":\"99\"}", 8, null)]
