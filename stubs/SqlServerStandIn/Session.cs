@@ -420,7 +420,7 @@ partial class Session : IDisposable
         Done(rowCount);
     }
 
-    /// <summary>The FROM-clause table that an UPDATE/DELETE … FROM names as its target.</summary>
+    /// <summary>The FROM-clause table that an UPDATE … FROM names as its target.</summary>
     static NamedTableReference FindRef(IEnumerable<TableReference> refs, string name)
     {
         foreach (var t in refs)
@@ -472,18 +472,8 @@ partial class Session : IDisposable
 
     void Delete(DeleteSpecification d, WithCtesAndXmlNamespaces with)
     {
-        var (target, schema, table) = Target(d.Target);
-        string sql;
-        if (d.FromClause == null)
-            sql = With(with) + "DELETE FROM " + target + (d.WhereClause != null ? " WHERE " + Bool(d.WhereClause.SearchCondition) : "");
-        else
-        {
-            var found = FindRef(d.FromClause.TableReferences, table);
-            if (found != null) target = Table(found.SchemaObject);
-            var alias = Q(found?.Alias?.Value ?? table);
-            sql = With(with) + "DELETE FROM " + target + " WHERE rowid IN (SELECT " + alias + ".rowid FROM " + string.Join(", ", d.FromClause.TableReferences.Select(From))
-                + (d.WhereClause != null ? " WHERE " + Bool(d.WhereClause.SearchCondition) : "") + ")";
-        }
+        if (d.FromClause != null) throw Unsupported(d.FromClause);
+        var sql = With(with) + "DELETE FROM " + Target(d.Target).sql + (d.WhereClause != null ? " WHERE " + Bool(d.WhereClause.SearchCondition) : "");
         rowCount = NonQuery(sql);
         Done(rowCount);
     }

@@ -196,7 +196,6 @@ static class Values
         a = N(a); b = N(b);
         if (a == null || b == null) return null;
         if (a is string sa && b is string sb) return sa + sb;
-        if (a is byte[] ba && b is byte[] bb) return ba.Concat(bb).ToArray();
         if (a is string s1 && !double.TryParse(s1, NumberStyles.Float, Inv, out _)) return s1 + Text(b);
         if (b is string s2 && !double.TryParse(s2, NumberStyles.Float, Inv, out _)) return Text(a) + s2;
         if (a is long la && b is long lb) return la + lb;
