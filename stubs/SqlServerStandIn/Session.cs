@@ -11,19 +11,12 @@ class Var
 {
     public SqlType Type;
     public object Value;
-    public string Table; // a table variable's temp table
+    public string Table; // a table-valued parameter's temp table
 }
 
 class Frame
 {
     public readonly Dictionary<string, Var> Vars = new(StringComparer.OrdinalIgnoreCase);
-}
-
-class Arg
-{
-    public string Name;
-    public object Value;
-    public bool Output;
 }
 
 enum Flow { Next, Return }
@@ -116,8 +109,7 @@ partial class Session : IDisposable
         }
         else
         {
-            var args = ps.Select(p => new Arg { Name = string.IsNullOrEmpty(p.Name) ? null : p.Name, Value = p.Value, Output = p.Output }).ToList();
-            (status, var o) = CallProc(name, args);
+            (status, var o) = CallProc(name, ps);
             o.CopyTo(outs, 0);
         }
         w.U8(0x79); w.I32(status);
@@ -479,7 +471,7 @@ partial class Session : IDisposable
     }
 
     /// <summary>Runs a stored procedure kept in the database's procedure table.</summary>
-    (int, object[]) CallProc(string name, List<Arg> args)
+    (int, object[]) CallProc(string name, List<RpcParam> args)
     {
         var (schema, proc) = SplitName(name);
         var body = RawScalar("SELECT body FROM " + (schema == null ? "" : Q(schema) + ".") + "__procs WHERE name = " + Lit(proc)) as string
@@ -490,7 +482,7 @@ partial class Session : IDisposable
         var map = new int[args.Count];
         for (int i = 0; i < args.Count; i++)
         {
-            map[i] = args[i].Name == null ? i : def.Parameters.ToList().FindIndex(p => p.VariableName.Value.Equals(args[i].Name.StartsWith('@') ? args[i].Name : "@" + args[i].Name, StringComparison.OrdinalIgnoreCase));
+            map[i] = string.IsNullOrEmpty(args[i].Name) ? i : def.Parameters.ToList().FindIndex(p => p.VariableName.Value.Equals(args[i].Name.StartsWith('@') ? args[i].Name : "@" + args[i].Name, StringComparison.OrdinalIgnoreCase));
             if (map[i] < 0 || map[i] >= def.Parameters.Count) throw new SqlError(8145, args[i].Name + " is not a parameter for procedure " + proc + ".");
         }
         prms = new List<object>();
@@ -499,7 +491,7 @@ partial class Session : IDisposable
             var pd = def.Parameters[p];
             var t = TypeOf(pd.DataType);
             int ai = Array.IndexOf(map, p);
-            var given = ai >= 0 && args[ai].Value is not DBNull;
+            var given = ai >= 0;
             var v = f.Vars[pd.VariableName.Value] = new Var { Type = t };
             if (t.Name == "TABLE")
             {
