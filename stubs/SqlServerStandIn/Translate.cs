@@ -81,12 +81,9 @@ partial class Session
         if (qs.GroupByClause != null) tail.Append(" GROUP BY ").Append(string.Join(", ", qs.GroupByClause.GroupingSpecifications.Select(g => g is ExpressionGroupingSpecification e ? Expr(e.Expression) : throw Unsupported(g))));
         if (qs.ForClause is XmlForClause xml)
         {
-            var path = xml.Options.FirstOrDefault(o => o.OptionKind == XmlForClauseOptions.Path)?.Value?.Value ?? "row";
-            var parts = qs.SelectElements.Select(e => e is SelectScalarExpression s
-                ? (s.ColumnName == null ? "ifnull(" + Expr(s.Expression) + ", '')" : "ifnull('<" + s.ColumnName.Value + ">' || " + Expr(s.Expression) + " || '</" + s.ColumnName.Value + ">', '')")
-                : throw Unsupported(e)).ToList();
-            var piece = string.Join(" || ", parts);
-            if (path.Length > 0) piece = "'<" + path + ">' || " + piece + " || '</" + path + ">'";
+            // FOR XML PATH('') over unnamed columns: the rows' text run together.
+            if (xml.Options.FirstOrDefault(o => o.OptionKind == XmlForClauseOptions.Path)?.Value?.Value != "") throw Unsupported(xml);
+            var piece = string.Join(" || ", qs.SelectElements.Select(e => e is SelectScalarExpression { ColumnName: null } s ? "ifnull(" + Expr(s.Expression) + ", '')" : throw Unsupported(e)));
             return "SELECT group_concat(__x, '') FROM (SELECT " + piece + " AS __x" + tail + OrderBy(qs.OrderByClause) + Top(qs.TopRowFilter) + ")";
         }
         else if (qs.ForClause != null) throw Unsupported(qs.ForClause);
@@ -125,7 +122,7 @@ partial class Session
                 }
             case QualifiedJoin j:
                 {
-                    var kind = j.QualifiedJoinType switch { QualifiedJoinType.LeftOuter => " LEFT JOIN ", QualifiedJoinType.RightOuter => " RIGHT JOIN ", QualifiedJoinType.FullOuter => " FULL JOIN ", _ => " JOIN " };
+                    var kind = j.QualifiedJoinType switch { QualifiedJoinType.LeftOuter => " LEFT JOIN ", QualifiedJoinType.Inner => " JOIN ", _ => throw Unsupported(j) };
                     return From(j.FirstTableReference) + kind + From(j.SecondTableReference) + " ON " + Bool(j.SearchCondition);
                 }
             case JoinParenthesisTableReference p: return "(" + From(p.Join) + ")";
@@ -211,16 +208,15 @@ partial class Session
         if (f.CallTarget != null) throw Unsupported(f);
         if (f.OverClause != null)
         {
-            var o = f.OverClause;
-            return name.ToLowerInvariant() + "(" + string.Join(", ", a.Select(Expr)) + ") OVER ("
-                + (o.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", o.Partitions.Select(Expr)) : "") + OrderBy(o.OrderByClause) + ")";
+            if (f.OverClause.Partitions.Count > 0) throw Unsupported(f.OverClause);
+            return name.ToLowerInvariant() + "(" + string.Join(", ", a.Select(Expr)) + ") OVER (" + OrderBy(f.OverClause.OrderByClause) + ")";
         }
-        var distinct = f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "";
+        if (f.UniqueRowFilter == UniqueRowFilter.Distinct) throw Unsupported(f);
         switch (name)
         {
             case "ISNULL": return "ifnull(" + A(0) + ", " + A(1) + ")";
-            case "COUNT": return "count(" + distinct + (a.Count == 0 ? "*" : A(0)) + ")";
-            case "SUM": case "MAX": case "MIN": return name.ToLowerInvariant() + "(" + distinct + A(0) + ")";
+            case "COUNT": return "count(" + (a.Count == 0 ? "*" : A(0)) + ")";
+            case "SUM": case "MAX": case "MIN": return name.ToLowerInvariant() + "(" + A(0) + ")";
             case "REPLACE": return "replace(" + string.Join(", ", a.Select(Expr)) + ")";
             case "OBJECT_ID": return ObjectId(StrArg(0), a.Count > 1 ? StrArg(1) : null);
             case "OBJECTPROPERTY":
