@@ -271,7 +271,6 @@ partial class Session : IDisposable
 
     public void BeginTran(TdsWriter writer)
     {
-        foreach (var d in server.All.Take(9)) if (!d.Offline && !d.Name.Equals(Database, StringComparison.OrdinalIgnoreCase)) Attach(d.Name);
         tranCount = 1;
         Raw("BEGIN IMMEDIATE");
         tranId++;
