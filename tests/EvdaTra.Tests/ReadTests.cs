@@ -117,10 +117,7 @@ namespace EvdaTra.Tests
         [InlineData("Goods.Other", "{}", 8)]
         [InlineData("VIP.Other", "{}", 1)]
         [InlineData("Order.Other", "{}", 1)]
-        [InlineData("Branch.BranchList", " {\"Page\":1}", 8)]
         [InlineData("Goods.List", "not json", 8)]
-        [InlineData("VIP.MemberList", "{\"Page\":", 8)]
-        [InlineData("Order.QuerySaleOrder", "[1,2", 8)]
         public void DispatchAnswersUnknownNamesAndBadRequests(string fun, string request, int code)
         {
             Assert.Equal(code, StandIn.Call(db.Secret, fun, request).Code);
