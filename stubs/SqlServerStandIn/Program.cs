@@ -1,5 +1,6 @@
 // Stand-in for Microsoft SQL Server: entry point.
 // Usage: --port N (0 = any free port) --data <folder> [--data <folder>...] [--parent <pid>: exit when that process is gone]
+// [--password <pw>: the only password a login is accepted with; without it any password is]
 using System.Net;
 using System.Net.Sockets;
 
@@ -7,6 +8,8 @@ namespace SqlServerStandIn;
 
 static class Program
 {
+    internal static string? Password;
+
     static void Main(string[] args)
     {
         int port = 1433;
@@ -15,6 +18,7 @@ static class Program
             if (args[i] == "--port") port = int.Parse(args[i + 1]);
             else if (args[i] == "--data") data.Add(Path.GetFullPath(args[i + 1]));
             else if (args[i] == "--parent") WatchParent(int.Parse(args[i + 1]));
+            else if (args[i] == "--password") Password = args[i + 1];
         var server = new Server(data);
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();

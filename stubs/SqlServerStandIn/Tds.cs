@@ -426,7 +426,7 @@ class TdsSession
         Array.Copy(p, BitConverter.ToUInt16(p, 44), pw, 0, pw.Length);
         for (int i = 0; i < pw.Length; i++) { int b = pw[i] ^ 0xA5; pw[i] = (byte)((b << 4 | b >> 4) & 0xFF); }
         var password = Encoding.Unicode.GetString(pw);
-        if (password == "wrong")
+        if (Program.Password != null && password != Program.Password)
         {
             w.Message(true, 18456, 14, "Login failed for user '" + user + "'.");
             w.Done(0xFD, 0x02, null);

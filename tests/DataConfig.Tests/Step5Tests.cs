@@ -10,6 +10,7 @@ using System.Xml;
 using ConfigGuide;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
+using Tests.Shared;
 using Xunit;
 
 namespace DataConfig.Tests
@@ -82,7 +83,7 @@ namespace DataConfig.Tests
             return wizard.Messages;
         }
 
-        static string ConnectionString(StandIn standIn) => "Data Source=" + standIn.Server.DataSource + ";User ID=sa;Password=secret;Initial Catalog=CM_DEMO;Persist Security Info=True";
+        static string ConnectionString(StandIn standIn) => "Data Source=" + standIn.Server.DataSource + ";User ID=sa;Password=" + SqlServerStandInProcess.Password + ";Initial Catalog=CM_DEMO;Persist Security Info=True";
 
         bool HasVersionTable()
         {

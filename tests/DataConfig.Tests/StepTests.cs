@@ -23,7 +23,7 @@ namespace DataConfig.Tests
         }
 
         /// <summary>Step 1 with the stand-in as server; the messages Next showed.</summary>
-        internal static List<string> Connect(Wizard wizard, StandIn standIn, string password = "secret")
+        internal static List<string> Connect(Wizard wizard, StandIn standIn, string password = SqlServerStandInProcess.Password)
         {
             wizard.Set("Txt_ServerName", standIn.Server.DataSource);
             wizard.Set("txtUser", "sa");
@@ -117,7 +117,7 @@ namespace DataConfig.Tests
         static AErpHandler Handler(string key, SqlServerStandInProcess server)
         {
             var handler = ObjectFactory.GetNamedInstance<AErpHandler>(key);
-            handler.Db = new SQLHelper(server.DataSource, "sa", "secret", "master");
+            handler.Db = new SQLHelper(server.DataSource, "sa", SqlServerStandInProcess.Password, "master");
             return handler;
         }
 

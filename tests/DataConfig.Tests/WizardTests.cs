@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Tests.Shared;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -82,7 +83,7 @@ namespace DataConfig.Tests
             using (var wizard = Wizard.Start())
             {
                 Assert.Equal(1, wizard.Step);
-                wizard.Set("txtPassword", "secret");
+                wizard.Set("txtPassword", SqlServerStandInProcess.Password);
                 wizard.Set(field, "");
                 Assert.Equal(new[] { message }, wizard.Next());
                 Assert.Equal(1, wizard.Step);

@@ -20,7 +20,10 @@ namespace Tests.Shared
         }
 
         public string ConnectionString(string database) =>
-            "Data Source=" + DataSource + ";User ID=sa;Password=standin;Initial Catalog=" + database;
+            "Data Source=" + DataSource + ";User ID=sa;Password=" + Password + ";Initial Catalog=" + database;
+
+        /// <summary>The one password the stand-in accepts.</summary>
+        public const string Password = "standin";
 
         public static string RepoRoot()
         {
@@ -33,7 +36,7 @@ namespace Tests.Shared
         public static SqlServerStandInProcess Start(params string[] dataFolders)
         {
             var dll = Path.Combine(RepoRoot(), "stubs", "SqlServerStandIn", "bin", "Debug", "net10.0", "SqlServerStandIn.dll");
-            var args = "\"" + dll + "\" --port 0 --parent " + Process.GetCurrentProcess().Id + string.Concat(dataFolders.Select(d => " --data \"" + Path.GetFullPath(d) + "\""));
+            var args = "\"" + dll + "\" --port 0 --password " + Password + " --parent " + Process.GetCurrentProcess().Id + string.Concat(dataFolders.Select(d => " --data \"" + Path.GetFullPath(d) + "\""));
             var psi = new ProcessStartInfo("dotnet", args)
             {
                 UseShellExecute = false,
