@@ -33,6 +33,7 @@ namespace Galbenia.Web.Tests
         [InlineData("<For Var=\"i\" Begin=\"3\" End=\"1\" Step=\"-1\">${i}</For>", "321")]
         [InlineData("<Set Var=\"go\" Value=\"${true}\"/><While Test=\"${go}\">x<Set Var=\"go\" Value=\"${false}\"/></While>", "x")]
         [InlineData("<div class=\"a ${'b'}\" title=\"${missing}\"><br/>1 &lt; 2</div>", "<div class=\"a b\"><br>1 &lt; 2</div>")]
+        [InlineData("<script>if (a &lt; ${'b'} &amp;&amp; c) f(\"x\");</script>", "<script>if (a < b && c) f(\"x\");</script>")]
         [InlineData("<t:Text Value=\"${'&lt;x&gt;'}\"/>", "&lt;x&gt;")]
         public void RunsCoreTagsAndExpressions(string body, string expected)
         {

@@ -30,6 +30,8 @@ namespace Galbenia.Web.Script.Internal
 
         public Type TagType { get { return tagType; } }
 
+        public string Name { get { return name; } }
+
         public Location Location { get { return location; } }
 
         public IScript Body

@@ -155,7 +155,9 @@ namespace Galbenia.Web.Script.Internal
                     case XmlNodeType.EndElement:
                         return;
                     case XmlNodeType.Text:
-                        block.AddScript(ParseText(reader.Value, true));
+                        // The text of <script> and <style> is not HTML: it is written as it is, as CDATA is.
+                        string parent = ancestors.Count > 0 ? ancestors[ancestors.Count - 1].Name : null;
+                        block.AddScript(ParseText(reader.Value, !string.Equals(parent, "script", StringComparison.OrdinalIgnoreCase) && !string.Equals(parent, "style", StringComparison.OrdinalIgnoreCase)));
                         break;
                     case XmlNodeType.CDATA:
                         block.AddScript(ParseText(reader.Value, false));
