@@ -291,6 +291,13 @@ namespace Galbenia.Web.Tests
                 "\"detailFields\":[{\"name\":\"数量\",\"size\":0,\"dataField\":\"qty\",\"value\":null,\"hidden\":true,\"after\":null,\"isFooter\":false,\"columnType\":\"Number\"}]," +
                 "\"allowPrint\":false,\"allowExport\":true,\"defaultUseNewDesignForm\":true,\"cookie\":\"ASP.NET_SessionId=s1\",\"setupUrl\":\"/_Sys/UI/Report/Setup.gspx\"}, " +
                 "{\"getDetailData\": detail});", Create(html, "print_ReportPlatform1"));
+
+            // The formUrl: the report page embedded in Galbenia.Web, which reads the action's data from its opener.
+            var pageInfo = new PageInfo("_Sys/UI/Report/Report.gspx");
+            string page = GspxHandler.Render(NewContext(new PageRequest("_Sys/UI/Report/Report.gspx", "id=x"), NewSession()), pageInfo, TagScript.Load(pageInfo));
+            Assert.Contains("<title>报表</title>", page);
+            Assert.Contains("<div id=\"report\"></div>", page);
+            Assert.Contains("._reportData;", page);
         }
 
         [Fact]

@@ -150,7 +150,7 @@
         doExecute: function () { }
     });
     // Report: the master fields (their values, or getMasterData's) and the detail rows (the
-    // grid's, or getDetailData's) printed from a window of their own.
+    // grid's, or getDetailData's), handed to the report form (formUrl), which shows and prints them.
     var Report = define('Actions.ReportPlatform', Action, {
         getReportData: function () {
             var p = this._properties, master = {}, detail;
@@ -159,30 +159,14 @@
             if (fromEvent) master = fromEvent;
             var grid = Sys.UI.find(this._form, p.gridId);
             detail = this.raise('getDetailData') || (grid && grid.get_dataSource ? grid.get_dataSource() : []) || [];
-            return { reportName: p.reportName, masterFields: p.masterFields || [], master: master, detailFields: p.detailFields || [], detail: detail };
-        },
-        toHtml: function (data) {
-            function esc(v) { return String(v == null ? '' : v).replace(/[&<>"]/g, function (c) { return '&#' + c.charCodeAt(0) + ';'; }); }
-            var html = '<h2>' + esc(data.reportName) + '</h2><p>';
-            data.masterFields.forEach(function (f) { if (!f.hidden) html += esc(f.name) + '：' + esc(data.master[f.name]) + ' '; });
-            html += '</p><table border="1" cellspacing="0"><tr>';
-            var fields = data.detailFields.filter(function (f) { return !f.hidden; });
-            fields.forEach(function (f) { html += '<th>' + esc(f.name) + '</th>'; });
-            html += '</tr>';
-            data.detail.forEach(function (row) {
-                html += '<tr>';
-                fields.forEach(function (f) { html += '<td>' + esc(row[f.dataField]) + '</td>'; });
-                html += '</tr>';
-            });
-            return html + '</table>';
+            return { reportName: p.reportName, masterFields: p.masterFields || [], master: master, detailFields: p.detailFields || [], detail: detail, print: !p.createReport };
         },
         doExecute: function () {
             try {
-                var win = window.open('', '_blank');
-                if (!win) throw new Error('打印窗口被阻止');
-                win.document.write('<!DOCTYPE html><html><head><meta charset="utf-8"><title></title></head><body>' + this.toHtml(this.getReportData()) + '</body></html>');
-                win.document.close();
-                if (!this._properties.createReport) win.print();
+                var p = this._properties, w = p.formWidth, h = p.formHeight, url = p.formUrl + '?id=' + encodeURIComponent(p.id);
+                var data = this._reportData = this.getReportData();
+                if (p.showModal !== false && window.showModalDialog) window.showModalDialog(url, data, (w ? 'dialogWidth:' + w + 'px;' : '') + (h ? 'dialogHeight:' + h + 'px' : ''));
+                else if (!window.open(url, '_blank', (w ? 'width=' + w + ',' : '') + (h ? 'height=' + h : ''))) throw new Error('打印窗口被阻止');
             } catch (e) {
                 if (this.raise('error', e) === undefined && !this._events.error) throw e;
             }
