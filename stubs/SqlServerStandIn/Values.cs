@@ -20,6 +20,7 @@ class SqlType
         if (Name == "INTEGER") Name = "INT";
         Length = length; Precision = (byte)precision; Scale = (byte)scale;
         if (Name == "DECIMAL" && Precision == 0) Precision = 18;
+        if (Name == "MONEY") { Precision = 19; Scale = 4; }
         if (IsText && length == 0) Length = Name.Contains("CHAR") ? 1 : -1;
     }
 

@@ -25,10 +25,10 @@ namespace EvdaTra.Tests
         }
     }
 
-    /// <summary>The stand-in after the sync centre has acknowledged purchase order 1002 and sales return 6001.</summary>
+    /// <summary>The stand-in after the sync centre has acknowledged purchase order 1001 and sales return 6001.</summary>
     public sealed class AcknowledgedStandIn : StandIn
     {
-        public AcknowledgedStandIn() { Data("Order.SetVchCodes", new { VchCodes = "1002,6001" }); }
+        public AcknowledgedStandIn() { Data("Order.SetVchCodes", new { VchCodes = "1001,6001" }); }
     }
 
     /// <summary>The downloads: open bills with their lines, acknowledged ones left out.</summary>
@@ -40,24 +40,28 @@ namespace EvdaTra.Tests
         [Fact]
         public void DownloadsListOpenBillsWithTheirLinesAndLeaveOutAcknowledgedOnes()
         {
-            JToken purchase = db.Data("Order.QueryPurchaseOrder", Orders.Month);
-            Assert.Equal(new[] { "1001" }, Orders.Codes(purchase));
-            Assert.Equal(480m, (decimal)purchase["Orders"][0]["Total"]);
-            Assert.Equal(new[] { "P001/1/1:2=160", "P001/1/2:1=80", "P002/2/3:2=240" }, purchase["Orders"][0]["Details"]
-                .Select(d => d["UserCode"] + "/" + d["ColorCode"] + "/" + d["SizeCode"] + ":" + ((decimal)d["Qty"]).ToString("0.##") + "=" + ((decimal)d["Total"]).ToString("0.##")).OrderBy(x => x).ToArray());
+            // A page of one, after the earlier order 1001: the page's lines are those of the page's order.
+            JToken purchase = db.Data("Order.QueryPurchaseOrder", Orders.Month.Replace("\"PageSize\":10", "\"PageSize\":1"));
+            Assert.Equal(new[] { "1002" }, Orders.Codes(purchase));
+            Assert.Equal(160m, (decimal)purchase["Orders"][0]["Total"]);
+            Assert.Equal(new[] { "P001/2/1:2=160" }, purchase["Orders"][0]["Details"]
+                .Select(d => d["UserCode"] + "/" + d["ColorCode"] + "/" + d["SizeCode"] + ":" + ((decimal)d["Qty"]).ToString("0.##") + "=" + ((decimal)d["Total"]).ToString("0.##")).ToArray());
             Assert.Equal(new[] { "2001" }, Orders.Codes(db.Data("Order.QuerySaleOrder", Orders.Month)));
             Assert.Equal(new[] { "3001" }, Orders.Codes(db.Call("Order.QDstGoodsApply", Orders.Month)));
             JToken returns = db.Call("Order.QueryPurchaseOfReturn", Orders.Month);
             Assert.Equal(1, (int)returns["TotalCount"]);
-            Assert.Equal(1m, (decimal)returns["Orders"].Single(o => (string)o["Vchcode"] == "5001")["Details"].Single()["Qty"]);
+            Assert.Equal(new[] { "5001" }, Orders.Codes(returns, "Vchcode"));
+            Assert.Equal(1m, (decimal)returns["Orders"][0]["Details"].Single()["Qty"]);
             Assert.Equal(0, (int)db.Call("Order.QuerySalesReturn", Orders.Month)["TotalCount"]);
             Assert.Equal(new[] { "7001" }, Orders.Codes(db.Call("Order.QuerySamePriceDst", Orders.Month), "Vchcode"));
-            Assert.Equal(new[] { "8001" }, Orders.Codes(db.Data("Order.QueryOtherStorageOrder", Orders.Month)));
+            JToken otherPage = db.Data("Order.QueryOtherStorageOrder", Orders.Month);
+            Assert.Equal(new[] { "8001" }, Orders.Codes(otherPage));
+            Assert.Equal("华丰服饰", (string)otherPage["Orders"][0]["BtypeName"]);
             JToken other = db.Data("Order.QueryGoodsOrder", new { Vchcodes = new[] { "8001" }, Vchtype = "252" })["Orders"].Single();
             Assert.Equal(new[] { "QR-001", "1", "K02", "P002/2/3:2" }, new[] { (string)other["Number"], (string)other["Draft"], (string)other["StockCode"],
                 other["Details"].Select(d => d["UserCode"] + "/" + d["ColorCode"] + "/" + d["SizeCode"] + ":" + ((decimal)d["Qty"]).ToString("0.##")).Single() });
 
-            db.Data("Order.SetVchCodes", new { VchCodes = "1001,5001" });
+            db.Data("Order.SetVchCodes", new { VchCodes = "1002,5001" });
             Assert.Equal(0, (int)db.Data("Order.QueryPurchaseOrder", Orders.Month)["TotalCount"]);
             Assert.Equal(0, (int)db.Call("Order.QueryPurchaseOfReturn", Orders.Month)["TotalCount"]);
         }

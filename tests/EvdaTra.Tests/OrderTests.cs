@@ -64,7 +64,7 @@ namespace EvdaTra.Tests
             Assert.Equal(1, db.Scalar("select count(*) from SaleBill where Vchcode=@p0", long.Parse((string)saved[0]["Vchcode"])));
             Assert.Equal(1, db.Scalar("select count(*) from SaleBill where VchType=11"));
             JToken sale = db.Data("Order.QueryGoodsOrder", new { Vchcodes = new[] { (string)saved[0]["Vchcode"] }, Vchtype = "11" })["Orders"].Single();
-            Assert.Equal(new[] { "11-20261210-0001", "C01", "199" }, new[] { (string)sale["Number"], (string)sale["BtypeCode"], ((decimal)sale["Total"]).ToString("0.##") });
+            Assert.Equal(new[] { "11-20261210-0001", "C01", "华丰服饰", "199" }, new[] { (string)sale["Number"], (string)sale["BtypeCode"], (string)sale["BtypeName"], ((decimal)sale["Total"]).ToString("0.##") });
             Assert.Equal(s1 + 1, db.Stock("0000100001", "00001", 1, 1));
             Assert.Equal(p2, db.Stock("0000100002", "00001", 2, 3));
         }
@@ -86,7 +86,7 @@ namespace EvdaTra.Tests
                     details = new[] { new { typeid = "0000100002", price = 120, qty = 2, total = 240,
                         _detailQty = new[] { new { colorid = "2", qty = 2, total = 240, _detailQty = new[] { new { sizeid = "3", qty = 2, total = 240 } } } } } } };
             string vchcode = (string)db.Call(fun, new { Orders = new[] { order } })["Orders"].Single()["Vchcode"];
-            Assert.Equal(vchtype, db.Scalar("select VchType from " + table + " where Vchcode=@p0 and Draft=0", long.Parse(vchcode)));
+            Assert.Equal(vchtype, db.Scalar("select VchType from " + table + " where Vchcode=@p0 and Draft=0 and BranchId='00001'", long.Parse(vchcode)));
             Assert.Equal(stock + sign * 2, db.Stock("0000100002", "00001", 2, 3));
             Assert.Equal(stock2 + toStock2 * 2, db.Stock("0000100002", "00003", 2, 3));
         }

@@ -82,6 +82,7 @@ namespace EvdaTra.Tests
             Assert.Equal(new[] { 2, 1, 11 }, new[] { (int)list["Total"], (int)list["Totalpage"], (int)list["Version"] });
             JToken shirt = list["List"][0];
             Assert.Equal(new[] { "0000100001", "1,3,", "199" }, new[] { (string)shirt["ID"], (string)shirt["Attributes"], ((decimal)shirt["Price"]).ToString("0.##") });
+            Assert.Equal(299.5m, (decimal)list["List"][1]["Price"]);
             // Every colour x size of the goods, with the stock of all stocks summed, 0 where none.
             Assert.Equal(new[] { "1/1:7", "1/2:0", "2/1:0", "2/2:4" }, shirt["Details"].Select(d => d["ColorID"] + "/" + d["SizeID"] + ":" + ((decimal)d["Qty"]).ToString("0.##")).OrderBy(s => s).ToArray());
             Assert.Equal(0, db.Data("Goods.List", new { Page = 1, Size = 10, Version = 11 })["List"].Count());

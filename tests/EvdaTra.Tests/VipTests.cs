@@ -60,7 +60,7 @@ namespace EvdaTra.Tests
             HttpListener server = ServePhoto(out photo);
             JToken failed = db.Data("VIP.CreateVIPCard", new
             {
-                Vips = new[] { new { BranchID = "00002", ShopID = 1, CardNo = "V1001", Password = "8642", CardType = 2, TCardNo = "V0001",
+                Vips = new[] { new { ShopID = 1, CardNo = "V1001", Password = "8642", CardType = 2, TCardNo = "V0001",
                     Cardholder = "刘晓明", Sex = 1, Phone = "13700000003", StoreValidDate = "2031-01-01", CoinPurse = 300, Photo = photo } }
             })["Data"];
             server.Stop();
@@ -84,6 +84,7 @@ namespace EvdaTra.Tests
         [InlineData("VIP.CreateVIPCard", "{\"BranchID\":\"00009\",\"CardNo\":\"V2001\",\"Cardholder\":\"A\",\"CardType\":1}", "机构不存在")]
         [InlineData("VIP.CreateVIPCard", "{\"BranchID\":\"00001\",\"ShopID\":1,\"CardNo\":\"V2001\",\"Cardholder\":\"A\",\"CardType\":1}", "传入机构与商店所属机构不一致")]
         [InlineData("VIP.CreateVIPCard", "{\"BranchID\":\"00002\",\"ShopID\":1,\"CardNo\":\"V2001\",\"Cardholder\":\"A\"}", "会员卡类型错误")]
+        [InlineData("VIP.CreateVIPCard", "{\"BranchID\":\"00002\",\"CardNo\":\"V2001\",\"Cardholder\":\"A\",\"CardType\":99}", "会员卡类型不存在或者被停用")]
         [InlineData("VIP.CreateVIPCard", "{\"CardNo\":\"V2001\",\"Cardholder\":\"A\",\"CardType\":1}", "机构与商店至少填写一个")]
         [InlineData("VIP.ModifyVIPCard", "{\"CardNo\":\"V9999\",\"Phone\":\"1\"}", "会员卡号不存在")]
         public void CardsFailingTheChecksAreReportedAndNotWritten(string fun, string vip, string error)

@@ -523,9 +523,9 @@ namespace EvdaTra.Logic
             // then embedded as a subquery in the detail query below, so both queries must use the
             // same ordering and filters.
             strSQL = " select top {0} VchCode FROM " +
-                "(select row_number() over(order by  OrderTime) as rownumber,VchCode  from {1} a where vchtype ={2} and date>='{3}' and date<='{4}') a where rownumber > {5} and rownumber<= {6}" +
+                "(select row_number() over(order by  OrderTime) as rownumber,VchCode  from {1} a where vchtype ={2} and date>='{3}' and date<='{4}'" +
                 " and IfAudit =1  and  not exists " +
-                " (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and b.vchcode=a.VchCode)";
+                " (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and b.vchcode=a.VchCode)) a where rownumber > {5} and rownumber<= {6}";
             strSQL = string.Format(strSQL, in_stRequest.PageSize, strBill, in_strVchtype, SqlText(in_stRequest.StartDate), SqlText(in_stRequest.EndDate), end, start);
 
             // Detail lines are summed per order, line, size, colour and price. Total is the sum of
@@ -1018,6 +1018,7 @@ namespace EvdaTra.Logic
 
                     hashData["inputno"] = stOrder.inputno;
                     hashData["inputnoname"] = string.IsNullOrEmpty(stOrder.inputnoname) ? "" : stOrder.inputnoname;
+                    hashData["bctypeid"] = stOrder.bctypeid;
                     hashData["ktypeid"] = stOrder.ktypeid;
                     hashData["kfullname"] = string.IsNullOrEmpty(stOrder.kfullname) ? "" : stOrder.kfullname;
                     hashData["btypeid"] = stOrder.btypeid;
@@ -1231,7 +1232,7 @@ namespace EvdaTra.Logic
             // Header rows are matched by type and code only. Draft state and download marks are
             // not checked here.
             string strSQL = " select a.Draft,a.Date,CONVERT(varchar(100),a.accounttime,20) AccountTime,a.VchCode,a.Number,b.usercode BranchCode,b.fullname as BranchName,Isnull(c.usercode,'') as Branch2Code,Isnull(c.fullname,'') as Branch2Name,f.usercode as StockCode,f.fullname as StockName," +
-                " Isnull(g.usercode,'') as Stock2Code,Isnull(g.fullname,'') as Stock2Name,d.usercode as BtypeCode,b.fullname as BtypeName,e.usercode as EmployeeCode,e.fullname as EmployeeName,isnull(h.usercode,'''') as DepartCode,isnull(h.fullname,'') as DepartName,k.usercode as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
+                " Isnull(g.usercode,'') as Stock2Code,Isnull(g.fullname,'') as Stock2Name,d.usercode as BtypeCode,d.fullname as BtypeName,e.usercode as EmployeeCode,e.fullname as EmployeeName,isnull(h.usercode,'''') as DepartCode,isnull(h.fullname,'') as DepartName,k.usercode as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
                 " a.Qty,a.Total,a.Transit " +
                 " from {0} a  inner join branch b on a.branchid=b.branchid  left join branch c on a.branchid2=c.branchid  inner join btype d on a.btypeid=d.typeid  inner join employee e on a.etypeid=e.typeid  inner join" +
                 " employee k on a.inputno=k.typeid  inner join stock f on a.ktypeid=f.typeid  left join stock g on a.ktypeid2=g.typeid  left join department h on a.dtypeid=h.typeid " +
@@ -1316,7 +1317,7 @@ namespace EvdaTra.Logic
             int end = (queryVchRequest.Page - 1) * queryVchRequest.PageSize;
 
             strSQL = "select top {0}  Draft,Date,AccountTime,VchCode,Number,b.BranchID BranchCode,b.fullname as BranchName,Isnull(c.Branchid,'''') as Branch2Code,Isnull(c.fullname,'''') as Branch2Name,f.typeid as StockCode,f.fullname as StockName," +
-                " Isnull(g.typeid,'''') as Stock2Code,Isnull(g.fullname,'''') as Stock2Name,d.typeid as BtypeCode,b.fullname as BtypeName,e.typeid as EmployeeCode,e.fullname as EmployeeName,isnull(h.typeid,'''') as DepartCode,isnull(h.fullname,'''') as DepartName,k.typeid as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
+                " Isnull(g.typeid,'''') as Stock2Code,Isnull(g.fullname,'''') as Stock2Name,d.typeid as BtypeCode,d.fullname as BtypeName,e.typeid as EmployeeCode,e.fullname as EmployeeName,isnull(h.typeid,'''') as DepartCode,isnull(h.fullname,'''') as DepartName,k.typeid as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
                 " a.Qty,a.Total,a.Transit " +
                 " from  ( select row_number() over(order by a.accounttime) as rownumber,a.Draft,a.branchid,a.branchid2,a.ktypeid,a.ktypeid2,a.etypeid,a.dtypeid,a.inputno,a.btypeid ,a.date,CONVERT(varchar(100),a.accounttime,20) AccountTime," +
                 "a.VchCode,a.number,a.address,a.linkman,a.linktel,a.EmsAddTel,a.comment,a.qty,a.total,a.Summary,a.Transit " +
@@ -1332,10 +1333,10 @@ namespace EvdaTra.Logic
 
 
             strSQL = "select top {0} VchCode FROM " +
-                "(select row_number() over(order by  accounttime) as rownumber,VchCode  from {1} a where vchtype ={2} and date>='{3}' and date<='{4}' " + strDraft + ") a where rownumber > {5} and rownumber<= {6}" +
+                "(select row_number() over(order by  accounttime) as rownumber,VchCode  from {1} a where vchtype ={2} and date>='{3}' and date<='{4}' " + strDraft +
                 " and (not exists (select top 1 1 from AuditingBill where AuditingBill.VchCode=a.VchCode) or exists (select top 1 1 from AuditingBill where AuditingBill.VchCode=a.VchCode and AuditingBill.IfAudit=1)) " +
                 " and  not exists " +
-                " (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and b.vchcode=a.VchCode)";
+                " (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and b.vchcode=a.VchCode)) a where rownumber > {5} and rownumber<= {6}";
             strSQL = string.Format(strSQL, queryVchRequest.PageSize, strNdx, queryVchRequest.Vchtype, SqlText(queryVchRequest.StartDate), SqlText(queryVchRequest.EndDate), end, start);
 
             strSQL = " select a.VchCode,c.typeid Ptypeid,c.UserCode,c.FullName,e.sizeid as SizeCode,e.name as SizeName,d.colorid as ColorCode,d.Name as ColorName,b.Price,b.Discount,b.DiscountPrice,sum(a.qty) as Qty,sum(a.qty*b.discountprice) as Total " +
@@ -1771,10 +1772,9 @@ namespace EvdaTra.Logic
             int start = in_stRequest.Page * in_stRequest.PageSize;
             int end = (in_stRequest.Page - 1) * in_stRequest.PageSize;
 
-            // The page query does not apply the AuditingBill filter that the count and the detail
-            // subquery use.
             strSQL = "select top {0} * from (select row_number() over(order by a.createdate) as rownumber,[Date],Number,Vchcode,Vchtype,BranchId,BranchId2,BranchId3,EtypeId,InputNO1,Dtypeid,BtypeId,KtypeId,KtypeId2,Transit,[Address],LinkMan,LinkTel,Summary,Comment,InputNo,Qty,Total " +
                 " from {1} a  where not exists (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and a.vchcode=b.vchcode) " +
+                " and (not exists (select top 1 1 from AuditingBill where AuditingBill.VchCode=a.VchCode) or exists (select top 1 1 from AuditingBill where AuditingBill.VchCode=a.VchCode and AuditingBill.IfAudit=1)) " +
                 " and a.date>='{2}' and a.date<='{3}' and Draft=1 and vchtype ={6} " +
                 " group by [Date],Number,BranchId,BranchId2,BranchId3,EtypeId,InputNO1,Dtypeid,BtypeId,KtypeId,KtypeId2,Transit,[Address],LinkMan,LinkTel,Summary,Comment,InputNo,Qty,Total,a.createdate,a.Vchcode,a.Vchtype ) t  " +
                 " where rownumber > {4} and rownumber<= {5} ";
@@ -1816,9 +1816,9 @@ namespace EvdaTra.Logic
             // ordered by createdate.
             strSQL = " select top {0} VchCode FROM " +
                 "(select row_number() over(order by  createdate) as rownumber,a.VchCode  from {1} a where vchtype ={2} and date>='{3}' and date<='{4}' and a.Draft=1 " +
-                " group by createdate,VchCode) a where rownumber > {5} and rownumber<= {6}" +
                 " and (not exists (select top 1 1 from AuditingBill where AuditingBill.VchCode=a.VchCode) or exists (select top 1 1 from AuditingBill where AuditingBill.VchCode=a.VchCode and AuditingBill.IfAudit=1)) " +
-                " and  not exists (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and b.vchcode=a.VchCode ) ";
+                " and  not exists (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and b.vchcode=a.VchCode ) " +
+                " group by createdate,VchCode) a where rownumber > {5} and rownumber<= {6}";
             strSQL = string.Format(strSQL, in_stRequest.PageSize, strBill, in_strVchtype, SqlText(in_stRequest.StartDate), SqlText(in_stRequest.EndDate), end, start);
 
             strSQL = " select a.Vchcode,c.typeid Ptypeid,c.UserCode,c.FullName,e.sizeid as Sizeid,e.name as SizeName,d.colorid as Colorid,d.Name as ColorName,b.Price,b.Discount,b.DiscountPrice,sum(a.qty) as Qty,sum(a.qty*b.discountprice) as Total " +

@@ -131,16 +131,15 @@ namespace EvdaTra.Logic
                 });
                 if (objValue == null || objValue == DBNull.Value || Convert.ToInt32(objValue) != 1)
                     return "机构不存在";
-
-                strSQL = "select Branchid from shop where ShopId=@ShopId";
-                objValue = m_dbHelper.ExecuteScalar(strSQL, new List<DBParameter> {
-                    new DBParameter { Field = "ShopId", Value = in_stVip.ShopID } });
-                if (objValue != null && objValue != DBNull.Value && !string.IsNullOrEmpty(objValue.ToString()))
-                    strshopbranchid = objValue.ToString();
-                if (!string.IsNullOrEmpty(strshopbranchid) && branChid != strshopbranchid)
-
-                    return "传入机构与商店所属机构不一致";
             }
+            strSQL = "select Branchid from shop where ShopId=@ShopId";
+            objValue = m_dbHelper.ExecuteScalar(strSQL, new List<DBParameter> {
+                new DBParameter { Field = "ShopId", Value = in_stVip.ShopID } });
+            if (objValue != null && objValue != DBNull.Value && !string.IsNullOrEmpty(objValue.ToString()))
+                strshopbranchid = objValue.ToString();
+            if (!string.IsNullOrEmpty(branChid) && !string.IsNullOrEmpty(strshopbranchid) && branChid != strshopbranchid)
+
+                return "传入机构与商店所属机构不一致";
             if (string.IsNullOrEmpty(branChid)) in_stVip.BranchID = strshopbranchid;
 
             if (!in_bUpdate)
@@ -152,7 +151,7 @@ namespace EvdaTra.Logic
                 {
                     new DBParameter{ Field="orderid",Value=in_stVip.CardType}
                 });
-                if (objValue != null && objValue != DBNull.Value && Convert.ToInt32(objValue) != 1)
+                if (objValue == null || objValue == DBNull.Value || Convert.ToInt32(objValue) != 1)
                     return "会员卡类型不存在或者被停用";
             }
 
