@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
 # Starts what Goods.gspx needs: Debian's MariaDB on 127.0.0.1:3306 (root, no password; a fresh data
-# folder with goods.sql loaded) and memcached on 127.0.0.1:11211. Usage: db.sh [mariadb-port]
+# folder with goods.sql loaded) and memcached on 127.0.0.1:11211, the ports web.config names. Usage: db.sh
 # Stops both on Ctrl-C or TERM.
 set -eu
 site="$(cd "$(dirname "$0")" && pwd)"
-port="${1:-3306}"
+port=3306
 run="$(mktemp -d)"
 mariadb-install-db --no-defaults --datadir="$run/db" --auth-root-authentication-method=normal --skip-test-db > "$run/install.log"
 mariadbd --no-defaults --datadir="$run/db" --socket="$run/s" --port="$port" --bind-address=127.0.0.1 --user=root > "$run/mariadb.log" 2>&1 &

@@ -1,28 +1,31 @@
 // Goods.gspx: the grid's rows come through the page pager's calls to the page's controller
-// (GetPagerData, GetPagerSummary); a column head sorts by that column, the kind box queries
-// again, and the export posts the columns to Galbenia's Excel export, which takes the rows from
-// the pager's data source in the session.
-var goodsPage = { first: 0, size: 3, count: 0, order: null };
+// (GetPagerData, GetPagerSummary); the pager pages the grid (its pageIndexChanged draws the page),
+// a column head sorts by that column, the kind box queries again from the first page, and the
+// export posts the columns to Galbenia's Excel export, which takes the rows from the pager's data
+// source in the session.
+var goodsPage = { order: null };
 
 function goodsPagerId() {
     return document.querySelector('div.Pager').id;
+}
+
+function goodsPager() {
+    return $find(goodsPagerId());
 }
 
 function goodsCell(v) {
     return '<td>' + (v === null ? '' : String(v).replace(/&/g, '&amp;').replace(/</g, '&lt;')) + '</td>';
 }
 
-function showGoods(data) {
+function showGoods(itemList) {
     var html = '<table border="1"><tr>';
-    data.itemList.fields.forEach(function (f) {
+    itemList.fields.forEach(function (f) {
         html += '<th><a href="javascript:sortGoods(\'' + f + '\')">' + f + '</a></th>';
     });
-    data.itemList.rows.forEach(function (row) {
+    itemList.rows.forEach(function (row) {
         html += '</tr><tr>' + row.map(goodsCell).join('');
     });
-    goodsPage.count = data.itemCount;
-    document.getElementById('goodsTable').innerHTML = html + '</tr></table>'
-        + '<a id="prev" href="javascript:pageGoods(-1)">上一页</a> <a id="next" href="javascript:pageGoods(1)">下一页</a>';
+    document.getElementById('goodsTable').innerHTML = html + '</tr></table>';
     GalbeniaWebSite.Goods.GetPagerSummary(goodsPagerId(), function (sum) {
         document.getElementById('goodsInfo').textContent = '共 ' + sum.id + ' 行，金额合计 ' + sum.price + '，平均数量 ' + sum.qty;
     }, goodsError);
@@ -32,9 +35,20 @@ function goodsError(error) {
     document.getElementById('goodsInfo').textContent = 'error: ' + error;
 }
 
+function goodsPageChanged(pager, args) {
+    showGoods(args.itemList);
+}
+
+// The pager's page again (its first after a query), and its count, which a query changes.
 function goodsCall(queryParams) {
+    var pager = goodsPager(), size = pager.get_pageSize(), index = queryParams ? 0 : pager.get_pageIndex();
     GalbeniaWebSite.Goods.GetPagerData(goodsPagerId(), queryParams, goodsPage.order ? [goodsPage.order] : null, null,
-        goodsPage.first, goodsPage.size, showGoods, goodsError);
+        index * size, size, function (data) {
+            pager.set_itemCount(data.itemCount);
+            if (pager.get_pageIndex() != index) return pager.set_pageIndex(index);
+            pager.render();
+            showGoods(data.itemList);
+        }, goodsError);
 }
 
 function loadGoods() {
@@ -42,7 +56,6 @@ function loadGoods() {
 }
 
 function queryGoods() {
-    goodsPage.first = 0;
     goodsCall({ Kind: document.querySelector('input[type=text]').value });
 }
 
@@ -50,14 +63,6 @@ function sortGoods(field) {
     var old = goodsPage.order;
     goodsPage.order = { DataField: field, Desc: !!old && old.DataField == field && !old.Desc };
     goodsCall(null);
-}
-
-function pageGoods(step) {
-    var first = goodsPage.first + step * goodsPage.size;
-    if (first >= 0 && first < goodsPage.count) {
-        goodsPage.first = first;
-        goodsCall(null);
-    }
 }
 
 function exportGoods() {

@@ -83,6 +83,12 @@ namespace Galbenia.Web.Tests
             Assert.Equal(1.26, sheet.GetRow(2).GetCell(1).NumericCellValue, 6);
             Assert.Equal("乙", sheet.GetRow(3).GetCell(0).StringCellValue);
             Assert.Equal(0, sheet.GetRow(3).GetCell(2).NumericCellValue, 6);
+
+            // One column: the title and the rows have no other cell to merge with.
+            request = Post("{\"reportName\":\"R\",\"detailFields\":[{\"name\":\"名称\",\"dataField\":\"name\"}],\"detailData\":{\"itemList\":[{\"name\":\"甲\"}]}}");
+            Export(mode, request);
+            request.Sent.Position = 0;
+            Assert.Equal("甲", WorkbookFactory.Create(request.Sent).GetSheetAt(0).GetRow(2).GetCell(0).StringCellValue);
         }
     
         [Fact]

@@ -860,7 +860,7 @@ namespace Galbenia.Web.UI.Report
             var row = sheet.CreateRow(rowIndex);
 
             //合并单元格 这个必须加在这里而不是循环后面。。。。。
-            if (values.Count == 1)
+            if (values.Count == 1 && Math.Min(columnCount, rowCount) > 1)
             {
                 var rangeNpoi = new NPOI.SS.Util.CellRangeAddress(rowIndex, rowIndex, 0, Math.Min(columnCount, rowCount) - 1);
                 sheet.AddMergedRegion(rangeNpoi);
