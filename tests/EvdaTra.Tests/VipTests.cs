@@ -72,9 +72,10 @@ namespace EvdaTra.Tests
             Assert.Equal(Photo, (byte[])db.Scalar("select Graph from VipCardsGraph where CardNo=@p0", "V1001"));
             Assert.Equal("V1001", (string)db.Data("VIP.MemberList", new { Page = 1, Size = 10, Version = 21 })["Data"].Single()["CardNo"]);
 
-            Assert.Empty(db.Data("VIP.ModifyVIPCard", new { Vips = new[] { new { CardNo = "V1001", Cardholder = "陈晓明", Phone = "13700000009" } } })["Data"]);
+            Assert.Empty(db.Data("VIP.ModifyVIPCard", new { Vips = new[] { new { CardNo = "V1001", Cardholder = "陈晓明", Phone = "13700000009", CardType = 1, State = 0, BranchID = "00001" } } })["Data"]);
             card = db.Data("VIP.QueryVIPCard", new { Cardholder = "晓明" })["Data"].Single();
-            Assert.Equal(new[] { "陈晓明", "13700000009", "8642" }, new[] { (string)card["Cardholder"], (string)card["Phone"], (string)card["Password"] });
+            Assert.Equal(new[] { "陈晓明", "13700000009", "8642", "1", "0", "00001" }, new[] { (string)card["Cardholder"], (string)card["Phone"],
+                (string)card["Password"], (string)card["CardType"], (string)card["State"], (string)card["BranchID"] });
             Assert.Equal("CXM", db.Scalar("select HolderPY from vipcards where cardno=@p0", "V1001"));
         }
 

@@ -402,7 +402,7 @@ namespace EvdaTra.Logic
             }
             if (in_stVip.BranchID != null)
             {
-                strSQL += "BranchID=@BranchID,";////会员发卡机构编号
+                strSQL += "HandOutDept=@BranchID,";////会员发卡机构编号
                 lstPara.Add(new DBParameter { Field = "BranchID", Value = in_stVip.BranchID });
             }
             if (in_stVip.CardNo != null)
@@ -412,12 +412,12 @@ namespace EvdaTra.Logic
             }
             if (in_stVip.CardType != null)
             {
-                strSQL += "Typeid=@Typeid,";////会员类型值
+                strSQL += "CardTypeID=@Typeid,";////会员类型值
                 lstPara.Add(new DBParameter { Field = "Typeid", Value = in_stVip.CardType });
             }
             if (in_stVip.State != null)
             {
-                strSQL += "State=@State,";////会员状态
+                strSQL += "CardState=@State,";////会员状态
                 lstPara.Add(new DBParameter { Field = "State", Value = in_stVip.State });
             }
             if (in_stVip.StoreValidDate != null)

@@ -125,15 +125,15 @@ CREATE TABLE vipcards (
   HolderTel varchar(50) NULL, HolderID varchar(50) NULL, Birthday varchar(20) NULL, HandOutDate varchar(20) NULL,
   Email varchar(100) NULL, Sex nvarchar(2) NULL, HolderAdd nvarchar(200) NULL, Holderwork nvarchar(100) NULL, Comment nvarchar(200) NULL,
   AllConsume decimal(18,2) NOT NULL DEFAULT 0, AllIntegral decimal(18,2) NOT NULL DEFAULT 0, [PassWord] nvarchar(100) NULL,
-  HandOutDept varchar(50) NULL, BranchID varchar(50) NULL, shopid int NULL, CardTypeID int NULL, Typeid int NULL,
-  CardState smallint NOT NULL DEFAULT 1, [State] int NULL, SaveMoneyValidDate varchar(20) NULL, VipRefID int NOT NULL DEFAULT 0,
+  HandOutDept varchar(50) NULL, shopid int NULL, CardTypeID int NULL,
+  CardState smallint NOT NULL DEFAULT 1, SaveMoneyValidDate varchar(20) NULL, VipRefID int NOT NULL DEFAULT 0,
   Etypeid varchar(50) NULL, AllowdibsMoney int NOT NULL DEFAULT 0, AllowOwed int NOT NULL DEFAULT 0, mmheight decimal(18,2) NULL,
   mmweight decimal(18,2) NULL, commonbrand nvarchar(50) NULL, lovecolor nvarchar(50) NULL, bodytype nvarchar(50) NULL,
   buytype nvarchar(50) NULL, saletype int NULL, edd varchar(20) NULL, guoming nvarchar(50) NULL, UpdateTag int NOT NULL DEFAULT 0)
-INSERT INTO vipcards (CardID, cardno, HolderName, HolderPY, HolderTel, HolderID, Birthday, HandOutDate, Sex, AllConsume, AllIntegral, [PassWord], HandOutDept, BranchID, shopid, CardTypeID, Typeid, CardState, [State], SaveMoneyValidDate, VipRefID, AllowdibsMoney, AllowOwed, saletype, UpdateTag)
-  VALUES (1, 'V0001', N'王芳', 'WF', '13800000001', '110101199001011234', '1990-01-01', '2024-03-01', N'女', 1200.5, 120, NULL, '00002', '00002', 1, 1, 1, 1, 1, '2030-12-31', 0, 500, 0, 2, 20)
-INSERT INTO vipcards (CardID, cardno, HolderName, HolderPY, HolderTel, HolderID, Birthday, HandOutDate, Sex, AllConsume, AllIntegral, [PassWord], HandOutDept, BranchID, shopid, CardTypeID, Typeid, CardState, [State], SaveMoneyValidDate, VipRefID, AllowdibsMoney, AllowOwed, saletype, UpdateTag)
-  VALUES (2, 'V0002', N'赵强', 'ZQ', '13900000002', '110101198502021234', '1985-02-02', '2024-05-01', N'男', 300, 30, NULL, '00002', '00002', 2, 2, 2, 1, 1, '2030-12-31', 1, 0, 100, 1, 21)
+INSERT INTO vipcards (CardID, cardno, HolderName, HolderPY, HolderTel, HolderID, Birthday, HandOutDate, Sex, AllConsume, AllIntegral, [PassWord], HandOutDept, shopid, CardTypeID, CardState, SaveMoneyValidDate, VipRefID, AllowdibsMoney, AllowOwed, saletype, UpdateTag)
+  VALUES (1, 'V0001', N'王芳', 'WF', '13800000001', '110101199001011234', '1990-01-01', '2024-03-01', N'女', 1200.5, 120, NULL, '00002', 1, 1, 1, '2030-12-31', 0, 500, 0, 2, 20)
+INSERT INTO vipcards (CardID, cardno, HolderName, HolderPY, HolderTel, HolderID, Birthday, HandOutDate, Sex, AllConsume, AllIntegral, [PassWord], HandOutDept, shopid, CardTypeID, CardState, SaveMoneyValidDate, VipRefID, AllowdibsMoney, AllowOwed, saletype, UpdateTag)
+  VALUES (2, 'V0002', N'赵强', 'ZQ', '13900000002', '110101198502021234', '1985-02-02', '2024-05-01', N'男', 300, 30, NULL, '00002', 2, 2, 1, '2030-12-31', 1, 0, 100, 1, 21)
 CREATE TABLE VipCardsGraph (CardNo varchar(50) NOT NULL, Graph varbinary(max) NULL)
 GO
 -- The goods bills: header, goods lines (DlyOrder), size rows and account rows of each bill table;

@@ -23,12 +23,12 @@ BEGIN
   DECLARE @Tag int
   SELECT @NewID = ISNULL(MAX(CardID), 0) + 1, @Tag = ISNULL(MAX(UpdateTag), 0) + 1 FROM vipcards
   INSERT INTO vipcards (CardID, cardno, HolderName, HolderPY, HolderTel, HolderID, Birthday, HandOutDate, Email, Sex, HolderAdd,
-    Holderwork, Comment, AllConsume, AllIntegral, [PassWord], HandOutDept, BranchID, shopid, CardTypeID, Typeid, CardState, [State],
+    Holderwork, Comment, AllConsume, AllIntegral, [PassWord], HandOutDept, shopid, CardTypeID, CardState,
     SaveMoneyValidDate, VipRefID, Etypeid, AllowdibsMoney, AllowOwed, mmheight, mmweight, commonbrand, lovecolor, bodytype, buytype,
     saletype, edd, guoming, UpdateTag)
   VALUES (@NewID, @CardNo, @HolderName, @HolderPY, @HolderTel, @HolderID, @Birthday, @HandOutDate, @Email, @sex, @HolderAdd,
-    @Holderwork, @Comment, ISNULL(@AllConsume, 0), ISNULL(@AllIntegral, 0), @PassWord, @BranchID, @BranchID, @shopid, @Typeid, @Typeid,
-    ISNULL(@State, 1), @State, @savemoneyvaliddate, ISNULL(@VipRefID, 0), @etypeid, ISNULL(@AllowdibsMoney, 0), ISNULL(@AllowOwed, 0),
+    @Holderwork, @Comment, ISNULL(@AllConsume, 0), ISNULL(@AllIntegral, 0), @PassWord, @BranchID, @shopid, @Typeid,
+    ISNULL(@State, 1), @savemoneyvaliddate, ISNULL(@VipRefID, 0), @etypeid, ISNULL(@AllowdibsMoney, 0), ISNULL(@AllowOwed, 0),
     @mmheight, @mmweight, @commonbrand, @lovecolor, @bodytype, @buytype, @saletype, @edd, @guoming, @Tag)
   RETURN 0
 END
