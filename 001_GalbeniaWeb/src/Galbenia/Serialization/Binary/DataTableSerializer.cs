@@ -269,7 +269,7 @@ namespace Galbenia.Serialization.Binary
         internal static DataTable Deserialize(string filename, out int size)
         {
             // FileMode.Open, so a missing file throws FileNotFoundException.
-            using (FileStream fs = new FileStream(filename, FileMode.Open))
+            using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 DataTable dt = Deserialize(fs, out size);
                 return dt;
