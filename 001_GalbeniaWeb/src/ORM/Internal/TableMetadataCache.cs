@@ -11,17 +11,11 @@ namespace Galbenia.Web.ORM.Internal
 	internal static class TableMetadataCache
 	{
 		/// <summary>
-		/// Double-checked lookup: the first read is unlocked, then it is repeated under the lock
-		/// before building, so each type is built once.
+		/// The lookup and the build run under one lock, so each type is built once.
 		/// </summary>
 		public static TableMetadata GetTableMetadata(Type entityType)
 		{
 			TableMetadata tableMetadata;
-			if (cache.TryGetValue(entityType, out tableMetadata))
-			{
-				return tableMetadata;
-			}
-
 			lock (cache)
 			{
 				// 避免发生另一线程已经插入相同 entityType 对象的情况
