@@ -115,11 +115,11 @@ namespace Galbenia.Web.Script.Core
 
 		protected void SetPropertyValue(object target, string property, object value)
 		{
-			// Dictionaries get a new entry rather than reflection; IDictionary.Add throws if the
-			// key is already present.
+			// Dictionaries get the entry added or replaced rather than reflection; an existing
+			// key is overwritten.
 			if (target is IDictionary)
 			{
-				((IDictionary) target).Add(property, value);
+				((IDictionary) target)[property] = value;
 				return;
 			}
 
