@@ -21,10 +21,10 @@ namespace Galbenia.Web.Script.Internal {
 		}
 
 		/// <summary>
-		/// A null result writes nothing; any other value is written through ToString as text.
+		/// A nested expression result is evaluated in turn; a null result writes nothing; any other value is written through ToString as text.
 		/// </summary>
 		public void Run(ScriptContext context, HtmlTextWriter writer) {
-			object value = expression.Evaluate(context);
+			object value = expression.EvaluateRecurse(context);
 			if (value != null) {
 				writer.WriteText(value.ToString());
 			}
