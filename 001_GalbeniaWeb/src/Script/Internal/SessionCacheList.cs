@@ -66,8 +66,8 @@ namespace Galbenia.Web.Script.Internal
 			if (list.Count > 0)
 			{
 				string[] array = list.ToArray();
-				// Uses StoreMode.Replace; a failed store is only logged when debugging.
-				if (!memcached.Store(StoreMode.Replace, sessionID, array))
+				// Uses StoreMode.Set; a failed store is only logged when debugging.
+				if (!memcached.Store(StoreMode.Set, sessionID, array))
 				{
 					DebugWarn("写会话缓存列表失败：{0}", sessionID);
 				}
