@@ -123,8 +123,8 @@ namespace Galbenia.Web.Script
 				needQuery = queryParams != null && queryParams.GetValue<bool>("__NeedQuery");
 			}
 
-			// SetFilter runs only when filter is null, so this path can only clear the filter.
-			if (filter == null && dataSource is IPagerDataFilter) {
+			// SetFilter runs for any filterable source, so a null filter clears it.
+			if (dataSource is IPagerDataFilter) {
 				((IPagerDataFilter)dataSource).SetFilter(filter);
 			}
 
