@@ -104,18 +104,25 @@ namespace Galbenia.Web.Script.UI {
 
 			/// <summary>
 			/// Any word starting with a letter or underscore is treated as a control id except
-			/// sender, true and false; numbers fail the first-character check.
+			/// sender and JavaScript keywords or literals; numbers fail the first-character check.
 			/// </summary>
 			private bool GetIsControlId(String s) {
 				char ch = s[0];
 				if (ch != '_' && (ch < 'a' || ch > 'z') && (ch < 'A' || ch > 'Z')) {
 					return false;
 				}
-				if (s == "sender" || s == "true" || s == "false") {
+				if (s == "sender" || Array.IndexOf(jsKeywords, s) >= 0) {
 					return false;
 				}
 				return true;
 			}
+
+			private static readonly String[] jsKeywords = {
+				"true", "false", "null", "undefined", "this", "var", "let", "const", "return",
+				"new", "delete", "typeof", "instanceof", "in", "of", "void", "if", "else",
+				"for", "while", "do", "break", "continue", "switch", "case", "default",
+				"try", "catch", "finally", "throw", "function", "with", "debugger", "NaN", "Infinity"
+			};
 
 			/// <summary>
 			/// Only single quotes count: a word is treated as quoted when any single quote lies
