@@ -108,9 +108,15 @@ namespace Galbenia.Web.Script.UI
             isSupportedBrowser = (request == null || request.Browser.Browser != "IE" || request.Browser.MajorVersion >= 6);
             isDebuggingOutput = writer.Indenting;
             InitActionType();
-            if (TagScript.GspxResolveCache != null && !TagScript.GspxResolveCache.ContainsKey(this.ID))
+            if (TagScript.GspxResolveCache != null)
             {
-                TagScript.GspxResolveCache.Add(this.ID, new TagScript.GspxResolveItem());
+                lock (TagScript.GspxResolveCache)
+                {
+                    if (!TagScript.GspxResolveCache.ContainsKey(this.ID))
+                    {
+                        TagScript.GspxResolveCache.Add(this.ID, new TagScript.GspxResolveItem());
+                    }
+                }
             }
             if (context.PageStage != PageStage.RunPagePart)
             {
@@ -316,6 +322,10 @@ namespace Galbenia.Web.Script.UI
 
             StringBuilder pagePartInitScripts = new StringBuilder();
             DoPrepareInitScript(pagePartInitScripts, false);
+            if (pagePartInitScripts.Length == 0)
+            {
+                pagePartInitScripts.Append("var form = Sys.Application.getForm(\"").Append(this.ID).Append("\", false);");
+            }
             //强迫服务器端form对象切换页面
             pagePartInitScripts.Append("form.set_url('~/").Append(context.PageInfo.ScriptPath).Append("');");
 
@@ -893,7 +903,7 @@ namespace Galbenia.Web.Script.UI
             if (dataSource != null)
             {
                 validationTypes.Add("", dataSource.GetType());
-                script.Append(ident).Append("form.dataBind(").Append("'").Append(Serializer.Serialize(dataSource).Replace(@"\", @"\\")).Append("');");
+                script.Append(ident).Append("form.dataBind(").Append("'").Append(EscapeInlineJson(Serializer.Serialize(dataSource).Replace(@"\", @"\\").Replace("'", @"\'"))).Append("');");
                 ScriptAppendLine(script);
             }
 
