@@ -16,7 +16,7 @@ namespace Galbenia.Web.Script.UI
         // 通过 elementId 取配置信息
         internal static IHashObject LoadData(string gridid)
         {
-            IHashObject data = new SelectorConfigJsonFileStore().LoadData<HashObject>(gridid);
+            IHashObject data = new SelectorConfigJsonFileStore().LoadData<HashObject>(gridid.GetHashCode().ToString());
             return data;
         }
 
