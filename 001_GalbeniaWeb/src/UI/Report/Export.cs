@@ -436,9 +436,8 @@ namespace Galbenia.Web.UI.Report
 			using (MemoryStream writer = new MemoryStream())
             {
                 workbook.Write(writer);
-                // GetBuffer returns the whole internal buffer, which can be longer than the data
-                // actually written.
-                rsp.BinaryWrite(writer.GetBuffer());
+                // ToArray copies only the bytes actually written, not the whole internal buffer.
+                rsp.BinaryWrite(writer.ToArray());
             }
 		}
 
