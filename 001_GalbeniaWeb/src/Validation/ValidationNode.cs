@@ -58,6 +58,8 @@ namespace Galbenia.Web.Validation
                 // Each element is validated by a clone that reads the element itself, keyed
                 // "[index]". The first element that adds results ends the loop, and child nodes
                 // are not run on the enumerator.
+                if (value is IEnumerable && !(value is string))
+                    value = ((IEnumerable)value).GetEnumerator();
                 if (value is IEnumerator)
                 {
                     IEnumerator enumerator = (IEnumerator)value;
