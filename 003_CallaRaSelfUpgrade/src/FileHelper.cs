@@ -67,7 +67,7 @@ namespace CallaRa.SelfUpgrade
             // elsewhere yields HFILE_ERROR.
             IntPtr vHandle = _lopen(fileFullName, OF_READWRITE | OF_SHARE_DENY_NONE);
 
-            if (vHandle == HFILE_ERROR)
+            if (unchecked((int)vHandle.ToInt64()) == HFILE_ERROR.ToInt32())
                 return 1;
             // The handle is only a probe and is closed at once so the check itself does not hold
             // the file.
