@@ -485,7 +485,7 @@ namespace ConfigGuide
                 Thread.Sleep(500);
 
                 // Runs on the db connected to the chosen account set in SecondNext.
-                UpdataDataBase();           //更新数据库
+                bool ok = UpdataDataBase();           //更新数据库
 
                 bgwWorker.ReportProgress(20);
 
@@ -493,9 +493,9 @@ namespace ConfigGuide
 
                 // The site must be committed before SetAutoStartProcider runs, because that method
                 // looks the site up by name and throws if it is missing.
-                InstallVritualDirectory();      //安装虚拟目录
+                ok &= InstallVritualDirectory();      //安装虚拟目录
                 StartIsApiAndCGI();             //启动isapi和cgi
-                SetAutoStartProcider();             //自动设置启动任务
+                ok &= SetAutoStartProcider();             //自动设置启动任务
 
 
                 bgwWorker.ReportProgress(30);
@@ -505,6 +505,7 @@ namespace ConfigGuide
                 StartDotNetStateService();
                 SetIESecurity();
                 CreateStartShortcut();
+                e.Result = ok;
             }
             catch (Exception ex)
             {
@@ -1138,7 +1139,10 @@ namespace ConfigGuide
             // Moves to index 6, one past END_STEP_INDEX, so Lable1msg needs that entry. setSetupLb
             // is not called, so panel 5 stays visible.
             lblGuide.Text = _install.Lable1msg[++_currentStepIndex];
-            ShowMessage("网站配置完成...");
+            if (e.Result is bool && (bool)e.Result)
+                ShowMessage("网站配置完成...");
+            else
+                ShowMessage("网站配置未完成：" + _install.locationErrorMessage);
             btnComplete.Enabled = true;
         }
 
