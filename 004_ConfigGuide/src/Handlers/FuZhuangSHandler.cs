@@ -57,8 +57,8 @@ namespace ConfigGuide.Handlers
             var versionSql = $"select subvalue from [{zhangTao.Database?.Replace("]", "]]")}].dbo.sysdata where subname = 'DBVERSION'";
             string version = Db.ExecuteScalar<string>(versionSql);
             // Only DBVERSION values containing GJPFZ91, 92, 75 or 71 are accepted. A null value
-            // throws.
-            if (!version.Contains("GJPFZ91") && !version.Contains("GJPFZ92") && !version.Contains("GJPFZ75") && !version.Contains("GJPFZ71"))
+            // is rejected.
+            if (version == null || !version.Contains("GJPFZ91") && !version.Contains("GJPFZ92") && !version.Contains("GJPFZ75") && !version.Contains("GJPFZ71"))
             {
                 return false;
             }
