@@ -38,6 +38,10 @@ namespace ConfigGuide.Handlers
             // The database name is bracket-quoted, so closing brackets are doubled.
             string versionNo = Db.ExecuteScalar<string>(string.Format(
                 "SELECT SubValue FROM [{0}].dbo.T_GBL_SysDataCW WHERE SubName = 'versionnoDetail'", (zhangTao.Database ?? string.Empty).Replace("]", "]]")));
+            if (versionNo == null || versionNo.Length < 4)
+            {
+                return false;
+            }
             int y;
             // Only a prefix that parses as a year below 2018 is rejected: 2017 fails, 2018 passes,
             // and a non-numeric prefix passes.
