@@ -38,6 +38,10 @@ namespace ConfigGuide.Handlers
             // Closing brackets are doubled because the name sits inside brackets.
             string versionNo = Db.ExecuteScalar<string>(string.Format(
                 "SELECT SubValue FROM [{0}].dbo.T_GBL_SysDataCW WHERE SubName = 'versionnoDetail'", (zhangTao.Database ?? string.Empty).Replace("]", "]]")));
+            if (versionNo == null || versionNo.Length < 4)
+            {
+                return false;
+            }
             int y;
             // The first four characters are read as a year. Values below 2018 fail, while 2018 or
             // a non-numeric prefix passes.
