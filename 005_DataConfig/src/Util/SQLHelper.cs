@@ -138,12 +138,16 @@ namespace ConfigGuide.Util
         /// </summary>
         public void ExecuteNon(string sql)
         {
-            // Open throws if the connection is already open; an exception in between leaves it
-            // open for the next call.
             Connection.Open();
-            Command.CommandText = sql;
-            Command.ExecuteNonQuery();
-            Connection.Close();
+            try
+            {
+                Command.CommandText = sql;
+                Command.ExecuteNonQuery();
+            }
+            finally
+            {
+                Connection.Close();
+            }
         }
 
         /// <summary>
@@ -152,20 +156,32 @@ namespace ConfigGuide.Util
         public DataSet Execute(string sql)
         {
             Connection.Open();
-            adp = new SqlDataAdapter(sql, Connection);
-            ds = new DataSet();
-            adp.Fill(ds);
-            Connection.Close();
+            try
+            {
+                adp = new SqlDataAdapter(sql, Connection);
+                ds = new DataSet();
+                adp.Fill(ds);
+            }
+            finally
+            {
+                Connection.Close();
+            }
             return ds;
         }
 
         public DataTable Query(string sql)
         {
             Connection.Open();
-            adp = new SqlDataAdapter(sql, Connection);
-            ds = new DataSet();
-            adp.Fill(ds);
-            Connection.Close();
+            try
+            {
+                adp = new SqlDataAdapter(sql, Connection);
+                ds = new DataSet();
+                adp.Fill(ds);
+            }
+            finally
+            {
+                Connection.Close();
+            }
             // Throws if the SQL returns no result set, since Tables would then be empty.
             return ds.Tables[0];
         }
@@ -176,10 +192,16 @@ namespace ConfigGuide.Util
         public object ExecuteScalar(string sql)
         {
             Connection.Open();
-            adp = new SqlDataAdapter(sql, Connection);
-            ds = new DataSet();
-            adp.Fill(ds);
-            Connection.Close();
+            try
+            {
+                adp = new SqlDataAdapter(sql, Connection);
+                ds = new DataSet();
+                adp.Fill(ds);
+            }
+            finally
+            {
+                Connection.Close();
+            }
             // No rows gives null; a row whose first column is DBNull is returned as DBNull, not
             // null.
             if (ds.Tables[0].Rows.Count == 0)
@@ -197,10 +219,16 @@ namespace ConfigGuide.Util
         public T ExecuteScalar<T>(string sql)
         {
             Connection.Open();
-            adp = new SqlDataAdapter(sql, Connection);
-            ds = new DataSet();
-            adp.Fill(ds);
-            Connection.Close();
+            try
+            {
+                adp = new SqlDataAdapter(sql, Connection);
+                ds = new DataSet();
+                adp.Fill(ds);
+            }
+            finally
+            {
+                Connection.Close();
+            }
             if (ds.Tables[0].Rows.Count == 0)
             {
                 return default(T);
