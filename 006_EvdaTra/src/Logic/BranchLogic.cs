@@ -56,7 +56,7 @@ namespace EvdaTra.Logic
                 // The reply carries the highest UpdateTag among the changed rows. A client that
                 // sends it back as Version on the next sync receives only rows changed after this
                 // one.
-                updateTag = Convert.ToInt32(countResult.Rows[0]["UpdateTag"]);
+                updateTag = countResult.Rows[0]["UpdateTag"] == DBNull.Value ? updateTag : Convert.ToInt32(countResult.Rows[0]["UpdateTag"]);
             }
             // Rounds up so a partial last page counts. For example, 23 rows at size 10 gives 2 + 1
             // = 3 pages, and 20 rows gives exactly 2.
@@ -186,7 +186,7 @@ namespace EvdaTra.Logic
             if (countResult.Rows.Count > 0)
             {
                 count = Convert.ToInt32(countResult.Rows[0]["Total"]);
-                updateTag = Convert.ToInt32(countResult.Rows[0]["UpdateTag"]);
+                updateTag = countResult.Rows[0]["UpdateTag"] == DBNull.Value ? updateTag : Convert.ToInt32(countResult.Rows[0]["UpdateTag"]);
             }
             // The paging arithmetic is the same as in BranchList. For example, 45 rows at size 20
             // gives 3 pages, and page 3 covers rownumber 41 to 60.
