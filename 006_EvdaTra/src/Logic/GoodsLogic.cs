@@ -285,7 +285,7 @@ Typeid ID, BrandID,ValidDay,RetailPrice Price,UserCode,BarCode,Fullname Name,Uni
             }
 
 
-            string strSql = @" select Typeid ID, RetailPrice Price,ValidDay,UserCode,BarCode,FullName Name,Unit1 Unit,(select (cast(AttributeID as varchar)+',')  from PtypeAttribute where PtypeId=ptype.TypeID FOR xml path('') ) Attributes  from  ptype where typeid in ({0}) ";
+            string strSql = @" select Typeid ID, BrandID, RetailPrice Price,ValidDay,UserCode,BarCode,FullName Name,Unit1 Unit,(select (cast(AttributeID as varchar)+',')  from PtypeAttribute where PtypeId=ptype.TypeID FOR xml path('') ) Attributes  from  ptype where typeid in ({0}) ";
 
             // Unlike GoodsList, this starts from the stock table with inner joins, so only
             // colour/size pairs that have stock rows appear. There are no zero-quantity
