@@ -557,8 +557,8 @@ namespace EvdaTra.Vch
                 moneyRow["Total"] = NETExtendFun.GetValue<decimal>(account_, "total");
                 moneyRow["Date"] = (Bill.ContainsKey("date") && Bill["date"].CheckIsDate()) ? AppUtils.DateToStr(NETExtendFun.GetValue<DateTime>(Bill, "date")) : AppUtils.DateToStr(DateTime.Today);
                 moneyRow["Period"] = 0;
-                // UsedType is always 2 here, including for discount entries that carry usedtype 3.
-                moneyRow["UsedType"] = 2; // 默认值为2
+                // Entries without usedtype get 2.
+                moneyRow["UsedType"] = account_.ContainsKey("usedtype") ? NETExtendFun.GetValue<int>(account_, "usedtype", 2) : 2; // 默认值为2
                 moneyRow["Comment"] = "";
                 moneyRow["WLDZGroup"] = 0;
                 moneyRow["DlyOrder"] = 0;
