@@ -37,16 +37,15 @@ namespace EvdaTra.Vch
             _VchType = NETExtendFun.GetValue<string>(Bill, "vchtype");
 
             VchServiceUtils_OperateBill.VchOpenType opType = VchServiceUtils_OperateBill.VchOpenType.New;
-            // Only an explicit "vchcode" of zero marks a new voucher; a missing key also counts as
-            // an edit, and in that case the lookup on line 49 reads a key that is absent.
-            if (Bill.ContainsKey("vchcode") && NETExtendFun.GetValue<ulong>(Bill, "vchcode") == 0)
+            // A missing "vchcode" or one of zero marks a new voucher; any other value is an edit.
+            if (!Bill.ContainsKey("vchcode") || NETExtendFun.GetValue<ulong>(Bill, "vchcode") == 0)
                 opType = VchServiceUtils_OperateBill.VchOpenType.New;
             else
                 opType = VchServiceUtils_OperateBill.VchOpenType.Edit;
 
             // New vouchers are keyed by "sessionid", which defaults to zero when absent, while
-            // edits keep their own voucher code. The chosen key is written back into the bill on
-            // line 54, so later readers see the session key even when the input held zero.
+            // edits keep their own voucher code. The chosen key is written back into the bill after
+            // the steps below, so later readers see the session key even when the input held zero.
             ulong vchcode = opType == VchServiceUtils_OperateBill.VchOpenType.New ? NETExtendFun.GetValue<ulong>(Bill, "sessionid", 0ul) : NETExtendFun.GetValue<ulong>(Bill, "vchcode");
             // These steps share the tables built on first use, so the account rows from the
             // details come before the payment rows for the same voucher.
