@@ -201,29 +201,25 @@ namespace EvdaTra.Vch
             DataRow opRow = dbHelper.SelectFirstRow(
                 string.Format("select * from OperationBillConfig where vchtype={0} and branchid like '{1}%' and optype={2}",
                     vchtype, branchid.Replace("'", "''"), optype), null);
-            // Without a configured default the list stays empty even when OperationInfo has rows,
-            // so callers get an empty list, not null.
-            if (opRow != null)//指定了默认值
+            // Without a configured default every row is still returned, with isdefault 0.
+            foreach (DataRow row in dt.Rows)
             {
-                foreach (DataRow row in dt.Rows)
+                // isdefault is overwritten on each row, so it is 1 only for the configured
+                // opid and 0 on all others.
+                row["isdefault"] = 0;
+                if (opRow != null && row.GetValue<int>("opid") == opRow.GetValue<int>("opid"))//指定了默认值
                 {
-                    // isdefault is overwritten on each row, so it is 1 only for the configured
-                    // opid and 0 on all others.
-                    row["isdefault"] = 0;
-                    if (row.GetValue<int>("opid") == opRow.GetValue<int>("opid"))
-                    {
-                        row["isdefault"] = 1;
-                    }
-
-                    Hashtable hash = new Hashtable();
-                    foreach (DataColumn dc in dt.Columns)
-                    {
-                        // Keys are lower-cased column names, so callers read "opid", "syscode" and
-                        // "isdefault" whatever the column casing.
-                        hash[dc.ColumnName.ToLower()] = row[dc.ColumnName];
-                    }
-                    ret.Add(hash);
+                    row["isdefault"] = 1;
                 }
+
+                Hashtable hash = new Hashtable();
+                foreach (DataColumn dc in dt.Columns)
+                {
+                    // Keys are lower-cased column names, so callers read "opid", "syscode" and
+                    // "isdefault" whatever the column casing.
+                    hash[dc.ColumnName.ToLower()] = row[dc.ColumnName];
+                }
+                ret.Add(hash);
             }
 
             return ret;
