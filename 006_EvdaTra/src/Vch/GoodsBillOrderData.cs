@@ -51,10 +51,9 @@ namespace EvdaTra.Vch
             _VchType = Bill.GetValue<string>("vchtype");
 
             VchServiceUtils_OperateBill.VchOpenType opState = VchServiceUtils_OperateBill.VchOpenType.New;
-            // A vchcode key present and equal to 0 means a new order. Otherwise ifaudit 2 means
-            // Edit, and anything else means Change. That includes a bill with no vchcode key and
-            // no ifaudit of 2.
-            if (Bill.ContainsKey("vchcode") && Bill.GetValue<ulong>("vchcode") == 0) opState = VchServiceUtils_OperateBill.VchOpenType.New;
+            // A missing vchcode key or a vchcode of 0 means a new order. Otherwise ifaudit 2 means
+            // Edit, and anything else means Change.
+            if (!Bill.ContainsKey("vchcode") || Bill.GetValue<ulong>("vchcode") == 0) opState = VchServiceUtils_OperateBill.VchOpenType.New;
             else if (Bill.ContainsKey("ifaudit") && Bill.GetValue<int>("ifaudit") == 2) opState = VchServiceUtils_OperateBill.VchOpenType.Edit;
             else opState = VchServiceUtils_OperateBill.VchOpenType.Change;
 

@@ -74,9 +74,8 @@ namespace EvdaTra.Vch
             this._VchType = NETExtendFun.GetValue<string>(Bill, "vchtype");
             VchServiceUtils_OperateBill.VchOpenType myOpState = VchServiceUtils_OperateBill.VchOpenType.New;
 
-            // Only an explicit vchcode of 0 means a new bill. A missing vchcode key, or any
-            // nonzero value, is treated as an edit.
-            if (Bill.ContainsKey("vchcode") && NETExtendFun.GetValue<ulong>(Bill, "vchcode") == 0)
+            // A missing vchcode key or a vchcode of 0 means a new bill; any other value is an edit.
+            if (!Bill.ContainsKey("vchcode") || NETExtendFun.GetValue<ulong>(Bill, "vchcode") == 0)
                 myOpState = VchServiceUtils_OperateBill.VchOpenType.New;
             else
                 myOpState = VchServiceUtils_OperateBill.VchOpenType.Edit;
