@@ -43,6 +43,9 @@ namespace EvdaTra.Tests
             Assert.Equal(new[] { "00001", "00002" }, Values(page["COUNTER"], "BranchID"));
             page = db.Data("Branch.BranchList", new { Page = 1, Size = 2, Version = 5 });
             Assert.Equal(new[] { "00003:1" }, page["COUNTER"].Select(b => b["BranchID"] + ":" + b["Deleted"]).ToArray());
+            // A client at the newest tag gets no rows and keeps its version.
+            page = db.Data("Branch.BranchList", new { Page = 1, Size = 2, Version = 7 });
+            Assert.Equal(new[] { 0, 7 }, new[] { (int)page["Total"], (int)page["Version"] });
 
             page = db.Data("Branch.EmployeeList", new { Page = 1, Size = 10, Version = 0 });
             Assert.Equal(new[] { "00001", "00002" }, Values(page["COUNTER"], "ID"));
@@ -88,6 +91,7 @@ namespace EvdaTra.Tests
             Assert.Equal(0, db.Data("Goods.List", new { Page = 1, Size = 10, Version = 11 })["List"].Count());
 
             JToken info = db.Data("Goods.Info", new { IDs = new[] { "0000100001" } })["List"];
+            Assert.Equal("0000100001", (string)info[0]["BrandID"]);
             Assert.Equal(new[] { "1/1:7", "2/2:4" }, info[0]["Details"].Select(d => d["ColorID"] + "/" + d["SizeID"] + ":" + ((decimal)d["Qty"]).ToString("0.##")).OrderBy(s => s).ToArray());
             JToken inv = db.Data("Goods.Inv", new { IDs = new[] { "0000100002", "nosuch" } })["List"];
             Assert.Equal(new[] { "0000100002", "nosuch" }, Values(inv, "ID"));

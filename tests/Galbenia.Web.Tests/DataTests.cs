@@ -297,6 +297,11 @@ namespace Galbenia.Web.Tests
             Assert.Equal(2.5m, (decimal)summary["qty"]);
             Assert.NotNull((string)summary["day"]);
             Assert.Equal(1, (int)summary["pid"]);
+
+            // Restoring a query state applies the filter it brings.
+            page = Call(session, "SetPagerQueryState", new { pagerId, state = (object)null, queryParams = (object)null, getData = true, first = 0, count = 10,
+                filter = new { DataField = "price", FilterType = "Range", Value = "30" } });
+            Assert.Equal(new[] { "白茶" }, Column(page, "name"));
         }
 
         [Fact]
