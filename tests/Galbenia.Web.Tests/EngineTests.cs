@@ -48,6 +48,8 @@ namespace Galbenia.Web.Tests
             context["order"] = order;
             context["file"] = new FileInfo("/tmp/a.txt");
             Assert.Equal("7 y .txt 2", Run("${order.no} ${order.Lines[1]} ${file.Extension} ${order.Lines.Count}", context));
+            // Set on a dictionary replaces an existing key, here on every pass of a loop.
+            Assert.Equal("b", Run("<ForEach Var=\"i\" Items=\"a,b\"><Set Target=\"${order}\" Property=\"No\" Value=\"${i}\"/></ForEach>${order.No}", context));
         }
 
         [Theory]
