@@ -132,7 +132,9 @@ namespace Galbenia.Web.Tests
         [Fact]
         public void DataSourceValidationScript()
         {
-            string html = Render("<Button/>", new Dictionary<string, object> { { "user", new User { Name = "ann" } } }, null, " DataSource=\"${user}\"");
+            string html = Render("<Button/>", new Dictionary<string, object> { { "user", new User { Name = "o'n" } } }, null, " DataSource=\"${user}\"");
+            // The data goes in a quoted script string, its quote escaped.
+            Assert.Contains("form.dataBind('{\"Name\":\"o\\'n\",\"Age\":0}');", html);
             Assert.Contains("form.setValidationNode(\"\", {\"\": [], childNodes: [{\"Name\": [$createValidator(NotNullValidator),"
                 + "$createValidator(MaxLengthValidator, {\"upperBound\":5,\"upperBoundType\":1})]}]});", html);
         }
