@@ -148,6 +148,15 @@ namespace DataConfig.Tests
         }
 
         [Fact]
+        public void ACheckWhoseQueryFailsLeavesTheNextSetCheckable()
+        {
+            AErpHandler handler = Handler("FuZhuangS", standIn.Server);
+            // CM_DEMO has no sysdata table, so the check's query fails.
+            Assert.False(Valid(handler, new ZhangTaoEntity("财贸", "CM_DEMO")));
+            Assert.True(Valid(handler, new ZhangTaoEntity("服装", "FZS_DEMO")));
+        }
+
+        [Fact]
         public void AnOfflineAccountSetIsSkipped()
         {
             using (var server = SqlServerStandInProcess.Start(Host.ShippedData))
