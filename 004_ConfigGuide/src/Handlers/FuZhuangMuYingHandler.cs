@@ -60,10 +60,10 @@ namespace ConfigGuide.Handlers
 
         protected override bool Check(ZhangTaoEntity zhangTao)
         {
-            // The value is expected to look like "管家婆服装.netII 10.03-24". A null result throws on
-            // Contains.
+            // The value is expected to look like "管家婆服装.netII 10.03-24". A null result is logged
+            // and skipped.
             var issueVersion = Db.ExecuteScalar<string>($"SELECT subvalue FROM [{zhangTao.Database?.Replace("]", "]]")}].dbo.sysdata WHERE subname = 'IssueVersion'");
-            if (!issueVersion.Contains(NET) && !issueVersion.Contains(MUYING))//不是NET或母婴
+            if (issueVersion == null || (!issueVersion.Contains(NET) && !issueVersion.Contains(MUYING)))//不是NET或母婴
             {
                 Logger.Error($"数据库[{zhangTao.Database}]发布版本号异常（{issueVersion}），跳过此数据库。");
                 return false;
