@@ -52,13 +52,13 @@ namespace ConfigGuide
             this.txtVDPort = new System.Windows.Forms.TextBox();
             this.lblVDPort = new System.Windows.Forms.Label();
             this.setup4 = new System.Windows.Forms.Panel();
-            this.label5 = new System.Windows.Forms.Label();
-            this.label6 = new System.Windows.Forms.Label();
-            this.label7 = new System.Windows.Forms.Label();
+            this.labelVersion = new System.Windows.Forms.Label();
+            this.labelSiteName = new System.Windows.Forms.Label();
+            this.labelDbName = new System.Windows.Forms.Label();
             this.labelCom = new System.Windows.Forms.Label();
             this.labelPort = new System.Windows.Forms.Label();
             this.setup5 = new System.Windows.Forms.Panel();
-            this.label8 = new System.Windows.Forms.Label();
+            this.labelMessage = new System.Windows.Forms.Label();
             this.setup6 = new System.Windows.Forms.Panel();
             this.label9 = new System.Windows.Forms.Label();
             this.label10 = new System.Windows.Forms.Label();
@@ -299,9 +299,9 @@ namespace ConfigGuide
             // 
             // setup4
             // 
-            this.setup4.Controls.Add(this.label5);
-            this.setup4.Controls.Add(this.label6);
-            this.setup4.Controls.Add(this.label7);
+            this.setup4.Controls.Add(this.labelVersion);
+            this.setup4.Controls.Add(this.labelSiteName);
+            this.setup4.Controls.Add(this.labelDbName);
             this.setup4.Controls.Add(this.labelCom);
             this.setup4.Controls.Add(this.labelPort);
             this.setup4.Location = new System.Drawing.Point(4, 73);
@@ -309,32 +309,32 @@ namespace ConfigGuide
             this.setup4.Size = new System.Drawing.Size(442, 191);
             this.setup4.TabIndex = 6;
             // 
-            // label5
+            // labelVersion
             // 
-            this.label5.AutoSize = true;
-            this.label5.Location = new System.Drawing.Point(30, 23);
-            this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(65, 12);
-            this.label5.TabIndex = 15;
-            this.label5.Text = "安装版本：";
+            this.labelVersion.AutoSize = true;
+            this.labelVersion.Location = new System.Drawing.Point(30, 23);
+            this.labelVersion.Name = "labelVersion";
+            this.labelVersion.Size = new System.Drawing.Size(65, 12);
+            this.labelVersion.TabIndex = 15;
+            this.labelVersion.Text = "安装版本：";
             // 
-            // label6
+            // labelSiteName
             // 
-            this.label6.AutoSize = true;
-            this.label6.Location = new System.Drawing.Point(30, 128);
-            this.label6.Name = "label6";
-            this.label6.Size = new System.Drawing.Size(65, 12);
-            this.label6.TabIndex = 11;
-            this.label6.Text = "网站名称：";
+            this.labelSiteName.AutoSize = true;
+            this.labelSiteName.Location = new System.Drawing.Point(30, 128);
+            this.labelSiteName.Name = "labelSiteName";
+            this.labelSiteName.Size = new System.Drawing.Size(65, 12);
+            this.labelSiteName.TabIndex = 11;
+            this.labelSiteName.Text = "网站名称：";
             // 
-            // label7
+            // labelDbName
             // 
-            this.label7.AutoSize = true;
-            this.label7.Location = new System.Drawing.Point(30, 93);
-            this.label7.Name = "label7";
-            this.label7.Size = new System.Drawing.Size(77, 12);
-            this.label7.TabIndex = 10;
-            this.label7.Text = "数据库名称：";
+            this.labelDbName.AutoSize = true;
+            this.labelDbName.Location = new System.Drawing.Point(30, 93);
+            this.labelDbName.Name = "labelDbName";
+            this.labelDbName.Size = new System.Drawing.Size(77, 12);
+            this.labelDbName.TabIndex = 10;
+            this.labelDbName.Text = "数据库名称：";
             // 
             // labelCom
             // 
@@ -356,20 +356,20 @@ namespace ConfigGuide
             // 
             // setup5
             // 
-            this.setup5.Controls.Add(this.label8);
+            this.setup5.Controls.Add(this.labelMessage);
             this.setup5.Location = new System.Drawing.Point(4, 73);
             this.setup5.Name = "setup5";
             this.setup5.Size = new System.Drawing.Size(442, 191);
             this.setup5.TabIndex = 2;
             // 
-            // label8
+            // labelMessage
             // 
-            this.label8.AutoSize = true;
-            this.label8.Location = new System.Drawing.Point(60, 80);
-            this.label8.Name = "label8";
-            this.label8.Size = new System.Drawing.Size(155, 12);
-            this.label8.TabIndex = 5;
-            this.label8.Text = "正在配置 全渠道业务同步中心-辉煌版";
+            this.labelMessage.AutoSize = true;
+            this.labelMessage.Location = new System.Drawing.Point(60, 80);
+            this.labelMessage.Name = "labelMessage";
+            this.labelMessage.Size = new System.Drawing.Size(155, 12);
+            this.labelMessage.TabIndex = 5;
+            this.labelMessage.Text = "正在配置 全渠道业务同步中心-辉煌版";
             // 
             // setup6
             // 
@@ -452,7 +452,7 @@ namespace ConfigGuide
         private System.Windows.Forms.Button btnComplete;
         private System.Windows.Forms.Panel setup6;
         private System.Windows.Forms.Panel setup5;
-        private System.Windows.Forms.Label label8;
+        private System.Windows.Forms.Label labelMessage;
         private System.Windows.Forms.Label label9;
         private System.Windows.Forms.Label label10;
         private System.Windows.Forms.Panel setup3;
@@ -461,11 +461,11 @@ namespace ConfigGuide
         private System.Windows.Forms.Label lblVDName;
         private System.Windows.Forms.Label lblVDPort;
         private System.Windows.Forms.Panel setup4;
-        private System.Windows.Forms.Label label5;
-        private System.Windows.Forms.Label label6;
+        private System.Windows.Forms.Label labelVersion;
+        private System.Windows.Forms.Label labelSiteName;
         private System.Windows.Forms.Label labelCom;
         private System.Windows.Forms.Label labelPort;
-        private System.Windows.Forms.Label label7;
+        private System.Windows.Forms.Label labelDbName;
         private System.Windows.Forms.Panel setup2;
         private System.Windows.Forms.DataGridView zhangTaoGrid;
         private System.Windows.Forms.Label label4;

@@ -27,7 +27,7 @@ namespace ConfigGuide
     {
         /// <summary>
         /// Current wizard page. It runs from 1 to 5 while the user navigates and reaches 6 only
-        /// after the background work completes, when Lable1msg is indexed once more.
+        /// after the background work completes, when GuideTexts is indexed once more.
         /// </summary>
         private int _currentStepIndex = 0;
         private const int START_STEP_INDEX = 1;
@@ -149,14 +149,14 @@ namespace ConfigGuide
         /// <summary>
         /// Shows the panel named "setup" plus the step number and hides the others. Panels setup1
         /// to setup5 must keep those names and stay direct children of the form, or Find(...)[0]
-        /// throws. Lable1msg and Lable2msg need entries for every step from 1 to 5. On the last
+        /// throws. GuideTexts and DescriptionTexts need entries for every step from 1 to 5. On the last
         /// step Next and Prev are both hidden, so the background work cannot be started twice or
         /// abandoned midway.
         /// </summary>
         private void setSetupLb()
         {
-            lblGuide.Text = _install.Lable1msg[_currentStepIndex];
-            lblDescription.Text = _install.Lable2msg[_currentStepIndex];
+            lblGuide.Text = _install.GuideTexts[_currentStepIndex];
+            lblDescription.Text = _install.DescriptionTexts[_currentStepIndex];
 
             btnNext.Enabled = _currentStepIndex != END_STEP_INDEX;
             btnPrev.Enabled = _currentStepIndex != END_STEP_INDEX && _currentStepIndex != START_STEP_INDEX;
@@ -405,12 +405,12 @@ namespace ConfigGuide
             //显示安装的版本
             //显示网站名称
             //显示端口号
-            label5.Text = $"安装版本：全渠道业务同步中心 - {ErpName}";
+            labelVersion.Text = $"安装版本：全渠道业务同步中心 - {ErpName}";
             // The step 4 summary labels are filled from the raw text boxes before those are
             // checked, so they show untrimmed values.
-            label6.Text = "网站名称：" + txtVDName.Text;
+            labelSiteName.Text = "网站名称：" + txtVDName.Text;
             labelPort.Text = "网站端口：" + txtVDPort.Text;
-            label7.Text = "数据库名：" + _install.dbName;
+            labelDbName.Text = "数据库名：" + _install.dbName;
             labelCom.Text = "账套名称：" + _install.ztName;
 
             string vDirName = txtVDName.Text.Trim();
@@ -485,17 +485,17 @@ namespace ConfigGuide
                 Thread.Sleep(500);
 
                 // Runs on the db connected to the chosen account set in SecondNext.
-                bool ok = UpdataDataBase();           //更新数据库
+                bool ok = UpdateDataBase();           //更新数据库
 
                 bgwWorker.ReportProgress(20);
 
                 Thread.Sleep(0x1f4);
 
-                // The site must be committed before SetAutoStartProcider runs, because that method
+                // The site must be committed before SetAutoStartProvider runs, because that method
                 // looks the site up by name and throws if it is missing.
-                ok &= InstallVritualDirectory();      //安装虚拟目录
+                ok &= InstallVirtualDirectory();      //安装虚拟目录
                 StartIsApiAndCGI();             //启动isapi和cgi
-                ok &= SetAutoStartProcider();             //自动设置启动任务
+                ok &= SetAutoStartProvider();             //自动设置启动任务
 
 
                 bgwWorker.ReportProgress(30);
@@ -592,7 +592,7 @@ namespace ConfigGuide
         /// Returns false after a message box if the script file is missing or unreadable, or when
         /// ExecuteSqlList reports failure.
         /// </summary>
-        private bool UpdataDataBase()
+        private bool UpdateDataBase()
         {
             try
             {
@@ -696,7 +696,7 @@ namespace ConfigGuide
         /// 安装虚拟目录
         /// </summary>
         /// <returns></returns>
-        private bool InstallVritualDirectory()
+        private bool InstallVirtualDirectory()
         {
             // Replaces any pool and site already named vDirName, so re-running rebuilds both from
             // scratch and drops changes made in IIS Manager. Failure is recorded in
@@ -828,7 +828,7 @@ namespace ConfigGuide
         /// 设置自动启动任务
         /// </summary>
         /// <returns></returns>
-        private bool SetAutoStartProcider()
+        private bool SetAutoStartProvider()
         {
             // Registers the "QQDZJJ" auto-start provider once, updating it on later runs instead
             // of adding a duplicate. It then enables auto-start and preload on the site's root
@@ -865,7 +865,7 @@ namespace ConfigGuide
                     ConfigurationElementCollection webSiteCollection = webSite.GetCollection();
                     ConfigurationElement siteAddElement = FindElement(webSiteCollection, "site",
                         new string[] {"name", _install.vDirName});
-                    // Throws when InstallVritualDirectory did not create the site; the catch then
+                    // Throws when InstallVirtualDirectory did not create the site; the catch then
                     // records locationErrorMessage.
                     if (siteAddElement == null)
                         throw new InvalidOperationException("Element not found!");
@@ -1131,14 +1131,14 @@ namespace ConfigGuide
 
         private void ShowMessage(string message)
         {
-            label8.Text = message;
+            labelMessage.Text = message;
         }
 
         private void bgwWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            // Moves to index 6, one past END_STEP_INDEX, so Lable1msg needs that entry. setSetupLb
+            // Moves to index 6, one past END_STEP_INDEX, so GuideTexts needs that entry. setSetupLb
             // is not called, so panel 5 stays visible.
-            lblGuide.Text = _install.Lable1msg[++_currentStepIndex];
+            lblGuide.Text = _install.GuideTexts[++_currentStepIndex];
             if (e.Result is bool && (bool)e.Result)
                 ShowMessage("网站配置完成...");
             else

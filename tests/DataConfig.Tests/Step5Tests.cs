@@ -105,7 +105,7 @@ namespace DataConfig.Tests
                 // Only the Windows host's part fails here: Mono has no system folder, so the Temp ACL step throws
                 // and the wizard reports the site as not fully configured.
                 Assert.Single(messages);
-                Assert.Equal("网站配置未完成：", wizard.Read(() => wizard.Control<Label>("label8").Text));
+                Assert.Equal("网站配置未完成：", wizard.Read(() => wizard.Control<Label>("labelMessage").Text));
 
                 byte[] bat = File.ReadAllBytes(Path.Combine(ProgramFolder, "bin", "DBConfig.bat"));
                 Assert.Equal(ConnectionString(standIn), Encoding.Default.GetString(bat.Select(b => (byte)(b ^ 0x80)).ToArray()));

@@ -51,7 +51,7 @@ namespace DataConfig.Tests
                 Assert.Empty(wizard.Next());
                 Assert.Equal(4, wizard.Step);
                 Assert.Equal(new[] { "安装版本：全渠道业务同步中心 - 财贸版", "网站名称：SyncSite", "网站端口：9600", "数据库名：CM_DEMO", "账套名称：财贸演示账套" },
-                    wizard.Read(() => new[] { "label5", "label6", "labelPort", "label7", "labelCom" }.Select(n => wizard.Control<Label>(n).Text).ToArray()));
+                    wizard.Read(() => new[] { "labelVersion", "labelSiteName", "labelPort", "labelDbName", "labelCom" }.Select(n => wizard.Control<Label>(n).Text).ToArray()));
             }
         }
 

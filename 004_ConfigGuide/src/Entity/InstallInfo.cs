@@ -27,23 +27,23 @@ namespace ConfigGuide.Entity
         /// <summary>
         /// Index 0 is never filled. Indexes 1 to 6 correspond to the wizard steps.
         /// </summary>
-        public string[] Lable1msg = new string[7];//窗体1处理文本
-        public string[] Lable2msg = new string[7];//窗体2处理文本
+        public string[] GuideTexts = new string[7];//窗体1处理文本
+        public string[] DescriptionTexts = new string[7];//窗体2处理文本
 
         public void InitializeBaseInfo()
         {
-            Lable1msg[1] = "数据库连接";
-            Lable1msg[2] = "配置数据库信息";
-            Lable1msg[3] = "虚拟目录信息";
-            Lable1msg[4] = "确认配置信息";
-            Lable1msg[5] = "正在配置";
-            Lable1msg[6] = "配置完成";
-            Lable2msg[1] = "请填写数据库用户连接信息";
-            Lable2msg[2] = "配置数据库与公司信息";
-            Lable2msg[3] = "虚拟目录名称如下";
-            Lable2msg[4] = "即将开始配置工作";
-            Lable2msg[5] = "";
-            Lable2msg[6] = "";
+            GuideTexts[1] = "数据库连接";
+            GuideTexts[2] = "配置数据库信息";
+            GuideTexts[3] = "虚拟目录信息";
+            GuideTexts[4] = "确认配置信息";
+            GuideTexts[5] = "正在配置";
+            GuideTexts[6] = "配置完成";
+            DescriptionTexts[1] = "请填写数据库用户连接信息";
+            DescriptionTexts[2] = "配置数据库与公司信息";
+            DescriptionTexts[3] = "虚拟目录名称如下";
+            DescriptionTexts[4] = "即将开始配置工作";
+            DescriptionTexts[5] = "";
+            DescriptionTexts[6] = "";
         }
         public string ProgramFolder { get; set; }
 
