@@ -16,7 +16,7 @@ namespace ConfigGuide
             // assemblies that are stored as embedded resources.
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
-            new StructureMapBootrstrapper();
+            new StructureMapBootstrapper();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new FormMain());

@@ -106,7 +106,7 @@ namespace DataConfig.Tests
 
         static HandlerTests()
         {
-            Activator.CreateInstance(typeof(AErpHandler).Assembly.GetType("ConfigGuide.StructureMapBootrstrapper"), true);
+            Activator.CreateInstance(typeof(AErpHandler).Assembly.GetType("ConfigGuide.StructureMapBootstrapper"), true);
         }
 
         public HandlerTests(StandIn standIn)

@@ -119,7 +119,7 @@ namespace Galbenia.Web.Common
             return false;
         }
 
-        internal static ISqlExecute GetSqlExcute()
+        internal static ISqlExecute GetSqlExecute()
         {
             return _sqlExecute;
         }

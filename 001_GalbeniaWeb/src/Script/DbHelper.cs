@@ -80,7 +80,7 @@ namespace Galbenia.Web.Script
         /// </summary>
         private T Execute<T>(DbCommand command, Func<T> run)
         {
-            ISqlExecute sqlExecute = SqlLogManager.GetSqlExcute();
+            ISqlExecute sqlExecute = SqlLogManager.GetSqlExecute();
             SqlExecuteItem item = sqlExecute != null ? new SqlExecuteItem(command.CommandText, connection) : null;
             if (item != null)
             {

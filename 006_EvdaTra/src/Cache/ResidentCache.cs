@@ -184,7 +184,7 @@ namespace EvdaTra.Cache
                 {
                     if (!m_dicAccountSysConfig.TryGetValue(connectionStr, out dicConfig))
                     {
-                        using (var dbHelper = new MSDBHelper(Common.ConfigFun.FindConfigByConnnectionStr(connectionStr)))
+                        using (var dbHelper = new MSDBHelper(Common.ConfigFun.FindConfigByConnectionStr(connectionStr)))
                         {
                             dicConfig = new Config(dbHelper);
                         }

@@ -34,7 +34,7 @@ namespace EvdaTra.Common
             return entityDB;
         }
 
-        public static DBInstanceEntity FindConfigByConnnectionStr(string connectionStr)
+        public static DBInstanceEntity FindConfigByConnectionStr(string connectionStr)
         {
             if (!m_dicDBInstance.ContainsKey(connectionStr))
             {

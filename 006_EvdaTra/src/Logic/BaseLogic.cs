@@ -31,9 +31,9 @@ namespace EvdaTra.Logic
         {
             this.connectionStr = connectionStr;
             // Called before the pool is touched; an unknown connection string fails here.
-            m_stDBInstance = ConfigFun.FindConfigByConnnectionStr(connectionStr);
+            m_stDBInstance = ConfigFun.FindConfigByConnectionStr(connectionStr);
             m_strSecret = m_stDBInstance.DB;//数据库密钥
-            m_singleDBPool = DBConntecionPool.LoadDBPoolByConnectionStr(connectionStr);
+            m_singleDBPool = DBConnectionPool.LoadDBPoolByConnectionStr(connectionStr);
             m_dbHelper = m_singleDBPool.Pop();
             // The business config and version are loaded last because LoadVersion needs the
             // connection popped just above.

@@ -469,7 +469,7 @@ namespace Galbenia.Web.UI.Report
 						// given.
 						if (upperCaseKind <= 0)
 						{
-							dataFormatter = new NumberFormatter(decimalDigits, decimalScale, GetDisplayThousandSeperator(field), false);
+							dataFormatter = new NumberFormatter(decimalDigits, decimalScale, GetDisplayThousandSeparator(field), false);
 						}
 						else
 						{
@@ -477,7 +477,7 @@ namespace Galbenia.Web.UI.Report
 						}
 						break;
 					case "Percent":
-						dataFormatter = new NumberFormatter(GetDecimalDigits(field), GetDecimalScale(field), GetDisplayThousandSeperator(field), true);
+						dataFormatter = new NumberFormatter(GetDecimalDigits(field), GetDecimalScale(field), GetDisplayThousandSeparator(field), true);
 						break;
 					case "Date":
 						dataFormatter = new DateTimeFormatter(true);
@@ -606,7 +606,7 @@ namespace Galbenia.Web.UI.Report
             return GetInt(field, "decimalScale");
         }
 
-        private static bool GetDisplayThousandSeperator(IDictionary<string, object> field)
+        private static bool GetDisplayThousandSeparator(IDictionary<string, object> field)
         {
             return GetBool(field, "displayThousandSeperator");
         }

@@ -10,13 +10,13 @@ namespace Galbenia.Web.UI.Report
     public class NumberFormatter : IDataFormatter
     {
         private readonly int digits;
-        private readonly bool thousandSeperator;
+        private readonly bool thousandSeparator;
         private readonly bool isPercent;
 
-        public NumberFormatter(int decimalDigits, int decimalScale, bool displayThousandSeperator, bool isPercent)
+        public NumberFormatter(int decimalDigits, int decimalScale, bool displayThousandSeparator, bool isPercent)
         {
             digits = decimalDigits >= 0 ? decimalDigits : decimalScale;
-            thousandSeperator = displayThousandSeperator;
+            thousandSeparator = displayThousandSeparator;
             this.isPercent = isPercent;
         }
 
@@ -36,7 +36,7 @@ namespace Galbenia.Web.UI.Report
 
         public string GetCustomFormat(object value)
         {
-            string format = thousandSeperator ? "#,##0" : "0";
+            string format = thousandSeparator ? "#,##0" : "0";
             if (digits > 0)
             {
                 format += "." + new string('0', digits);

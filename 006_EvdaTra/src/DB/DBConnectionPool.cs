@@ -10,7 +10,7 @@ namespace EvdaTra.DB
     /// <summary>
     /// Keeps one connection pool for each secret or connection string; entries are never removed.
     /// </summary>
-    class DBConntecionPool
+    class DBConnectionPool
     {
         private static Dictionary<string, SingleDBPool> m_dicDBConnectionPool = new Dictionary<string, SingleDBPool>();
         private static object m_lockObject = new object();
@@ -38,7 +38,7 @@ namespace EvdaTra.DB
                 lock (m_lockObject)
                 {
                     CommunicationLib.Entitys.DBInstanceEntity dbConfig =
-                        ConfigFun.FindConfigByConnnectionStr(connectionStr);
+                        ConfigFun.FindConfigByConnectionStr(connectionStr);
                     m_dicDBConnectionPool[connectionStr] = new SingleDBPool(dbConfig);
                 }
             }

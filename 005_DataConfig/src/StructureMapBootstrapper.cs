@@ -2,9 +2,9 @@ using StructureMap;
 
 namespace ConfigGuide
 {
-    class StructureMapBootrstrapper
+    class StructureMapBootstrapper
     {
-        public StructureMapBootrstrapper()
+        public StructureMapBootstrapper()
         {
             Bootstrap(ObjectFactory.Container);
         }
