@@ -56,20 +56,20 @@ namespace EvdaTra.Tests
             JToken found = db.Data("VIP.QueryVIPCard", new { Phone = "00000002" })["Data"].Single();
             Assert.Equal(new[] { "V0002", "赵强", "1", "V0001", "2" }, new[] { (string)found["CardNo"], (string)found["Cardholder"], (string)found["Sex"], (string)found["TCardNo"], (string)found["CardType"] });
 
+            // A photo on this machine is not fetched: the card is refused until it comes without one.
             string photo;
             HttpListener server = ServePhoto(out photo);
-            JToken failed = db.Data("VIP.CreateVIPCard", new
-            {
-                Vips = new[] { new { ShopID = 1, CardNo = "V1001", Password = "8642", CardType = 2, TCardNo = "V0001",
-                    Cardholder = "刘晓明", Sex = 1, Phone = "13700000003", StoreValidDate = "2031-01-01", CoinPurse = 300, Photo = photo } }
-            })["Data"];
+            var vip = new { ShopID = 1, CardNo = "V1001", Password = "8642", CardType = 2, TCardNo = "V0001",
+                Cardholder = "刘晓明", Sex = 1, Phone = "13700000003", StoreValidDate = "2031-01-01", CoinPurse = 300, Photo = photo };
+            JToken refused = db.Data("VIP.CreateVIPCard", new { Vips = new[] { vip } })["Data"];
             server.Stop();
+            Assert.Equal("照片Url地址错误或者照片大小超过2MB", (string)refused.Single()["Error"]);
+            JToken failed = db.Data("VIP.CreateVIPCard", new { Vips = new[] { vip with { Photo = (string)null } } })["Data"];
             Assert.Equal("[]", failed.ToString(Newtonsoft.Json.Formatting.None));
             JToken card = db.Data("VIP.QueryVIPCard", new { CardNo = "V1001" })["Data"].Single();
             Assert.Equal(new[] { "刘晓明", "8642", "V0001", "00002", "1", "300" },
                 new[] { (string)card["Cardholder"], (string)card["Password"], (string)card["TCardNo"], (string)card["BranchID"], (string)card["ShopID"], (string)card["CoinPurse"] });
             Assert.Equal("LXM", db.Scalar("select HolderPY from vipcards where cardno=@p0", "V1001"));
-            Assert.Equal(Photo, (byte[])db.Scalar("select Graph from VipCardsGraph where CardNo=@p0", "V1001"));
             Assert.Equal("V1001", (string)db.Data("VIP.MemberList", new { Page = 1, Size = 10, Version = 21 })["Data"].Single()["CardNo"]);
 
             Assert.Empty(db.Data("VIP.ModifyVIPCard", new { Vips = new[] { new { CardNo = "V1001", Cardholder = "陈晓明", Phone = "13700000009", CardType = 1, State = 0, BranchID = "00001" } } })["Data"]);

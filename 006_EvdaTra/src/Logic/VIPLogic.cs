@@ -231,12 +231,18 @@ namespace EvdaTra.Logic
         {
             try
             {
+                // Photos come from public addresses only: a host on this machine or the local
+                // network is refused, and a redirect is not followed to one.
+                if (Dns.GetHostAddresses(new Uri(in_strUrl).DnsSafeHost).Any(IsInternalAddress))
+                    return null;
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(in_strUrl);
+                request.AllowAutoRedirect = false;
                 request.UserAgent = "Mozilla/5.0 (Windows NT 6.1; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/67.0.3396.99 Safari/537.36";
                 request.Accept = "image/webp,image/apng,image/*,*/*;q=0.8";
                 request.Accept = "zh-CN,zh;q=0.9,en;q=0.8,zh-TW;q=0.7";
                 request.Method = "GET";
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                if (response.StatusCode != HttpStatusCode.OK) return null;
                 long contentLength = response.ContentLength;
                 if (contentLength / (1024 * 1024) > 2) return null;
                 byte[] buffer = new byte[20480];
@@ -261,6 +267,19 @@ namespace EvdaTra.Logic
             catch (Exception)
             { }
             return null;
+        }
+        /// <summary>
+        /// Loopback, private, shared, link-local and unspecified addresses, IPv4 or IPv6.
+        /// </summary>
+        private static bool IsInternalAddress(IPAddress in_ip)
+        {
+            if (in_ip.IsIPv4MappedToIPv6)
+                in_ip = in_ip.MapToIPv4();
+            byte[] b = in_ip.GetAddressBytes();
+            if (in_ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6)
+                return IPAddress.IsLoopback(in_ip) || in_ip.IsIPv6LinkLocal || in_ip.IsIPv6SiteLocal || (b[0] & 0xFE) == 0xFC || in_ip.Equals(IPAddress.IPv6Any);
+            return b[0] == 0 || b[0] == 10 || b[0] == 127 || (b[0] == 169 && b[1] == 254) || (b[0] == 172 && b[1] >= 16 && b[1] < 32)
+                || (b[0] == 192 && b[1] == 168) || (b[0] == 100 && b[1] >= 64 && b[1] < 128);
         }
         /// <summary>
         /// 会员卡上传
