@@ -912,7 +912,8 @@ namespace ConfigGuide
         /// Deny拒绝访问
         /// </param>
         /// <returns></returns>
-        private static bool AddFileSecurity(string fileName, string account, FileSystemRights rights, AccessControlType controlType)
+        private static bool AddFileSecurity(string fileName, string account, FileSystemRights rights, AccessControlType controlType,
+            InheritanceFlags inheritance = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit)
         {
             // Despite the parameter name, the path must be a directory. Otherwise nothing changes
             // and false is returned.
@@ -921,9 +922,9 @@ namespace ConfigGuide
 
             //添加访问权限
             var dSecurity = Directory.GetAccessControl(fileName);
-            // Container and object inheritance carry the rule to the subfolders and files inside.
-            // AddAccessRule merges with existing rules rather than replacing them.
-            var accessRule = new FileSystemAccessRule(account, rights, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
+            // By default container and object inheritance carry the rule to the subfolders and files
+            // inside. AddAccessRule merges with existing rules rather than replacing them.
+            var accessRule = new FileSystemAccessRule(account, rights, inheritance,
        PropagationFlags.None, controlType);
             dSecurity.AddAccessRule(accessRule);
             Directory.SetAccessControl(fileName, dSecurity); //通过
@@ -938,10 +939,12 @@ namespace ConfigGuide
             var sysPath = Environment.SystemDirectory;
             // The Windows folder is the parent of the system folder; for example
             // "C:\Windows\System32" gives "C:\Windows" and then "C:\Windows\Temp". The method
-            // returns true whatever AddFileSecurity reports.
+            // returns true whatever AddFileSecurity reports. Everyone may make files and folders
+            // in Temp and its subfolders, but not open or change what others made there.
             var windowPath = sysPath.Substring(0, sysPath.LastIndexOf('\\'));
             var userTemp = windowPath + "\\Temp";
-            AddFileSecurity(userTemp, "Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
+            AddFileSecurity(userTemp, "Everyone", FileSystemRights.Traverse | FileSystemRights.CreateFiles | FileSystemRights.CreateDirectories,
+                AccessControlType.Allow, InheritanceFlags.ContainerInherit);
             return true;
         }
 
