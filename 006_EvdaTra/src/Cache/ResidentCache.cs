@@ -108,10 +108,6 @@ namespace EvdaTra.Cache
                     if (!m_dicExternalAPIConfig.TryGetValue(in_strSecret, out dicConfig))
                     {
                         dicConfig = new Dictionary<string, ExternalAPIConfigEntity>();
-                        // The dictionary is cached before loading and validation, so if
-                        // GetCodeName throws, later calls with the same secret return the partly
-                        // filled dictionary without validating again.
-                        m_dicExternalAPIConfig[in_strSecret] = dicConfig;
 
                         using (var dbHelper = new MSDBHelper(Common.ConfigFun.FindConfig(in_strSecret)))
                         {
@@ -138,6 +134,9 @@ namespace EvdaTra.Cache
 
                             GetCodeName(dbHelper, dicConfig, in_strSecret);
                         }
+                        // Cached only once loaded and validated, so a failed load is tried again
+                        // on the next call.
+                        m_dicExternalAPIConfig[in_strSecret] = dicConfig;
                     }
                 }
                 return dicConfig;
