@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using CommunicationLib.Entitys;
 
@@ -13,11 +14,11 @@ namespace EvdaTra.Common
         /// Cache of configurations keyed by the secret or by the full connection string.
         /// </summary>
         private static List<DBInstanceEntity> m_listDBInstance;
-        private static Dictionary<String, DBInstanceEntity> m_dicDBInstance;
+        private static ConcurrentDictionary<String, DBInstanceEntity> m_dicDBInstance;
 
         static ConfigFun() 
         {
-            m_dicDBInstance = new Dictionary<string, DBInstanceEntity>();
+            m_dicDBInstance = new ConcurrentDictionary<string, DBInstanceEntity>();
         }
 
         /// <summary>

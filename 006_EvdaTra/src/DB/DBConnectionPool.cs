@@ -12,16 +12,18 @@ namespace EvdaTra.DB
     /// </summary>
     class DBConnectionPool
     {
-        private static Dictionary<string, SingleDBPool> m_dicDBConnectionPool = new Dictionary<string, SingleDBPool>();
+        private static ConcurrentDictionary<string, SingleDBPool> m_dicDBConnectionPool = new ConcurrentDictionary<string, SingleDBPool>();
         private static object m_lockObject = new object();
         public static SingleDBPool LoadDBPool(string in_strSecret)
         {
-            // This check runs outside the lock, so two threads can both build a pool for the same
-            // key; the later one replaces the earlier in the dictionary.
+            // Checked again under the lock, so only the first of two threads builds a pool for the
+            // same key.
             if (!m_dicDBConnectionPool.ContainsKey(in_strSecret))
             {
                 lock (m_lockObject)
                 {
+                    if (m_dicDBConnectionPool.ContainsKey(in_strSecret))
+                        return m_dicDBConnectionPool[in_strSecret];
                     CommunicationLib.Entitys.DBInstanceEntity dbConfig =
                         ConfigFun.FindConfig(in_strSecret);
                     m_dicDBConnectionPool[in_strSecret] = new SingleDBPool(dbConfig);
@@ -37,6 +39,8 @@ namespace EvdaTra.DB
             {
                 lock (m_lockObject)
                 {
+                    if (m_dicDBConnectionPool.ContainsKey(connectionStr))
+                        return m_dicDBConnectionPool[connectionStr];
                     CommunicationLib.Entitys.DBInstanceEntity dbConfig =
                         ConfigFun.FindConfigByConnectionStr(connectionStr);
                     m_dicDBConnectionPool[connectionStr] = new SingleDBPool(dbConfig);
