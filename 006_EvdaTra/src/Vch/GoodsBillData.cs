@@ -83,9 +83,8 @@ namespace EvdaTra.Vch
         }
         /// <summary>
         /// Builds every table from a bill as soon as the object is made. The product name and
-        /// version are stored after Init, so during Init m_strIus is still empty and m_dVersion is
-        /// still 0. As a result, the unique-code table built here never gets the extra comment and
-        /// Usedtype columns.
+        /// version are stored before Init, so the unique-code table built here gets the extra
+        /// comment and Usedtype columns where they apply.
         /// </summary>
         public GoodsBillData(Hashtable Bill, string in_strUserID, bool in_bJmOperator, string in_strShopName, IDBHelper dbhelper, Config in_config, double in_dVersion, string in_strIus)
         {
@@ -93,9 +92,9 @@ namespace EvdaTra.Vch
             IsJmOperator = in_bJmOperator;
             ShopName = in_strShopName;
             ConfigNum = in_config;
-            Init(Bill, dbhelper, false);
             m_dVersion = in_dVersion;
             m_strIus = in_strIus;
+            Init(Bill, dbhelper, false);
         }
         /// <summary>
         /// Works out whether the bill is new, edited or accepted, then fills the tables in a fixed
