@@ -20,22 +20,23 @@ partial class Session
             switch (k)
             {
                 case NullableConstraintDefinition n when !n.Nullable && (!alter || hasDefault): s += " NOT NULL"; break;
-                case UniqueConstraintDefinition u when !alter: s += u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE"; key |= u.IsPrimaryKey; break;
+                case UniqueConstraintDefinition u when !alter && u.Columns.Count == 0: s += u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE"; key |= u.IsPrimaryKey; break;
             }
         if (key && !s.Contains(" NOT NULL")) s += " NOT NULL";
         if (hasDefault) s += " DEFAULT (" + Expr(c.DefaultConstraint.Expression) + ")";
         return s;
     }
 
-    /// <summary>CREATE TABLE from a T-SQL table definition.</summary>
+    /// <summary>CREATE TABLE from a T-SQL table definition; a key with a column list after a column (no comma) is the table's, as on SQL Server.</summary>
     void Create(string target, TableDefinition def, bool temp)
     {
-        var keys = def.TableConstraints.OfType<UniqueConstraintDefinition>().Where(u => u.IsPrimaryKey)
+        var tableKeys = def.TableConstraints.Concat(def.ColumnDefinitions.SelectMany(c => c.Constraints))
+            .OfType<UniqueConstraintDefinition>().Where(u => u.Columns.Count > 0).ToList();
+        var keys = tableKeys.Where(u => u.IsPrimaryKey)
             .SelectMany(u => u.Columns.Select(c => c.Column.MultiPartIdentifier.Identifiers[^1].Value)).ToHashSet(StringComparer.OrdinalIgnoreCase);
         var parts = def.ColumnDefinitions.Select(c => ColumnDef(c, false, keys.Contains(c.ColumnIdentifier.Value))).ToList();
-        foreach (var k in def.TableConstraints)
-            if (k is UniqueConstraintDefinition u)
-                parts.Add((u.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(c => Q(c.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");
+        foreach (var u in tableKeys)
+            parts.Add((u.IsPrimaryKey ? "PRIMARY KEY (" : "UNIQUE (") + string.Join(", ", u.Columns.Select(c => Q(c.Column.MultiPartIdentifier.Identifiers[^1].Value))) + ")");
         NonQuery("CREATE " + (temp ? "TEMP " : "") + "TABLE " + target + " (" + string.Join(", ", parts) + ")");
         colCache.Clear();
     }

@@ -22,6 +22,10 @@ namespace EvdaTra.Tests
             // Again, into the table that now exists: codes already recorded are skipped.
             Assert.Equal(0, StandIn.Call(db.Secret, "Order.SetVchCodes", "{\"VchCodes\":\"9002,9003\"}").Code);
             Assert.Equal(3, db.Scalar("select count(*) from API_DownedVchcode where in_strSecret='FZDEMO' and Vchcode in (9001,9002,9003)"));
+            // A code another secret has recorded is recorded for this secret too.
+            db.Scalar("insert into API_DownedVchcode (in_strSecret,Vchcode) values ('FZCOPY',9004)");
+            Assert.Equal(0, StandIn.Call(db.Secret, "Order.SetVchCodes", "{\"VchCodes\":\"9004\"}").Code);
+            Assert.Equal(2, db.Scalar("select count(*) from API_DownedVchcode where Vchcode=9004"));
         }
     }
 
@@ -56,9 +60,10 @@ namespace EvdaTra.Tests
             Assert.Equal(new[] { "7001" }, Orders.Codes(db.Call("Order.QuerySamePriceDst", Orders.Month), "Vchcode"));
             JToken otherPage = db.Data("Order.QueryOtherStorageOrder", Orders.Month);
             Assert.Equal(new[] { "8001" }, Orders.Codes(otherPage));
-            Assert.Equal("华丰服饰", (string)otherPage["Orders"][0]["BtypeName"]);
+            // A bill with no second stock or department: those codes and names come back empty.
+            Assert.Equal(new[] { "华丰服饰", "", "" }, new[] { (string)otherPage["Orders"][0]["BtypeName"], (string)otherPage["Orders"][0]["Stock2Code"], (string)otherPage["Orders"][0]["DepartName"] });
             JToken other = db.Data("Order.QueryGoodsOrder", new { Vchcodes = new[] { "8001" }, Vchtype = "252" })["Orders"].Single();
-            Assert.Equal(new[] { "QR-001", "1", "K02", "P002/2/3:2" }, new[] { (string)other["Number"], (string)other["Draft"], (string)other["StockCode"],
+            Assert.Equal(new[] { "QR-001", "1", "K02", "", "P002/2/3:2" }, new[] { (string)other["Number"], (string)other["Draft"], (string)other["StockCode"], (string)other["DepartCode"],
                 other["Details"].Select(d => d["UserCode"] + "/" + d["ColorCode"] + "/" + d["SizeCode"] + ":" + ((decimal)d["Qty"]).ToString("0.##")).Single() });
 
             db.Data("Order.SetVchCodes", new { VchCodes = "1002,5001" });

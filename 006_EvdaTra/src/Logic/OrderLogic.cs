@@ -382,7 +382,7 @@ namespace EvdaTra.Logic
                         CREATE TABLE [dbo].API_DownedVchcode(
 	                        in_strSecret varchar(100), --账套密钥 如<ACCOUNT_SECRET>
 	                        Vchcode Bigint 
-	                          CONSTRAINT [PK_API_DownedVchcode]  PRIMARY KEY (Vchcode)
+	                          CONSTRAINT [PK_API_DownedVchcode]  PRIMARY KEY (in_strSecret,Vchcode)
 	                        )  ON [PRIMARY]
 
                         ";
@@ -402,7 +402,7 @@ namespace EvdaTra.Logic
                 if(strUnion!="")
                 {
                     // Codes already recorded for this secret are filtered out, so marking a bill
-                    // twice does not break the primary key on Vchcode.
+                    // twice does not break the primary key on secret and Vchcode.
                     strUnion = "select a,b from (" + strUnion + ") x where not exists (select * from API_DownEdVchcode c where x.a=c.in_strSecret and c.vchcode =x.b)";
                     strInsert += strUnion;
                 }
@@ -492,9 +492,7 @@ namespace EvdaTra.Logic
                 " not exists (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and a.vchcode=b.vchcode)";
             strSQL = string.Format(strSQL, strBill,  in_strVchtype, SqlText(in_stRequest.StartDate), SqlText(in_stRequest.EndDate));
             var rowCount = m_dbHelper.SelectFirstRow(strSQL, null);
-            // The count is converted through Int16, so a count above 32767 throws
-            // OverflowException.
-            int nCount = Convert.ToInt16(rowCount["count"].ToString());
+            int nCount = Convert.ToInt32(rowCount["count"].ToString());
             // Rounds the page count up. For example, 25 rows with PageSize 10 give 2 + 1 = 3
             // pages. A PageSize of 0 throws DivideByZeroException.
             int total_Page = nCount / in_stRequest.PageSize + ((nCount % in_stRequest.PageSize == 0) ? 0 : 1);
@@ -1232,7 +1230,7 @@ namespace EvdaTra.Logic
             // Header rows are matched by type and code only. Draft state and download marks are
             // not checked here.
             string strSQL = " select a.Draft,a.Date,CONVERT(varchar(100),a.accounttime,20) AccountTime,a.VchCode,a.Number,b.usercode BranchCode,b.fullname as BranchName,Isnull(c.usercode,'') as Branch2Code,Isnull(c.fullname,'') as Branch2Name,f.usercode as StockCode,f.fullname as StockName," +
-                " Isnull(g.usercode,'') as Stock2Code,Isnull(g.fullname,'') as Stock2Name,d.usercode as BtypeCode,d.fullname as BtypeName,e.usercode as EmployeeCode,e.fullname as EmployeeName,isnull(h.usercode,'''') as DepartCode,isnull(h.fullname,'') as DepartName,k.usercode as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
+                " Isnull(g.usercode,'') as Stock2Code,Isnull(g.fullname,'') as Stock2Name,d.usercode as BtypeCode,d.fullname as BtypeName,e.usercode as EmployeeCode,e.fullname as EmployeeName,isnull(h.usercode,'') as DepartCode,isnull(h.fullname,'') as DepartName,k.usercode as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
                 " a.Qty,a.Total,a.Transit " +
                 " from {0} a  inner join branch b on a.branchid=b.branchid  left join branch c on a.branchid2=c.branchid  inner join btype d on a.btypeid=d.typeid  inner join employee e on a.etypeid=e.typeid  inner join" +
                 " employee k on a.inputno=k.typeid  inner join stock f on a.ktypeid=f.typeid  left join stock g on a.ktypeid2=g.typeid  left join department h on a.dtypeid=h.typeid " +
@@ -1309,15 +1307,14 @@ namespace EvdaTra.Logic
             strSQL = strSQL + strDraft + " and  not exists (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and a.vchcode=b.vchcode)";
             strSQL = string.Format(strSQL, strNdx, queryVchRequest.Vchtype, SqlText(queryVchRequest.StartDate), SqlText(queryVchRequest.EndDate));
             var rowCount = m_dbHelper.SelectFirstRow(strSQL, null);
-            // As in the order query, a count above 32767 overflows Int16. The page maths is the
-            // same 1-based window.
-            int nCount = Convert.ToInt16(rowCount["count"].ToString());
+            // The page maths is the same 1-based window as in the order query.
+            int nCount = Convert.ToInt32(rowCount["count"].ToString());
             int total_Page = nCount / queryVchRequest.PageSize + ((nCount % queryVchRequest.PageSize == 0) ? 0 : 1);
             int start = queryVchRequest.Page * queryVchRequest.PageSize;
             int end = (queryVchRequest.Page - 1) * queryVchRequest.PageSize;
 
-            strSQL = "select top {0}  Draft,Date,AccountTime,VchCode,Number,b.BranchID BranchCode,b.fullname as BranchName,Isnull(c.Branchid,'''') as Branch2Code,Isnull(c.fullname,'''') as Branch2Name,f.typeid as StockCode,f.fullname as StockName," +
-                " Isnull(g.typeid,'''') as Stock2Code,Isnull(g.fullname,'''') as Stock2Name,d.typeid as BtypeCode,d.fullname as BtypeName,e.typeid as EmployeeCode,e.fullname as EmployeeName,isnull(h.typeid,'''') as DepartCode,isnull(h.fullname,'''') as DepartName,k.typeid as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
+            strSQL = "select top {0}  Draft,Date,AccountTime,VchCode,Number,b.BranchID BranchCode,b.fullname as BranchName,Isnull(c.Branchid,'') as Branch2Code,Isnull(c.fullname,'') as Branch2Name,f.typeid as StockCode,f.fullname as StockName," +
+                " Isnull(g.typeid,'') as Stock2Code,Isnull(g.fullname,'') as Stock2Name,d.typeid as BtypeCode,d.fullname as BtypeName,e.typeid as EmployeeCode,e.fullname as EmployeeName,isnull(h.typeid,'') as DepartCode,isnull(h.fullname,'') as DepartName,k.typeid as InputCode,k.fullname as InputName,a.Address,a.LinkMan,a.LinkTel,a.EmsAddTel,a.Summary,a.Comment," +
                 " a.Qty,a.Total,a.Transit " +
                 " from  ( select row_number() over(order by a.accounttime) as rownumber,a.Draft,a.branchid,a.branchid2,a.ktypeid,a.ktypeid2,a.etypeid,a.dtypeid,a.inputno,a.btypeid ,a.date,CONVERT(varchar(100),a.accounttime,20) AccountTime," +
                 "a.VchCode,a.number,a.address,a.linkman,a.linktel,a.EmsAddTel,a.comment,a.qty,a.total,a.Summary,a.Transit " +
@@ -1767,7 +1764,7 @@ namespace EvdaTra.Logic
                 " and  not exists (select top 1 1 from API_DownedVchcode b where b.in_strSecret='" + m_strSecret.ToString() + "' and a.vchcode=b.vchcode)";
             strSQL = string.Format(strSQL, strBill, in_strVchtype, SqlText(in_stRequest.StartDate), SqlText(in_stRequest.EndDate));
             var rowCount = m_dbHelper.SelectFirstRow(strSQL, null);
-            int nCount = Convert.ToInt16(rowCount["count"].ToString());
+            int nCount = Convert.ToInt32(rowCount["count"].ToString());
             int total_Page = nCount / in_stRequest.PageSize + ((nCount % in_stRequest.PageSize == 0) ? 0 : 1);
             int start = in_stRequest.Page * in_stRequest.PageSize;
             int end = (in_stRequest.Page - 1) * in_stRequest.PageSize;
